@@ -339,7 +339,7 @@ public class GamesScreen : MonoBehaviour
         {
             // Both pips shrink together. Colours and button states swap only once they are
             // invisible.
-            StartCoroutine(AnimateHelper.SmoothStepGameObjectScale(pip1.gameObject, 1, 0, easeIn: false));
+            StartCoroutine(AnimateHelper.SmoothStepGameObjectScale(pip1.gameObject, 1, 0));
             yield return StartCoroutine(AnimateHelper.SmoothStepGameObjectScale(pip2.gameObject, 1, 0));
         }
         

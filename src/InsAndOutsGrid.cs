@@ -127,7 +127,7 @@ public class InsAndOutsGrid : MonoBehaviour {
                 tile.name = "Tile " + x + "," + y; 
                 tile.transform.parent = blocksHolder;
                 tiles[x, y] = tile.GetComponent<InsAndOutsTile>();
-                tiles[x, y].Initialize(x, y);
+                tiles[x, y].Initialize(x, y, 0);
                 tiles[x, y].SetGridReference(this);
             }
         }

@@ -24,6 +24,21 @@ public class ObjectPool : MonoBehaviour
 
     public static ObjectPool Instance; // Singleton Instance.
 
+    //The ground and water codes above, by name.
+    public enum EnviroType
+    {
+        GrassLeft = -1, GrassCenter = -2, GrassRight = -3,
+        DirtLeft = -4, DirtCenter = -5, DirtRight = -6,
+        WaterTopLeft = -11, WaterTopCenter = -12, WaterTopRight = -13,
+        WaterLeft = -14, WaterCenter = -15, WaterRight = -16
+    }
+
+    //The coins that a treasure chest releases are small coins.
+    public enum CollectType
+    {
+        Treasure = 11
+    }
+
 
     //Parents for the object types to exist on.
     public Transform groundParent, platformParent, collectableParent, obstacleParent;

@@ -118,7 +118,7 @@ namespace Games.BlockPairs
 		}
 
 		//shape
-		if(cLevel.shape != BlockPairsLevel.Shape.square)
+		if(cLevel.shape != BlockPairsLevel.Shape.normal)
 		{
 			int numberOfBlocks = cLevel.width * cLevel.height;
 			// The span is measured from the shape's own extents instead of width and height, so

@@ -291,7 +291,7 @@ namespace Games.HoneycombHex
 			{
 				// While falling, the stored cell is moved down one row whenever the body is more
 				// than one hex height below it.
-				if ((manager.TransformToRealPosition (manager.TransformFromHexCoord (hexPosition)) - (Vector2)transform.position).magnitude > manager.shortestHexagonRadius * 2) {
+				if (((Vector2)manager.TransformToRealPosition (manager.TransformFromHexCoord (hexPosition)) - (Vector2)transform.position).magnitude > manager.shortestHexagonRadius * 2) {
 					hexPosition = manager.TransformToHexCoord (manager.TransformFromHexCoord (hexPosition) + new Vector2 (0, -2));
 				}
 				// While falling, x is clamped between lattice columns 0 and 10, and horizontal

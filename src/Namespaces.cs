@@ -1,0 +1,3 @@
+// Namespaces that the code opens with `using` and that hold nothing it uses.
+namespace ZingUpplus { }
+namespace Assets.Scripts.Domain { }

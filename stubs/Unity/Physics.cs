@@ -1,0 +1,776 @@
+// Stand-in for the Unity engine's physics, 2D and 3D, kept plain: bodies integrate gravity, velocity,
+// forces and drag; colliders overlap by their axis-aligned bounds (boxes, circles and polygons alike);
+// a contact stops motion along its normal and raises OnCollision*/OnTrigger*; queries answer from the
+// same bounds. OnMouse* messages go to the collider under the mouse.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		public Vector3 origin;
+		Vector3 dir;
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
+		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
+		public Vector3 GetPoint(float distance) { return origin + dir * distance; }
+	}
+
+	public struct RaycastHit
+	{
+		public Collider collider { get; internal set; }
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public float distance { get; internal set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+	}
+
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	public enum ForceMode2D { Force = 0, Impulse = 1 }
+	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
+	public enum CollisionDetectionMode2D { Discrete, Continuous }
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+
+	[Flags]
+	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+
+	[Flags]
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+
+	/// <summary>The overlap of two boxes: the push that separates the first from the second, along the axis of least depth.</summary>
+	static class Overlap
+	{
+		internal static bool Push(Bounds a, Bounds b, bool flat, out Vector3 push)
+		{
+			push = Vector3.zero;
+			if (!a.Intersects(b)) return false;
+			Vector3 d = a.center - b.center, e = a.extents + b.extents;
+			float px = e.x - Mathf.Abs(d.x), py = e.y - Mathf.Abs(d.y), pz = flat ? float.MaxValue : e.z - Mathf.Abs(d.z);
+			if (px <= py && px <= pz) push = new Vector3(px * Mathf.Sign(d.x), 0, 0);
+			else if (py <= pz) push = new Vector3(0, py * Mathf.Sign(d.y), 0);
+			else push = new Vector3(0, 0, pz * Mathf.Sign(d.z));
+			return true;
+		}
+
+		/// <summary>Where a ray enters a box, as a distance along it; false when it misses within maxDistance.</summary>
+		internal static bool RayBox(Vector3 o, Vector3 dir, Bounds b, float maxDistance, bool flat, out float t, out Vector3 normal)
+		{
+			float tmin = 0, tmax = maxDistance;
+			normal = Vector3.zero;
+			t = 0;
+			for (int i = 0; i < (flat ? 2 : 3); i++)
+			{
+				float min = b.min[i], max = b.max[i];
+				if (Mathf.Abs(dir[i]) < 1e-8f)
+				{
+					if (o[i] < min || o[i] > max) return false;
+					continue;
+				}
+				float t1 = (min - o[i]) / dir[i], t2 = (max - o[i]) / dir[i];
+				float sign = -1;
+				if (t1 > t2) { float s = t1; t1 = t2; t2 = s; sign = 1; }
+				if (t1 > tmin) { tmin = t1; normal = Vector3.zero; normal[i] = sign; }
+				tmax = Mathf.Min(tmax, t2);
+				if (tmin > tmax) return false;
+			}
+			t = tmin;
+			return true;
+		}
+	}
+
+	// ---------------------------------------------------------------- 3D
+
+	public class Collider : Component
+	{
+		internal bool isEnabled = true;
+		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
+		public bool isTrigger { get; set; }
+		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+		public PhysicMaterial sharedMaterial { get; set; }
+		public PhysicMaterial material { get; set; }
+		internal virtual Bounds Local { get { return new Bounds(Vector3.zero, Vector3.one); } }
+		public Bounds bounds { get { Bounds l = Local; return Physics.WorldBounds(transform, l.center, l.size); } }
+		public Vector3 ClosestPoint(Vector3 p) { return bounds.ClosestPoint(p); }
+		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+		{
+			float t; Vector3 n;
+			hit = new RaycastHit();
+			if (!Overlap.RayBox(ray.origin, ray.direction, bounds, maxDistance, false, out t, out n)) return false;
+			hit = new RaycastHit { collider = this, distance = t, point = ray.GetPoint(t), normal = n };
+			return true;
+		}
+		internal bool Live { get { return isEnabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class PhysicMaterial : Object { public float bounciness { get; set; } public float dynamicFriction { get; set; } }
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+		internal override Bounds Local { get { return new Bounds(center, size); } }
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		internal override Bounds Local { get { return new Bounds(center, Vector3.one * radius * 2); } }
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2;
+		internal override Bounds Local { get { return new Bounds(center, new Vector3(radius * 2, height, radius * 2)); } }
+	}
+
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh { get; set; }
+		public bool convex { get; set; }
+		internal override Bounds Local
+		{
+			get
+			{
+				if (sharedMesh != null) return sharedMesh.bounds;
+				var f = GetComponent<MeshFilter>();
+				return f != null ? f.mesh.bounds : new Bounds(Vector3.zero, new Vector3(1, 1, 0));
+			}
+		}
+	}
+
+	public class Rigidbody : Component
+	{
+		internal Vector3 force;
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public float mass { get; set; } = 1;
+		public float drag { get; set; }
+		public float angularDrag { get; set; } = 0.05f;
+		public bool useGravity { get; set; } = true;
+		public bool isKinematic { get; set; }
+		public bool detectCollisions { get; set; } = true;
+		public bool freezeRotation { get; set; }
+		public RigidbodyConstraints constraints { get; set; }
+		public RigidbodyInterpolation interpolation { get; set; }
+		public CollisionDetectionMode collisionDetectionMode { get; set; }
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void AddForce(Vector3 f, ForceMode mode)
+		{
+			switch (mode)
+			{
+				case ForceMode.Force: force += f; break;
+				case ForceMode.Acceleration: force += f * mass; break;
+				case ForceMode.Impulse: velocity += f / mass; break;
+				case ForceMode.VelocityChange: velocity += f; break;
+			}
+		}
+		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(f), mode); }
+		public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { angularVelocity += t / mass * (mode == ForceMode.Force ? Time.fixedDeltaTime : 1); }
+		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(t), mode); }
+		public void MovePosition(Vector3 p) { transform.position = p; }
+		public void MoveRotation(Quaternion r) { transform.rotation = r; }
+		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
+		public void WakeUp() { }
+		public bool IsSleeping() { return velocity == Vector3.zero; }
+	}
+
+	public struct ContactPoint
+	{
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public Collider thisCollider { get; internal set; }
+		public Collider otherCollider { get; internal set; }
+	}
+
+	public class Collision
+	{
+		public Collider collider { get; internal set; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+		public Vector3 relativeVelocity { get; internal set; }
+		public ContactPoint[] contacts { get; internal set; }
+		public int contactCount { get { return contacts.Length; } }
+		public ContactPoint GetContact(int index) { return contacts[index]; }
+	}
+
+	public static class Physics
+	{
+		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+		static readonly HashSet<long> ignored = new HashSet<long>();
+		static HashSet<Pair> contacts = new HashSet<Pair>();
+
+		struct Pair
+		{
+			public Collider a, b;
+			public bool trigger;
+			public override int GetHashCode() { return a.GetInstanceID() * 7919 ^ b.GetInstanceID(); }
+			public override bool Equals(object o) { return o is Pair && ReferenceEquals(((Pair)o).a, a) && ReferenceEquals(((Pair)o).b, b); }
+		}
+
+		internal static Bounds WorldBounds(Transform t, Vector3 center, Vector3 size)
+		{
+			var b = new Bounds(t.TransformPoint(center), Vector3.zero);
+			Vector3 e = size * 0.5f;
+			for (int i = 0; i < 8; i++)
+				b.Encapsulate(t.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+			return b;
+		}
+
+		internal static Collider[] Colliders() { return UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray(); }
+
+		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+		{
+			long k = Key(a, b);
+			if (ignore) ignored.Add(k); else ignored.Remove(k);
+		}
+		static long Key(Object a, Object b) { long x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? x << 32 | (uint)y : y << 32 | (uint)x; }
+
+		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = -5)
+		{
+			RaycastHit[] all = RaycastAll(ray, maxDistance, layerMask);
+			hit = all.FirstOrDefault();
+			return all.Length > 0;
+		}
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity) { return Raycast(new Ray(origin, direction), out hit, maxDistance); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, maxDistance); }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -5)
+		{
+			var hits = new List<RaycastHit>();
+			foreach (Collider c in Colliders())
+			{
+				RaycastHit h;
+				if (((1 << c.gameObject.layer) & layerMask) != 0 && c.Raycast(ray, out h, maxDistance)) hits.Add(h);
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+		public static Collider[] OverlapSphere(Vector3 position, float radius)
+		{
+			return Colliders().Where(c => (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+		}
+		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents)
+		{
+			var b = new Bounds(center, halfExtents * 2);
+			return Colliders().Where(c => c.bounds.Intersects(b)).ToArray();
+		}
+
+		internal static void Reset() { contacts.Clear(); ignored.Clear(); }
+
+		internal static void Step(float dt)
+		{
+			foreach (Rigidbody rb in UnityEngine.Object.FindObjectsOfType<Rigidbody>())
+			{
+				if (rb.isKinematic) continue;
+				Vector3 v = rb.velocity + (rb.useGravity ? gravity : Vector3.zero) * dt + rb.force / rb.mass * dt;
+				v *= 1 / (1 + rb.drag * dt);
+				RigidbodyConstraints k = rb.constraints;
+				if ((k & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+				if ((k & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+				if ((k & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+				rb.velocity = v;
+				rb.force = Vector3.zero;
+				rb.transform.position += v * dt;
+				if (!rb.freezeRotation && (k & RigidbodyConstraints.FreezeRotation) == 0 && rb.angularVelocity != Vector3.zero)
+					rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * Mathf.Rad2Deg * dt) * rb.transform.rotation;
+			}
+
+			Collider[] all = Colliders();
+			var now = new HashSet<Pair>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider a = all[i], b = all[j];
+					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if (ra == null && rb == null || ra == rb || ignored.Contains(Key(a, b))) continue;
+					Vector3 push;
+					if (!Overlap.Push(a.bounds, b.bounds, false, out push)) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (!trigger)
+					{
+						bool da = ra != null && !ra.isKinematic, db = rb != null && !rb.isKinematic;
+						if (!da && !db) continue;
+						Vector3 n = push.normalized;
+						if (da) Resolve(ra, db ? push * 0.5f : push, n);
+						if (db) Resolve(rb, da ? -push * 0.5f : -push, -n);
+					}
+					now.Add(new Pair { a = a, b = b, trigger = trigger });
+				}
+			HashSet<Pair> before = contacts;
+			contacts = now;
+			foreach (Pair p in now) Raise(p, before.Contains(p) ? "Stay" : "Enter");
+			foreach (Pair p in before) if (!now.Contains(p) && p.a != null && p.b != null) Raise(p, "Exit");
+		}
+
+		static void Resolve(Rigidbody rb, Vector3 push, Vector3 n)
+		{
+			rb.transform.position += push;
+			float into = Vector3.Dot(rb.velocity, n);
+			if (into < 0) rb.velocity -= n * into;
+		}
+
+		static void Raise(Pair p, string phase)
+		{
+			if (p.trigger)
+			{
+				Send(p.a, "OnTrigger" + phase, p.b);
+				Send(p.b, "OnTrigger" + phase, p.a);
+				return;
+			}
+			Vector3 point = p.a.bounds.ClosestPoint(p.b.bounds.center);
+			Send(p.a, "OnCollision" + phase, Make(p.a, p.b, point));
+			Send(p.b, "OnCollision" + phase, Make(p.b, p.a, point));
+		}
+
+		static Collision Make(Collider self, Collider other, Vector3 point)
+		{
+			Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+			Vector3 v = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero);
+			return new Collision { collider = other, relativeVelocity = v, contacts = new[] { new ContactPoint { point = point, normal = (self.bounds.center - other.bounds.center).normalized, thisCollider = self, otherCollider = other } } };
+		}
+
+		internal static void Send(Component target, string message, object arg)
+		{
+			if (target == null) return;
+			var seen = new HashSet<GameObject>();
+			GameObject go = target.gameObject;
+			var body = target.GetComponentInParent<Rigidbody>() as Component ?? target.GetComponentInParent<Rigidbody2D>();
+			foreach (GameObject g in new[] { go, body != null ? body.gameObject : null })
+				if (g != null && seen.Add(g))
+					foreach (Component c in g.GetComponents<MonoBehaviour>()) Messages.Send(c, message, arg);
+		}
+	}
+
+	// ---------------------------------------------------------------- 2D
+
+	public class Collider2D : Behaviour
+	{
+		public bool isTrigger { get; set; }
+		public Vector2 offset { get; set; }
+		public bool usedByEffector { get; set; }
+		public PhysicsMaterial2D sharedMaterial { get; set; }
+		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+		internal virtual Bounds Local { get { return new Bounds(offset, Vector3.one); } }
+		public Bounds bounds
+		{
+			get
+			{
+				Bounds l = Local;
+				Bounds w = Physics.WorldBounds(transform, l.center, new Vector3(l.size.x, l.size.y, 0));
+				return new Bounds(new Vector3(w.center.x, w.center.y, transform.position.z), new Vector3(w.size.x, w.size.y, 0));
+			}
+		}
+		public bool OverlapPoint(Vector2 point) { Bounds b = bounds; return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y; }
+		public bool IsTouching(Collider2D other) { return Physics2D.Touching(this, other); }
+		public bool IsTouchingLayers(int layerMask = -1) { return Physics2D.Touching(this, null); }
+		internal bool Live { get { return isEnabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; } = Vector2.one;
+		public float edgeRadius { get; set; }
+		public bool autoTiling { get; set; }
+		internal override Bounds Local { get { return new Bounds(offset, (Vector3)size + Vector3.one * edgeRadius * 2); } }
+	}
+
+	public class CircleCollider2D : Collider2D
+	{
+		public float radius { get; set; } = 0.5f;
+		internal override Bounds Local { get { return new Bounds(offset, Vector3.one * radius * 2); } }
+	}
+
+	public class CapsuleCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; } = new Vector2(0.5f, 1);
+		internal override Bounds Local { get { return new Bounds(offset, size); } }
+	}
+
+	public class PolygonCollider2D : Collider2D
+	{
+		List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
+		public Vector2[] points { get { return paths[0]; } set { paths[0] = value; } }
+		public int pathCount { get { return paths.Count; } set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
+		public Vector2[] GetPath(int index) { return paths[index]; }
+		public void SetPath(int index, Vector2[] points) { pathCount = Math.Max(pathCount, index + 1); paths[index] = points; }
+		internal override Bounds Local { get { return PointBounds(paths.SelectMany(p => p), offset); } }
+		internal static Bounds PointBounds(IEnumerable<Vector2> pts, Vector2 offset)
+		{
+			Vector2[] a = pts.ToArray();
+			if (a.Length == 0) return new Bounds(offset, Vector3.zero);
+			var b = new Bounds(a[0] + offset, Vector3.zero);
+			foreach (Vector2 p in a) b.Encapsulate(p + offset);
+			return b;
+		}
+	}
+
+	public class EdgeCollider2D : Collider2D
+	{
+		public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+		internal override Bounds Local { get { return PolygonCollider2D.PointBounds(points, offset); } }
+	}
+
+	public class Rigidbody2D : Component
+	{
+		internal Vector2 force;
+		internal float torque;
+		bool sleeping;
+		public Vector2 velocity { get; set; }
+		public float angularVelocity { get; set; }
+		public float gravityScale { get; set; } = 1;
+		public float mass { get; set; } = 1;
+		public float drag { get; set; }
+		public float angularDrag { get; set; } = 0.05f;
+		public RigidbodyType2D bodyType { get; set; }
+		public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
+		public bool simulated { get; set; } = true;
+		public bool useFullKinematicContacts { get; set; }
+		public RigidbodyConstraints2D constraints { get; set; }
+		public bool freezeRotation
+		{
+			get { return (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
+			set { constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
+		}
+		public RigidbodyInterpolation2D interpolation { get; set; }
+		public CollisionDetectionMode2D collisionDetectionMode { get; set; }
+		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
+		public float rotation { get { return transform.eulerAngles.z; } set { transform.rotation = Quaternion.Euler(0, 0, value); } }
+		public void AddForce(Vector2 f) { AddForce(f, ForceMode2D.Force); }
+		public void AddForce(Vector2 f, ForceMode2D mode) { sleeping = false; if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f; }
+		public void AddRelativeForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { AddForce(transform.TransformDirection(f), mode); }
+		public void AddTorque(float t, ForceMode2D mode = ForceMode2D.Force) { sleeping = false; if (mode == ForceMode2D.Impulse) angularVelocity += t / mass * Mathf.Rad2Deg; else torque += t; }
+		public void MovePosition(Vector2 p) { position = p; }
+		public void MoveRotation(float angle) { rotation = angle; }
+		public void Sleep() { sleeping = true; }
+		public void WakeUp() { sleeping = false; }
+		public bool IsSleeping() { return sleeping; }
+		public bool IsAwake() { return !sleeping; }
+		public bool IsTouching(Collider2D other) { return GetComponentsInChildren<Collider2D>().Any(c => Physics2D.Touching(c, other)); }
+		internal bool Moving { get { return simulated && !sleeping && bodyType != RigidbodyType2D.Static && gameObject.activeInHierarchy; } }
+	}
+
+	public struct ContactPoint2D
+	{
+		public Vector2 point { get; internal set; }
+		public Vector2 normal { get; internal set; }
+		public Collider2D collider { get; internal set; }
+		public Collider2D otherCollider { get; internal set; }
+	}
+
+	public class Collision2D
+	{
+		public Collider2D collider { get; internal set; }
+		public Collider2D otherCollider { get; internal set; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
+		public Rigidbody2D otherRigidbody { get { return otherCollider.attachedRigidbody; } }
+		public Vector2 relativeVelocity { get; internal set; }
+		public ContactPoint2D[] contacts { get; internal set; }
+		public int contactCount { get { return contacts.Length; } }
+		public ContactPoint2D GetContact(int index) { return contacts[index]; }
+		public bool enabled { get { return true; } }
+	}
+
+	public struct RaycastHit2D
+	{
+		public Collider2D collider { get; internal set; }
+		public Vector2 point { get; internal set; }
+		public Vector2 normal { get; internal set; }
+		public Vector2 centroid { get; internal set; }
+		public float distance { get; internal set; }
+		public float fraction { get; internal set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
+	}
+
+	public struct LayerMask
+	{
+		public int value;
+		public static implicit operator int(LayerMask m) { return m.value; }
+		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+		public static int GetMask(params string[] layerNames) { return -1; }
+		public static int NameToLayer(string layerName) { return 0; }
+	}
+
+	public struct ContactFilter2D
+	{
+		public bool useTriggers, useLayerMask;
+		public LayerMask layerMask;
+		public ContactFilter2D NoFilter() { return new ContactFilter2D { useTriggers = true }; }
+		public void SetLayerMask(LayerMask mask) { layerMask = mask; useLayerMask = true; }
+	}
+
+	public static class Physics2D
+	{
+		public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+		public static int velocityIterations { get; set; } = 8;
+		public static int positionIterations { get; set; } = 3;
+		public static float baumgarteScale { get; set; } = 0.2f;
+		public static bool queriesHitTriggers { get; set; } = true;
+		public static bool queriesStartInColliders { get; set; } = true;
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+		static readonly HashSet<long> ignored = new HashSet<long>();
+		static readonly HashSet<long> ignoredLayers = new HashSet<long>();
+		static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
+
+		class Contact
+		{
+			public Collider2D a, b;
+			public bool trigger;
+			public Vector2 normal;
+		}
+
+		static long Key(Object a, Object b) { long x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? x << 32 | (uint)y : y << 32 | (uint)x; }
+
+		internal static Collider2D[] Colliders() { return UnityEngine.Object.FindObjectsOfType<Collider2D>().Where(c => c.Live).ToArray(); }
+
+		internal static bool Touching(Collider2D a, Collider2D b)
+		{
+			return contacts.Values.Any(c => (c.a == a || c.b == a) && (b == null || c.a == b || c.b == b));
+		}
+
+		public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
+		{
+			if (a == null || b == null) return;
+			long k = Key(a, b);
+			if (ignore) ignored.Add(k); else ignored.Remove(k);
+		}
+		public static bool GetIgnoreCollision(Collider2D a, Collider2D b) { return ignored.Contains(Key(a, b)); }
+		public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { long k = Math.Min(a, b) * 64L + Math.Max(a, b); if (ignore) ignoredLayers.Add(k); else ignoredLayers.Remove(k); }
+
+		static bool Queryable(Collider2D c, int layerMask) { return ((1 << c.gameObject.layer) & layerMask) != 0 && (queriesHitTriggers || !c.isTrigger); }
+
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity); }
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask = DefaultRaycastLayers) { return Cast(origin, Vector2.zero, direction, distance, layerMask).FirstOrDefault(); }
+		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, Vector2.zero, direction, distance, layerMask); }
+		public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, Rotated(size, angle), direction, distance, layerMask).FirstOrDefault(); }
+		public static int BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, ContactFilter2D filter, RaycastHit2D[] results, float distance = float.PositiveInfinity)
+		{
+			RaycastHit2D[] hits = Cast(origin, Rotated(size, angle), direction, distance, filter.useLayerMask ? filter.layerMask.value : AllLayers)
+				.Where(h => filter.useTriggers || !h.collider.isTrigger).ToArray();
+			int n = Math.Min(hits.Length, results.Length);
+			Array.Copy(hits, results, n);
+			return n;
+		}
+		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, Vector2.one * radius * 2, direction, distance, layerMask).FirstOrDefault(); }
+		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return GetRayIntersectionAll(ray, distance, layerMask).FirstOrDefault(); }
+		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			var hits = new List<RaycastHit2D>();
+			foreach (Collider2D c in Colliders())
+			{
+				if (!Queryable(c, layerMask)) continue;
+				Bounds b = c.bounds;
+				float t; Vector3 n;
+				if (Mathf.Abs(ray.direction.z) > 1e-6f)
+				{
+					t = (b.center.z - ray.origin.z) / ray.direction.z;
+					if (t < 0 || t > distance || !c.OverlapPoint(ray.GetPoint(t))) continue;
+				}
+				else if (!Overlap.RayBox(ray.origin, ray.direction, b, distance, true, out t, out n)) continue;
+				hits.Add(new RaycastHit2D { collider = c, point = ray.GetPoint(t), distance = t });
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+
+		static Vector2 Rotated(Vector2 size, float angle)
+		{
+			float r = angle * Mathf.Deg2Rad, c = Mathf.Abs(Mathf.Cos(r)), s = Mathf.Abs(Mathf.Sin(r));
+			return new Vector2(size.x * c + size.y * s, size.x * s + size.y * c);
+		}
+
+		/// <summary>Sweeps a box of the given size (a point when zero) from origin along direction and
+		/// returns the colliders it meets, nearest first.</summary>
+		static RaycastHit2D[] Cast(Vector2 origin, Vector2 size, Vector2 direction, float distance, int layerMask)
+		{
+			Vector2 dir = direction.normalized;
+			var hits = new List<RaycastHit2D>();
+			foreach (Collider2D c in Colliders())
+			{
+				if (!Queryable(c, layerMask)) continue;
+				Bounds b = c.bounds;
+				b.extents += new Vector3(size.x / 2, size.y / 2, 0);
+				float t; Vector3 n;
+				if (!Overlap.RayBox(origin, dir, b, distance, true, out t, out n)) continue;
+				if (!queriesStartInColliders && t == 0) continue;
+				hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, normal = n, distance = t, centroid = origin + dir * t, fraction = float.IsInfinity(distance) ? 0 : t / distance });
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+
+		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return OverlapPointAll(point, layerMask).FirstOrDefault(); }
+		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) { return Colliders().Where(c => Queryable(c, layerMask) && c.OverlapPoint(point)).ToArray(); }
+		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) { return OverlapCircleAll(point, radius, layerMask).FirstOrDefault(); }
+		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+		{
+			return Colliders().Where(c => Queryable(c, layerMask) && ((Vector2)c.bounds.ClosestPoint(new Vector3(point.x, point.y, c.bounds.center.z)) - point).sqrMagnitude <= radius * radius).ToArray();
+		}
+		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) { return OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault(); }
+		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
+		{
+			return Colliders().Where(c => Queryable(c, layerMask) && Flat(c.bounds).Intersects(new Bounds(point, Rotated(size, angle)))).ToArray();
+		}
+		static Bounds Flat(Bounds b) { return new Bounds(new Vector3(b.center.x, b.center.y, 0), new Vector3(b.size.x, b.size.y, 0)); }
+
+		internal static void Step(float dt)
+		{
+			foreach (Rigidbody2D rb in UnityEngine.Object.FindObjectsOfType<Rigidbody2D>())
+			{
+				if (!rb.Moving) continue;
+				Vector2 v = rb.velocity;
+				float w = rb.angularVelocity;
+				if (rb.bodyType == RigidbodyType2D.Dynamic)
+				{
+					v += (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
+					v *= 1 / (1 + rb.drag * dt);
+					w += rb.torque / rb.mass * Mathf.Rad2Deg * dt;
+					w *= 1 / (1 + rb.angularDrag * dt);
+				}
+				RigidbodyConstraints2D k = rb.constraints;
+				if ((k & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
+				if ((k & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
+				if ((k & RigidbodyConstraints2D.FreezeRotation) != 0) w = 0;
+				rb.velocity = v;
+				rb.angularVelocity = w;
+				rb.force = Vector2.zero;
+				rb.torque = 0;
+				rb.transform.position += (Vector3)(v * dt);
+				if (w != 0) rb.transform.rotation = Quaternion.Euler(0, 0, w * dt) * rb.transform.rotation;
+			}
+
+			Collider2D[] all = Colliders();
+			var now = new Dictionary<long, Contact>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider2D a = all[i], b = all[j];
+					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if ((ra == null || !ra.simulated) && (rb == null || !rb.simulated) || ra == rb) continue;
+					long key = Key(a, b);
+					if (ignored.Contains(key) || ignoredLayers.Contains(Math.Min(a.gameObject.layer, b.gameObject.layer) * 64L + Math.Max(a.gameObject.layer, b.gameObject.layer))) continue;
+					Vector3 push;
+					Bounds ba = Flat(a.bounds), bb = Flat(b.bounds);
+					ba.extents += new Vector3(0.001f, 0.001f, 1); bb.extents += new Vector3(0.001f, 0.001f, 1);
+					if (!Overlap.Push(ba, bb, true, out push)) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					bool da = ra != null && ra.simulated && ra.bodyType == RigidbodyType2D.Dynamic, db = rb != null && rb.simulated && rb.bodyType == RigidbodyType2D.Dynamic;
+					if (!trigger && !da && !db && !(ra != null && ra.useFullKinematicContacts) && !(rb != null && rb.useFullKinematicContacts)) continue;
+					Vector2 n = ((Vector2)push).normalized;
+					if (!trigger)
+					{
+						push -= push.normalized * 0.001f;
+						if (da) Resolve(ra, db ? push * 0.5f : push, n);
+						if (db) Resolve(rb, da ? -push * 0.5f : -push, -n);
+					}
+					now[key] = new Contact { a = a, b = b, trigger = trigger, normal = n };
+				}
+			Dictionary<long, Contact> before = contacts;
+			contacts = now;
+			foreach (KeyValuePair<long, Contact> p in now) Raise(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
+			foreach (KeyValuePair<long, Contact> p in before)
+				if (!now.ContainsKey(p.Key) && p.Value.a != null && p.Value.b != null) Raise(p.Value, "Exit");
+		}
+
+		static void Resolve(Rigidbody2D rb, Vector3 push, Vector2 n)
+		{
+			rb.transform.position += push;
+			float into = Vector2.Dot(rb.velocity, n);
+			if (into < 0) rb.velocity -= n * into;
+		}
+
+		static void Raise(Contact c, string phase)
+		{
+			if (c.trigger)
+			{
+				Physics.Send(c.a, "OnTrigger" + phase + "2D", c.b);
+				Physics.Send(c.b, "OnTrigger" + phase + "2D", c.a);
+				return;
+			}
+			Vector2 point = c.a.bounds.ClosestPoint(c.b.bounds.center);
+			Physics.Send(c.a, "OnCollision" + phase + "2D", Make(c.a, c.b, point, c.normal));
+			Physics.Send(c.b, "OnCollision" + phase + "2D", Make(c.b, c.a, point, -c.normal));
+		}
+
+		static Collision2D Make(Collider2D self, Collider2D other, Vector2 point, Vector2 normal)
+		{
+			Rigidbody2D rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+			Vector2 v = (ro != null ? ro.velocity : Vector2.zero) - (rs != null ? rs.velocity : Vector2.zero);
+			return new Collision2D
+			{
+				collider = other, otherCollider = self, relativeVelocity = v,
+				contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = other, otherCollider = self } }
+			};
+		}
+
+		internal static void Reset() { contacts.Clear(); ignored.Clear(); ignoredLayers.Clear(); }
+	}
+
+	/// <summary>Sends OnMouseEnter/Over/Exit/Down/Drag/Up/UpAsButton to the collider under the mouse, as the engine does.</summary>
+	static class MouseEvents
+	{
+		static GameObject hover, pressed;
+
+		internal static void Reset() { hover = pressed = null; }
+
+		static GameObject Under()
+		{
+			foreach (Camera cam in Camera.allCameras)
+			{
+				if (!cam.pixelRect.Contains(Input.mousePosition)) continue;
+				Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+				RaycastHit hit;
+				bool hit3 = Physics.Raycast(ray, out hit, cam.farClipPlane);
+				RaycastHit2D hit2 = Physics2D.GetRayIntersection(ray, cam.farClipPlane);
+				if (hit3 && (!hit2 || hit.distance <= hit2.distance)) return hit.collider.gameObject;
+				if (hit2) return hit2.collider.gameObject;
+			}
+			return null;
+		}
+
+		static void Send(GameObject go, string message)
+		{
+			if (go == null) return;
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+				if (mb.isActiveAndEnabled) Messages.Send(mb, message, null);
+		}
+
+		internal static void Send()
+		{
+			GameObject under = Under();
+			if (under != hover)
+			{
+				Send(hover, "OnMouseExit");
+				hover = under;
+				Send(hover, "OnMouseEnter");
+			}
+			else Send(hover, "OnMouseOver");
+			if (Input.GetMouseButtonDown(0))
+			{
+				pressed = under;
+				Send(pressed, "OnMouseDown");
+			}
+			else if (Input.GetMouseButton(0)) Send(pressed, "OnMouseDrag");
+			if (Input.GetMouseButtonUp(0) && pressed != null)
+			{
+				Send(pressed, "OnMouseUp");
+				if (pressed == under) Send(pressed, "OnMouseUpAsButton");
+				pressed = null;
+			}
+		}
+	}
+}

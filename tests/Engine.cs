@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests take turns in it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A clean engine for each test: no objects, time at zero, PlayerPrefs in a folder of the test's own.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+	protected EngineTest()
+	{
+		Debug.ToConsole = false;
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
+		EngineLoop.Reset();
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Directory.Delete(Application.persistentDataPath, true);
+	}
+
+	protected static void Seconds(float s) { EngineLoop.Run(s); }
+}
