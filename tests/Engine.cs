@@ -18,7 +18,7 @@ public abstract class EngineTest : IDisposable
 		EngineLoop.Reset();
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		EngineLoop.Reset();
 		Directory.Delete(Application.persistentDataPath, true);

@@ -303,6 +303,13 @@ namespace UnityEngine
 		public static void SetResolution(int w, int h, FullScreenMode mode) { SetResolution(w, h, mode != FullScreenMode.Windowed); fullScreenMode = mode; }
 	}
 
+	public static class QualitySettings
+	{
+		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+		static int level;
+	}
+
 	public enum CursorMode { Auto, ForceSoftware }
 	public enum CursorLockMode { None, Locked, Confined }
 
