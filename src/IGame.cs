@@ -8,6 +8,7 @@ public interface IGame
 	string GetGameInstruction();
 	string GetGameDatabase();
 	int GetDifficulty();
+	System.Collections.Generic.List<string> GetDifficultyLabels();
 	int GetLevelNumber();
 	int GetNumberOfLevels();
 	int GetNumberOfLevels(int difficulty);

@@ -102,7 +102,7 @@ namespace Games.BrainBlocks
     {
            // The pause button stays disabled until the game has started, so a pause cannot be
            // opened over the menus.
-           if (!started && Games.SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
+           if (!started && SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
                   {
                          if (GameBase.GetCurrentInstance() != null)
                          {
@@ -122,7 +122,7 @@ namespace Games.BrainBlocks
         // With GameBase active, the keyboard shortcut obeys the same interactable flag as the
         // on-screen button.
         if (started)
-          if (Games.SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
+          if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
           {
                         if (GameBase.Instance.IsPauseButtonInteractable())
                         {
@@ -141,7 +141,7 @@ namespace Games.BrainBlocks
         {
                 // Auto-pauses on focus loss only during live gameplay, and never in the editor,
                 // where focus changes all the time.
-                if (Games.SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive()
+                if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive()
                        && !focus
                        && !paused
                        && !Application.isEditor
@@ -429,7 +429,7 @@ namespace Games.BrainBlocks
     {
             SoundManager.Instance.PlaySFX(SoundManager.buttonClick, 1);
       paused = !paused;
-            if (Games.SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
+            if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
             {
                   // The callback re-enters TogglePause, so closing GameBase's pause UI flips the
                   // state back.
