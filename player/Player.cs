@@ -30,7 +30,7 @@ public class Player
 		EngineLoop.Reset();
 		Scenes.Register();
 		SceneManager.sceneLoaded += (s, mode) => output.WriteLine("loaded scene " + s.name);
-		SceneManager.sceneUnloaded += s => output.WriteLine("unloaded scene " + s.name);
+		SceneManager.sceneUnloaded += s => { if (s.buildIndex >= 0) output.WriteLine("unloaded scene " + s.name); };
 		if (!EngineLoop.HasScene(scene))
 		{
 			output.WriteLine("Unknown scene: " + scene);
@@ -78,11 +78,28 @@ public class Player
 
 	static GameObject[] Active() { return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToArray(); }
 
-	/// <summary>Finds the active object at a path from its scene root, else the first active one of that name.</summary>
+	/// <summary>
+	/// Finds the active object at a path from its scene root, else the first active one whose path
+	/// ends with the given names. "#N" at the end picks the Nth of objects that share the path.
+	/// </summary>
 	public static GameObject Find(string path)
 	{
+		int n = 1;
+		int hash = path.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
+		else n = 1;
 		GameObject[] all = Active();
-		return all.FirstOrDefault(g => PathOf(g.transform) == path) ?? all.FirstOrDefault(g => g.name == path);
+		GameObject[] exact = all.Where(g => PathOf(g.transform) == path).ToArray();
+		GameObject[] matches = exact.Length > 0 ? exact : all.Where(g => ("/" + PathOf(g.transform)).EndsWith("/" + path)).ToArray();
+		return n >= 1 && n <= matches.Length ? matches[n - 1] : null;
+	}
+
+	/// <summary>The path that Find takes back to this object: "#N" marks the Nth of several with one path.</summary>
+	static string Address(GameObject go, GameObject[] all)
+	{
+		string path = PathOf(go.transform);
+		GameObject[] same = all.Where(g => PathOf(g.transform) == path).ToArray();
+		return same.Length > 1 ? path + "#" + (Array.IndexOf(same, go) + 1) : path;
 	}
 
 	void Show()
@@ -99,10 +116,11 @@ public class Player
 		}
 		foreach (GUI.Control c in GUI.Shown)
 			output.WriteLine("gui " + c.kind + ": " + c.text.Replace("\n", "\\n"));
-		foreach (GameObject go in Active())
+		GameObject[] all = Active();
+		foreach (GameObject go in all)
 		{
 			Vector2? at = Clickable(go);
-			if (at.HasValue) output.WriteLine(string.Format(CultureInfo.InvariantCulture, "click {0} ({1:F0}, {2:F0})", PathOf(go.transform), at.Value.x, at.Value.y));
+			if (at.HasValue) output.WriteLine(string.Format(CultureInfo.InvariantCulture, "click {0} ({1:F0}, {2:F0})", Address(go, all), at.Value.x, at.Value.y));
 		}
 	}
 
@@ -110,23 +128,11 @@ public class Player
 	static Vector2? Clickable(GameObject go)
 	{
 		var sel = go.GetComponent<Selectable>();
-		if (sel != null && sel.enabled) return sel.IsInteractable() ? ScreenRect(go).center : (Vector2?)null;
+		if (sel != null && sel.enabled) return sel.IsInteractable() && go.transform is RectTransform ? EngineLoop.ScreenRect((RectTransform)go.transform).center : (Vector2?)null;
 		bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
 		if (!collider || !go.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)) return null;
 		Camera cam = Camera.main;
 		return cam == null ? (Vector2?)null : (Vector2)cam.WorldToScreenPoint(go.transform.position);
-	}
-
-	static Rect ScreenRect(GameObject go)
-	{
-		var rt = go.transform as RectTransform;
-		if (rt == null) return new Rect();
-		var corners = new Vector3[4];
-		rt.GetWorldCorners(corners);
-		Canvas canvas = go.GetComponentInParent<Canvas>();
-		Vector3 offset = canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay
-			? new Vector3(Screen.width / 2f, Screen.height / 2f) - canvas.rootCanvas.transform.position : Vector3.zero;
-		return Rect.MinMaxRect(corners[0].x + offset.x, corners[0].y + offset.y, corners[2].x + offset.x, corners[2].y + offset.y);
 	}
 
 	void Click(string path)

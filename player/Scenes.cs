@@ -1,12 +1,193 @@
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The scene files' part: a builder for each scene that the code loads, creating the scene's objects
 /// with the project's own components and wiring the fields and events that the code reads.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
+		EngineLoop.RegisterAsset("ZingAudioMixer", new UnityEngine.Audio.AudioMixer("Master", "sfx", "music") { name = "ZingAudioMixer" });
+		EngineLoop.RegisterScene("Splash_Screen", SplashScreen);
+		EngineLoop.RegisterScene("SceneTransitionManager", () => { });
+		EngineLoop.RegisterScene("LoadingScreen", LoadingScreen);
+		EngineLoop.RegisterScene("Login_Screen", LoginScreen);
+		EngineLoop.RegisterScene("EULA_Screen", EulaScreen);
+		EngineLoop.RegisterScene("Games_Screen", GamesScreenScene);
+		EngineLoop.RegisterScene("GameBase", GameBaseScene);
+		EngineLoop.RegisterPrefab("Prefabs/GUI Elements/ToastMessage", Toast);
+		EngineLoop.RegisterScene("HexConnect", HexConnectScene);
+	}
+
+	static void LoadingScreen()
+	{
+		GameObject canvas = Make.Canvas("Canvas");
+		Make.Image("Background", canvas.transform, 0, 0, 1920, 1080);
+		GameObject popup = Make.Panel("LoadingPopup", canvas.transform, 0, 0, 600, 300);
+		Make.Text("LoadingText", popup.transform, "Loading");
+		Make.Text("NetworkText", popup.transform, "Waiting for the network", 0, -60).gameObject.tag = "LSNetworkInfo";
+		canvas.AddComponent<LoadingBackground>();
+		// SceneTransitionManager shows the loading screen only while a transition waits.
+		canvas.SetActive(false);
+	}
+
+	static void SplashScreen()
+	{
+		GameObject canvas = Make.Canvas("Canvas");
+		var splash = canvas.AddComponent<Splash_Screen>();
+		splash.localCanvas = canvas;
+		splash.logoImage = Make.Image("Logo", canvas.transform, 0, 0, 600, 300);
+		splash.levelToLoad = "Login_Screen";
+		splash.fadeInDuration = 1f;
+		splash.holdDuration = 1f;
+		splash.fadeOutDuration = 0.5f;
+		splash.logoEndPos = new Vector3(0, 350, 0);
+		splash.logoEndSize = new Vector2(300, 150);
+	}
+
+	/// <summary>A popup laid out as Login_Screen reads it: Background with Title, Description, LeaveButton and NextButton/Text.</summary>
+	static GameObject LoginPopup(string name, Transform parent, UnityEngine.Events.UnityAction next, UnityEngine.Events.UnityAction leave)
+	{
+		GameObject popup = Make.Panel(name, parent, 0, 0, 800, 500, false);
+		GameObject background = Make.Image("Background", popup.transform, 0, 0, 800, 500).gameObject;
+		Make.Text("Title", background.transform, "", 0, 180, 700);
+		Make.Text("Description", background.transform, "", 0, 60, 700, 150);
+		Make.Button("NextButton", background.transform, next, "OK", 150, -180);
+		Make.Button("LeaveButton", background.transform, leave, "Leave", -150, -180);
+		return popup;
+	}
+
+	static void LoginScreen()
+	{
+		GameObject canvas = Make.Canvas("Canvas");
+		Transform c = canvas.transform;
+		var login = canvas.AddComponent<Login_Screen>();
+		login.localCanvas = canvas;
+
+		login.usernameInputObj = Make.InputField("UsernameInput", c, 0, 100);
+		login.usernameIcon = (RectTransform)Make.Image("UsernameIcon", c, -240, 100, 40, 40).transform;
+		login.passwordInputObj = Make.InputField("PasswordInput", c, 0, 20, true);
+		login.passwordIcon = (RectTransform)Make.Image("PasswordIcon", c, -240, 20, 40, 40).transform;
+		login.rememberMeObj = Make.Toggle("RememberMe", c, -180, -50);
+		login.rememberMeObj.onValueChanged.AddListener(on => login.OnRememberMeClicked());
+		login.loginButton = Make.Button("LoginButton", c, () => login.LoginClicked(true), "Log in", 0, -130);
+		Make.Button("ForgotPasswordButton", c, login.ResetPassword, "Forgot password", 0, -210, 300);
+		Make.Button("SupportButton", c, login.OpenSupportLink, "Support", 0, -290);
+		login.incorrectUsernameOrPasswordObj = Make.Text("IncorrectUsernameOrPassword", c, "Incorrect username or password", 0, 170, 600).gameObject;
+		login.incorrectUsernameOrPasswordObj.SetActive(false);
+
+		login.loginProblemPopupObj = LoginPopup("LoginProblemPopup", c, login.ResetLoginProblem, login.ResetLoginProblem);
+		login.outOfDateProblemPopupObj = LoginPopup("OutOfDatePopup", c, login.UpdateApp, login.DismissUpdatePopup);
+		Transform outOfDate = login.outOfDateProblemPopupObj.transform.Find("Background");
+		Make.Image("Progress", outOfDate, 0, -60, 600, 20).transform.localScale = new Vector3(0, 1, 1);
+		Make.Text("ProgressPercentage", outOfDate, "", 0, -100);
+		Make.Button("CancelButton", outOfDate, () => login.CancelWindowsDownload(false), "Cancel", 0, -240);
+
+		login.connectionProblemPopupObj = Make.Panel("ConnectionProblemPopup", c, 0, 0, 800, 500, false);
+		Make.Text("Description", login.connectionProblemPopupObj.transform, "There is no connection to the server.", 0, 60, 700);
+		Make.Button("DismissButton", login.connectionProblemPopupObj.transform, login.DismissConnectionProblem, "Quit", 0, -180);
+
+		login.purchacePopupObj = Make.Panel("PurchasePopup", c, 0, 0, 800, 500, false);
+		Make.Text("Description", login.purchacePopupObj.transform, "Your course has not started yet.", 0, 60, 700);
+		Make.Button("DismissButton", login.purchacePopupObj.transform, null, "OK", 0, -180);
+
+		login.loggingInPopupObj = Make.Panel("LoggingInPopup", c, 0, 0, 600, 200, false);
+		Make.Text("Text", login.loggingInPopupObj.transform, "Logging in...");
+
+		login.incompatibleLogingPopupObj = Make.Panel("IncompatibleLoginPopup", c, 0, 0, 800, 500, false);
+		Make.Button("ForceLoginButton", login.incompatibleLogingPopupObj.transform, login.ForceLogin, "Log in anyway", 0, -180, 300);
+
+		// The debug tools show only in debug builds (DisableOnCondition NonDebug).
+		GameObject debugPanel = Make.Panel("DebugPanel", c, 700, 0, 400, 600);
+		debugPanel.AddComponent<DisableOnCondition>().condition = new[] { DisableOnCondition.Condition.NonDebug };
+		login.debugButton = Make.Button("DebugButton", debugPanel.transform, null, "Debug", 0, 200).gameObject;
+		login.stagingButton = Make.Button("StagingButton", debugPanel.transform, null, "Staging", 0, 120).gameObject;
+		login.productionButton = Make.Button("ProductionButton", debugPanel.transform, null, "Production", 0, 40).gameObject;
+		login.cortexInputField = Make.InputField("CortexInput", debugPanel.transform, 0, -40);
+		login.skipSessionCheckToggle = Make.Toggle("SkipSessionCheck", debugPanel.transform, 0, -120);
+		login.buildAndCortexVersionText = Make.Text("BuildAndCortexVersion", debugPanel.transform, "", 0, -200, 400, 80);
+		login.buildAndCortexVersionText.gameObject.AddComponent<DisableOnCondition>().condition = new[] { DisableOnCondition.Condition.NonDebug };
+
+		login.devText = Make.Text("DevText", c, "DEV", -800, 480).gameObject.AddComponent<DisableOnCondition>();
+		login.devText.condition = new[] { DisableOnCondition.Condition.Dev };
+		login.devText.reverseCondition = true;
+		login.stagText = Make.Text("StagText", c, "STAGING", -800, 440).gameObject.AddComponent<DisableOnCondition>();
+		login.stagText.condition = new[] { DisableOnCondition.Condition.Staging };
+		login.stagText.reverseCondition = true;
+	}
+
+	static void EulaScreen()
+	{
+		GameObject canvas = Make.Canvas("Canvas");
+		Transform c = canvas.transform;
+		var eula = canvas.AddComponent<EULA_Screen>();
+		eula.localCanvas = canvas;
+		eula.titleObject = Make.Text("Title", c, "", 0, 450, 800);
+
+		// Each page holds its scroll view, check box and continue button; the disclaimer page waits
+		// 1100 pixels to the right until the EULA is agreed.
+		Transform[] pages = new Transform[2];
+		for (int i = 0; i < 2; i++)
+		{
+			string name = i == 0 ? "Eula" : "Disclaimer";
+			pages[i] = Make.Panel(name + "Page", c, i * 1100, 0, 1000, 800).transform;
+			var scroll = Make.Add<ScrollRect>(name + "ScrollView", pages[i], 0, 60, 900, 600);
+			scroll.viewport = (RectTransform)Make.Panel("Viewport", scroll.transform, 0, 0, 900, 600).transform;
+			scroll.content = (RectTransform)Make.Panel("Content", scroll.viewport, 0, 0, 900, 600).transform;
+			Make.Text("Text", scroll.content, "", 0, 0, 860, 600);
+			Toggle agree = Make.Toggle("AgreeCheckbox", pages[i], -300, -300);
+			agree.onValueChanged.AddListener(on => eula.CheckboxClicked());
+			Button next = Make.Button("ContinueButton", pages[i], eula.ContinueClicked, "Continue", 300, -300);
+			next.interactable = false;
+			if (i == 0)
+			{
+				eula.eulaScrollview = scroll.gameObject;
+				eula.eulaScrollContent = scroll.content.gameObject;
+				eula.agreeCheckboxEula = agree;
+				eula.continueButtonEula = next;
+			}
+			else
+			{
+				eula.disclaimerScrollview = scroll.gameObject;
+				eula.disclaimerScrollContent = scroll.content.gameObject;
+				eula.agreeCheckboxDisclaimer = agree;
+				eula.continueButtonDisclaimer = next;
+			}
+		}
+	}
+
+	/// <summary>A games-menu tile: Icon (image and button), GameNameText and PlayButton.</summary>
+	static GameObject GameButtonPrefab()
+	{
+		GameObject tile = Make.Panel("GameButton", null, 0, 0, 300, 400);
+		Button icon = Make.Button("Icon", tile.transform, null, null, 0, 60, 260, 260);
+		Make.Text("GameNameText", tile.transform, "", 0, -100, 280);
+		Make.Button("PlayButton", tile.transform, null, "Play", 0, -160);
+		return tile;
+	}
+
+	static void GamesScreenScene()
+	{
+		GameObject canvas = Make.Canvas("Canvas");
+		Transform c = canvas.transform;
+		var menu = new GameObject("GamesScreen").AddComponent<GamesScreen>();
+		menu.localCanvas = canvas;
+		menu.gameDisplay = Make.Panel("GameDisplay", c, 0, 0, 1600, 600);
+		menu.gamesButtonsParent = menu.gameDisplay.transform;
+		menu.pipsParent = Make.Panel("Pips", c, 0, -380, 400, 40).transform;
+		menu.leftButton = Make.Button("LeftArrow", c, menu.DecrementPage, "<", -880, 0, 80, 80).transform;
+		menu.rightButton = Make.Button("RightArrow", c, menu.IncrementPage, ">", 880, 0, 80, 80).transform;
+		menu.debugAppInfoPanel = Make.Panel("DebugAppInfoPanel", c, 0, 0, 600, 400, false);
+		menu.debugTextFileObj = Make.Text("TextFile", menu.debugAppInfoPanel.transform, "");
+		menu.pipColours = new[] { Color.white, Color.gray };
+		menu.pipPrefab = EngineLoop.CreatePrefab(() =>
+		{
+			Button pip = Make.Button("Pip", null, null, null, 0, 0, 30, 30);
+			return pip.gameObject;
+		}).transform;
+		menu.gameButtonPrefab = EngineLoop.CreatePrefab(GameButtonPrefab).transform;
 	}
 }

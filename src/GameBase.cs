@@ -135,8 +135,8 @@ public class GameBase : MonoBehaviour
 				ShowOnly(instructionCanvas);
 				break;
 			case InternalState.LevelSelect:
-				BuildLevelSelect();
 				ShowOnly(levelSelectCanvas);
+				BuildLevelSelect();
 				break;
 			case InternalState.Gameplay:
 				levelFailed = false;

@@ -15,7 +15,9 @@ public abstract class EngineTest : IDisposable
 	{
 		Debug.ToConsole = false;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
+		Application.dataPath = Application.persistentDataPath;
 		EngineLoop.Reset();
+		SceneTransitionManager.DestroyInstance();
 	}
 
 	public virtual void Dispose()

@@ -303,7 +303,19 @@ namespace UnityEngine
 
 		/// <summary>Stand-in: adds a clip of the given length under a name, for the player to set up.</summary>
 		public void AddClip(AnimationClip c, string newName) { states[newName] = new AnimationState { name = newName, clip = c, wrapMode = c.wrapMode }; if (clip == null) clip = c; }
-		public AnimationState this[string n] { get { AnimationState s; if (!states.TryGetValue(n, out s)) { s = new AnimationState { name = n, clip = new AnimationClip { name = n } }; states[n] = s; } return s; } }
+		public AnimationState this[string n]
+		{
+			get
+			{
+				AnimationState s;
+				if (!states.TryGetValue(n, out s))
+				{
+					s = new AnimationState { name = n, clip = clip != null && clip.name == n ? clip : new AnimationClip { name = n } };
+					states[n] = s;
+				}
+				return s;
+			}
+		}
 		public int GetClipCount() { return states.Count; }
 		public bool isPlaying { get { return states.Values.Any(s => s.playing); } }
 		public bool IsPlaying(string n) { AnimationState s; return states.TryGetValue(n, out s) && s.playing; }
@@ -437,11 +449,20 @@ namespace UnityEngine.Audio
 	public class AudioMixer : Object
 	{
 		readonly Dictionary<string, float> values = new Dictionary<string, float>();
+		readonly AudioMixerGroup[] groups;
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+		public AudioMixer() : this(new string[0]) { }
+
+		/// <summary>Stand-in: a mixer with the named groups, as its asset defines them.</summary>
+		public AudioMixer(params string[] groupNames)
+		{
+			groups = groupNames.Select(n => new AudioMixerGroup { name = n, audioMixer = this }).ToArray();
+		}
 		public bool SetFloat(string name, float value) { values[name] = value; return true; }
 		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
 		public bool ClearFloat(string name) { return values.Remove(name); }
-		public AudioMixerGroup[] FindMatchingGroups(string subPath) { return new[] { new AudioMixerGroup { name = subPath, audioMixer = this } }; }
+		public AudioMixerGroup[] FindMatchingGroups(string subPath) { return groups.Where(g => g.name.Contains(subPath)).ToArray(); }
 		public AudioMixerSnapshot FindSnapshot(string name) { return new AudioMixerSnapshot { name = name, audioMixer = this }; }
 		public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach) { }
 	}

@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		/// <summary>Registers any other asset under its Resources path. An untyped Load of a path that is
 		/// neither registered nor a text file gives a blank AudioClip under an Audio folder, a Material under a
-		/// Materials folder and a Texture2D elsewhere; the player registers the art that differs.</summary>
+		/// Materials folder, nothing under Prefabs and a Texture2D elsewhere; the player registers the art that differs.</summary>
 		public static void RegisterAsset(string path, Object asset) { Assets.registered[path] = asset; }
 	}
 
@@ -66,6 +66,7 @@ namespace UnityEngine
 			string p = "/" + path;
 			if (p.Contains("/Audio/") || p.Contains("/Sounds/") || p.Contains("/Music/")) return typeof(AudioClip);
 			if (p.Contains("/Materials/")) return typeof(Material);
+			if (p.StartsWith("/Prefabs/")) return null;
 			return typeof(Texture2D);
 		}
 

@@ -244,7 +244,14 @@ namespace UnityEngine
 		public static string identifier { get { return "app.player"; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
-		public static string dataPath { get { return Path.GetDirectoryName(EngineLoop.ResourcesPath); } }
+		static string data;
+
+		/// <summary>The setting UNITY_DATA_PATH, else the folder above Resources; tests set their own.</summary>
+		public static string dataPath
+		{
+			get { return data ?? Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Path.GetDirectoryName(EngineLoop.ResourcesPath); }
+			set { data = value; }
+		}
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 

@@ -207,7 +207,6 @@ namespace UnityEngine.SceneManagement
 			scenes.Remove(s);
 			if (active == s) active = scenes.FirstOrDefault() ?? new SceneData { name = "Untitled", isLoaded = true };
 			if (!scenes.Contains(active)) scenes.Add(active);
-			Debug.Log("Scene unloaded: " + s.name);
 			if (sceneUnloaded != null) sceneUnloaded(new Scene(s));
 		}
 
@@ -227,7 +226,6 @@ namespace UnityEngine.SceneManagement
 			try { EngineLoop.Deferred(builders[name]); }
 			finally { building = before; }
 			scene.isLoaded = true;
-			Debug.Log("Scene loaded: " + name);
 			if (sceneLoaded != null) sceneLoaded(new Scene(scene), mode);
 		}
 	}

@@ -192,6 +192,9 @@ namespace UnityEngine
 {
 	public static partial class EngineLoop
 	{
+		/// <summary>Where a UI object shows on the screen, in pixels.</summary>
+		public static Rect ScreenRect(RectTransform rt) { return UIPointer.ScreenRect(rt); }
+
 		/// <summary>Clicks a UI object or collider as a user's click would: pointer down, up and click
 		/// handlers, a Button's onClick, a Toggle's flip, an input field's focus, or OnMouseDown/Up on a
 		/// collider. Returns false when the object is inactive or not interactable.</summary>

@@ -1,0 +1,105 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The start of the app: the splash, the login gate, the EULA and the games menu.</summary>
+public class ShellTests : PlayerSession
+{
+	void LogIn(string user, string password)
+	{
+		player.Start("Splash_Screen", false);
+		Assert.True(WaitFor("Login_Screen"));
+		Do("type UsernameInput " + user, "type PasswordInput " + password, "click LoginButton", "wait 2");
+	}
+
+	static string PopupTitle() { return Object("LoginProblemPopup/Background/Title").GetComponent<TextMeshProUGUI>().text; }
+
+	[Fact]
+	public void TheSplashFadesInGetsTheLinksAndOpensTheLoginScreen()
+	{
+		player.Start("Splash_Screen", false);
+		Do("wait 0.5");
+		float alpha = Object("Canvas/Logo").GetComponent<Image>().color.a;
+		Assert.InRange(alpha, 0.3f, 0.7f);
+		Assert.True(WaitFor("Login_Screen"));
+		Assert.False(Loaded("Splash_Screen"));
+		Assert.NotEqual("NOT_SET_YET", MCP.GetAppLinkByID("resetPasswordURL1"));
+		Assert.NotNull(Object("UsernameInput"));
+		Assert.NotNull(Object("PasswordInput"));
+	}
+
+	[Fact]
+	public void TheLoginButtonWaitsForBothFieldsAndAWrongPasswordIsRefused()
+	{
+		player.Start("Splash_Screen", false);
+		Assert.True(WaitFor("Login_Screen"));
+		Do("type UsernameInput player", "wait 0.1");
+		Assert.False(Object("LoginButton").GetComponent<Button>().interactable);
+		Do("type PasswordInput wrong", "wait 0.1");
+		Assert.True(Object("LoginButton").GetComponent<Button>().interactable);
+		Do("click LoginButton", "wait 1");
+		Assert.True(Object("IncorrectUsernameOrPassword").activeInHierarchy);
+		Assert.Null(MCP.userInfo);
+	}
+
+	[Fact]
+	public void AnUnpaidAccountStopsAtThePaymentPopup()
+	{
+		LogIn("player", "player1");
+		Do("wait 3");
+		Assert.Equal(MCP.Text("onboarding_dashboard_paymentpopover05_title"), PopupTitle());
+		Assert.True(Loaded("Login_Screen"));
+		Assert.False(Loaded("EULA_Screen") || Loaded("Games_Screen"));
+		Do("click LoginProblemPopup/Background/NextButton");
+		Assert.Contains("OpenURL: " + MCP.GetAppLinkByID("paymentGatewayMainURL1"), output.ToString() + string.Join("\n", Debug.Lines));
+	}
+
+	[Fact]
+	public void ADisabledAccountIsShownItsProblem()
+	{
+		LogIn("blocked", "blocked1");
+		Assert.Equal(MCP.Text("login_popup05_label01"), Object("LoginProblemPopup/Background/Description").GetComponent<TextMeshProUGUI>().text);
+	}
+
+	[Fact]
+	public void APaidAccountAgreesToTheEulaAndDisclaimerAndReachesTheGames()
+	{
+		server.SetPaid("player", true);
+		LogIn("player", "player1");
+		Assert.True(WaitFor("EULA_Screen"));
+		Do("wait 1");
+		Assert.Equal(MCP.Text("onboarding_eula_maintitle"), Object("Canvas/Title").GetComponent<TextMeshProUGUI>().text);
+		Assert.False(Object("EulaPage/ContinueButton").GetComponent<Button>().interactable);
+		Do("click EulaPage/AgreeCheckbox", "wait 0.1", "click EulaPage/ContinueButton", "wait 2");
+		Assert.Equal(MCP.Text("onboarding_disclaimer_maintitle"), Object("Canvas/Title").GetComponent<TextMeshProUGUI>().text);
+		Do("click DisclaimerPage/AgreeCheckbox", "wait 0.1", "click DisclaimerPage/ContinueButton");
+		Assert.True(WaitFor("Games_Screen"));
+		Assert.True(MCP.userInfo.eulaAgreedGame && MCP.userInfo.disclaimerAgreedGame);
+	}
+
+	static string[] Tiles()
+	{
+		var names = new System.Collections.Generic.List<string>();
+		foreach (Transform t in Object("Canvas/GameDisplay").transform)
+			if (t.gameObject.activeSelf) names.Add(t.Find("GameNameText").GetComponent<TextMeshProUGUI>().text);
+		return names.ToArray();
+	}
+
+	[Fact]
+	public void TheGamesMenuShowsElevenGamesFourToAPageAndPlayOpensGameBase()
+	{
+		player.Start("Games_Screen", true);
+		Do("wait 0.5");
+		Assert.Equal(new[] { "Jungle Frenzy", "Spike Ball", "Desert Rush", "Tropical Crush" }, Tiles());
+		Assert.False(Object("LeftArrow") != null);
+		Do("click RightArrow", "wait 2");
+		Assert.Equal(new[] { "Robolink", "Mount Bounce", "Platform Planet", "Space Blocks" }, Tiles());
+		Do("click Pip(Clone)#3", "wait 2");
+		Assert.Equal(new[] { "Ocean Recall", "Sheep Trail", "Temple of Gems" }, Tiles());
+		Assert.Null(Object("RightArrow"));
+		Do("click LeftArrow", "wait 2", "click GameButton~Robolink/PlayButton");
+		Assert.Equal("HexConnect", GameBase.sceneToLoad);
+		Assert.True(WaitFor("GameBase"));
+	}
+}
