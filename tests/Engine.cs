@@ -13,11 +13,14 @@ public abstract class EngineTest : IDisposable
 {
 	protected EngineTest()
 	{
-		Debug.ToConsole = false;
+		Debug.ToConsole = Environment.GetEnvironmentVariable("TEST_LOG") == "1";
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
 		Application.dataPath = Application.persistentDataPath;
 		EngineLoop.Reset();
+		// Each test is a new run of the app in this process: the singletons of the last run go, and
+		// the sound manager's flag that the last run ended (set when it was destroyed) is cleared.
 		SceneTransitionManager.DestroyInstance();
+		typeof(SoundManager).GetField("isQuitting", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	public virtual void Dispose()

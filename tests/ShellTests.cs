@@ -52,7 +52,7 @@ public class ShellTests : PlayerSession
 		Assert.True(Loaded("Login_Screen"));
 		Assert.False(Loaded("EULA_Screen") || Loaded("Games_Screen"));
 		Do("click LoginProblemPopup/Background/NextButton");
-		Assert.Contains("OpenURL: " + MCP.GetAppLinkByID("paymentGatewayMainURL1"), output.ToString() + string.Join("\n", Debug.Lines));
+		Assert.Contains("OpenURL: " + MCP.GetAppLinkByID("paymentGatewayMainURL1"), Debug.Lines);
 	}
 
 	[Fact]

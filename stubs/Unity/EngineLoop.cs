@@ -354,6 +354,7 @@ namespace UnityEngine
 			invokes.Clear();
 			Coroutines.Clear();
 			Exceptions.Clear();
+			lock (Debug.Lines) Debug.Lines.Clear();
 			FrameEnded = null;
 			deferDepth = 0;
 			fixedAccumulator = 0;

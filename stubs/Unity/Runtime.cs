@@ -271,7 +271,7 @@ namespace UnityEngine
 
 		public static event Action<string, string, LogType> logMessageReceived;
 
-		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); EngineLoop.QuitRequested = true; }
 		public static void Quit(int exitCode) { Quit(); }
 		internal static void RaiseLog(string message, string stack, LogType type) { if (logMessageReceived != null) logMessageReceived(message, stack, type); }

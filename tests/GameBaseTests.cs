@@ -1,0 +1,89 @@
+using HexConnect;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>GameBase, the frame every game runs in, with HexConnect played through it.</summary>
+public class GameBaseTests : PlayerSession
+{
+	// Level 1: one click on hex (0,1) lights the bulb but leaves a tile unpowered; then one on (1,0),
+	// four on (1,1) and five on the battery (2,1) solve it.
+	static readonly string[] hintClick = { "0, 1" };
+	static readonly string[] solveClicks = { "1, 0", "1, 1", "1, 1", "1, 1", "1, 1", "2, 1", "2, 1", "2, 1", "2, 1", "2, 1" };
+
+	void StartLevelOne()
+	{
+		player.Start("Games_Screen", true);
+		Do("wait 0.5", "click RightArrow", "wait 2", "click GameButton~Robolink/PlayButton");
+		Assert.True(WaitFor("HexConnect"));
+		Do("wait 0.5");
+		Assert.Equal(GameBase.InternalState.Intro, GameBase.Instance.GetCurrentState());
+		Assert.Equal("Robolink", Object("InstructionCanvas/Title").GetComponent<TextMeshProUGUI>().text);
+		Do("click InstructionCanvas/PlayButton", "wait 0.2");
+		Assert.True(Object("Level~1").GetComponent<Button>().interactable);
+		Assert.False(Object("Level~2").GetComponent<Button>().interactable);
+		Do("click Level~1", "wait 1");
+		Assert.Equal(GameBase.InternalState.Gameplay, GameBase.Instance.GetCurrentState());
+	}
+
+	void ClickHexes(params string[] hexes)
+	{
+		foreach (string h in hexes) Do("click HexConnect: " + h, "wait 0.4");
+	}
+
+	static ProcessHex Hex(string at) { return Object("HexConnect: " + at).GetComponent<ProcessHex>(); }
+
+	[Fact]
+	public void HexConnectIsPlayedThroughGameBaseFromTheMenuToTheNextLevel()
+	{
+		StartLevelOne();
+		float before = Object("HexConnect: 0, 1").GetComponent<RotateHex>().currentRot;
+		Assert.False(Hex("0, 0").IsPowered());
+		ClickHexes(hintClick);
+		Assert.Equal((before + 60) % 360, Object("HexConnect: 0, 1").GetComponent<RotateHex>().currentRot);
+		Assert.True(Hex("0, 0").IsPowered());
+		Assert.False(Hex("1, 0").IsPowered());
+		Assert.Contains(MCP.Text("games_toast_game05_text01"), Object("ToastMessage(Clone)/Text").GetComponent<TextMeshProUGUI>().text);
+
+		ClickHexes(solveClicks);
+		Assert.True(EngineLoop.RunUntil(() => GameBase.Instance.GetCurrentState() == GameBase.InternalState.GameOver, 5));
+		Assert.Equal("Level complete", Object("GameOverCanvas/Title").GetComponent<TextMeshProUGUI>().text);
+		Assert.Null(Object("GameOverCanvas/Score"));
+
+		Do("click GameOverCanvas/NextButton", "wait 1");
+		Assert.Equal(GameBase.InternalState.Gameplay, GameBase.Instance.GetCurrentState());
+		Assert.Equal(1, Camera.main.GetComponent<HexConnect.GameManager>().GetLevelNumber());
+		Assert.Equal(System.IO.File.ReadAllText(System.IO.Path.Combine(EngineLoop.ResourcesPath, "Games/HexConnect/Levels/level002.txt")).Split('-').Length, GameManager.levelObjects.Count);
+	}
+
+	[Fact]
+	public void PauseStopsTheTimerResumeGoesOnAndQuitReturnsToTheMenu()
+	{
+		StartLevelOne();
+		Do("wait 1");
+		string time = Object("GameplayCanvas/Timer").GetComponent<TextMeshProUGUI>().text;
+		Do("click PauseButton", "wait 3");
+		Assert.True(GameBase.Instance.IsPaused());
+		Assert.Equal(time, Object("GameplayCanvas/Timer").GetComponent<TextMeshProUGUI>().text);
+		Do("click ResumeButton", "wait 2");
+		Assert.False(GameBase.Instance.IsPaused());
+		Assert.NotEqual(time, Object("GameplayCanvas/Timer").GetComponent<TextMeshProUGUI>().text);
+		Do("click PauseButton", "click QuitButton");
+		Assert.True(WaitFor("Games_Screen"));
+		Do("wait 1");
+		Assert.False(Loaded("GameBase") || Loaded("HexConnect"));
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void HexConnectStartedAloneRunsWithoutGameBase()
+	{
+		Assert.True(player.Start("HexConnect", true));
+		Do("wait 1");
+		Assert.True(Loaded("HexConnect"));
+		Assert.False(SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive());
+		Assert.Null(GameBase.Instance);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+}
