@@ -5,6 +5,7 @@ using UnityEngine.UI;
 /// <summary>The scene GameBase, its prefabs, and the shared toast prefab.</summary>
 public static partial class Scenes
 {
+	[Prefab("Prefabs/GUI Elements/ToastMessage")]
 	static GameObject Toast()
 	{
 		GameObject toast = Make.Panel("ToastMessage", null, 0, 0, 400, 80);
@@ -32,6 +33,7 @@ public static partial class Scenes
 		return button.gameObject;
 	}
 
+	[Scene("GameBase")]
 	static void GameBaseScene()
 	{
 		var gameBase = new GameObject("GameBase").AddComponent<GameBase>();

@@ -37,6 +37,7 @@ public static partial class Scenes
 		return canvas;
 	}
 
+	[Scene("HexConnect")]
 	static void HexConnectScene()
 	{
 		GameObject camera = MainCamera();

@@ -1,27 +1,49 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>Marks a builder of Scenes as the scene of that name.</summary>
+[AttributeUsage(AttributeTargets.Method)]
+public class SceneAttribute : Attribute
+{
+	public readonly string Name;
+	public SceneAttribute(string name) { Name = name; }
+}
+
+/// <summary>Marks a builder of Scenes as the prefab that Resources.Load finds at that path.</summary>
+[AttributeUsage(AttributeTargets.Method)]
+public class PrefabAttribute : Attribute
+{
+	public readonly string Path;
+	public PrefabAttribute(string path) { Path = path; }
+}
+
 /// <summary>
 /// The scene files' part: a builder for each scene that the code loads, creating the scene's objects
-/// with the project's own components and wiring the fields and events that the code reads.
+/// with the project's own components and wiring the fields and events that the code reads, and for
+/// each prefab that it loads by path. Each builder carries [Scene(name)] or [Prefab(path)].
 /// </summary>
 public static partial class Scenes
 {
 	public static void Register()
 	{
 		EngineLoop.RegisterAsset("ZingAudioMixer", new UnityEngine.Audio.AudioMixer("Master", "sfx", "music") { name = "ZingAudioMixer" });
-		EngineLoop.RegisterScene("Splash_Screen", SplashScreen);
-		EngineLoop.RegisterScene("SceneTransitionManager", () => { });
-		EngineLoop.RegisterScene("LoadingScreen", LoadingScreen);
-		EngineLoop.RegisterScene("Login_Screen", LoginScreen);
-		EngineLoop.RegisterScene("EULA_Screen", EulaScreen);
-		EngineLoop.RegisterScene("Games_Screen", GamesScreenScene);
-		EngineLoop.RegisterScene("GameBase", GameBaseScene);
-		EngineLoop.RegisterPrefab("Prefabs/GUI Elements/ToastMessage", Toast);
-		EngineLoop.RegisterScene("HexConnect", HexConnectScene);
+		foreach (MethodInfo m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).OrderBy(m => m.Name))
+		{
+			var scene = (SceneAttribute)Attribute.GetCustomAttribute(m, typeof(SceneAttribute));
+			if (scene != null) EngineLoop.RegisterScene(scene.Name, (Action)Delegate.CreateDelegate(typeof(Action), m));
+			var prefab = (PrefabAttribute)Attribute.GetCustomAttribute(m, typeof(PrefabAttribute));
+			if (prefab != null) EngineLoop.RegisterPrefab(prefab.Path, (Func<GameObject>)Delegate.CreateDelegate(typeof(Func<GameObject>), m));
+		}
 	}
 
+	[Scene("SceneTransitionManager")]
+	static void SceneTransitionManagerScene() { }
+
+	[Scene("LoadingScreen")]
 	static void LoadingScreen()
 	{
 		GameObject canvas = Make.Canvas("Canvas");
@@ -34,6 +56,7 @@ public static partial class Scenes
 		canvas.SetActive(false);
 	}
 
+	[Scene("Splash_Screen")]
 	static void SplashScreen()
 	{
 		GameObject canvas = Make.Canvas("Canvas");
@@ -60,6 +83,7 @@ public static partial class Scenes
 		return popup;
 	}
 
+	[Scene("Login_Screen")]
 	static void LoginScreen()
 	{
 		GameObject canvas = Make.Canvas("Canvas");
@@ -119,6 +143,7 @@ public static partial class Scenes
 		login.stagText.reverseCondition = true;
 	}
 
+	[Scene("EULA_Screen")]
 	static void EulaScreen()
 	{
 		GameObject canvas = Make.Canvas("Canvas");
@@ -169,6 +194,7 @@ public static partial class Scenes
 		return tile;
 	}
 
+	[Scene("Games_Screen")]
 	static void GamesScreenScene()
 	{
 		GameObject canvas = Make.Canvas("Canvas");

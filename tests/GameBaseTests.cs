@@ -14,13 +14,8 @@ public class GameBaseTests : PlayerSession
 
 	void StartLevelOne()
 	{
-		player.Start("Games_Screen", true);
-		Do("wait 0.5", "click RightArrow", "wait 2", "click GameButton~Robolink/PlayButton");
-		Assert.True(WaitFor("HexConnect"));
-		Do("wait 0.5");
-		Assert.Equal(GameBase.InternalState.Intro, GameBase.Instance.GetCurrentState());
-		Assert.Equal("Robolink", Object("InstructionCanvas/Title").GetComponent<TextMeshProUGUI>().text);
-		Do("click InstructionCanvas/PlayButton", "wait 0.2");
+		OpenGame("Robolink", "HexConnect");
+		Assert.Equal("Robolink", GameBase.Instance.titleText.text);
 		Assert.True(Object("Level~1").GetComponent<Button>().interactable);
 		Assert.False(Object("Level~2").GetComponent<Button>().interactable);
 		Do("click Level~1", "wait 1");

@@ -40,4 +40,19 @@ public abstract class PlayerSession : EngineTest
 	protected static bool WaitFor(string scene, float seconds = 10) { return EngineLoop.RunUntil(() => Loaded(scene), seconds); }
 
 	protected static GameObject Object(string path) { return Player.Find(path); }
+
+	/// <summary>
+	/// Opens a game from the games menu as a user would: turns the pages to its tile, presses Play,
+	/// waits for GameBase and the game's scene, and goes from the instructions to the level select.
+	/// </summary>
+	protected void OpenGame(string tileName, string gameScene)
+	{
+		player.Start("Games_Screen", true);
+		Do("wait 0.5");
+		for (int page = 0; page < 3 && Object("GameButton~" + tileName + "/PlayButton") == null; page++) Do("click RightArrow", "wait 2");
+		Do("click GameButton~" + tileName + "/PlayButton");
+		Xunit.Assert.True(WaitFor(gameScene));
+		Xunit.Assert.True(EngineLoop.RunUntil(() => GameBase.Instance != null && GameBase.Instance.GetCurrentState() == GameBase.InternalState.Intro, 5));
+		Do("click InstructionCanvas/PlayButton", "wait 0.2");
+	}
 }
