@@ -83,7 +83,7 @@ namespace JungleFrenzy
 		{
 			maxLivesLabel.text					= manager.maxLives.ToString();
 			distBetweenSignsLabel.text			= genLevel.signpostDist.ToString();
-			pointsPerPickupLabel.text			= manager.pickupScore.ToString();
+			pointsPerPickupLabel.text			= player.pickupScore.ToString();
 			minMoveSpeedLabel.text				= genLevel.minMoveSpeed.ToString();
 			maxMoveSpeedLabel.text				= genLevel.maxMoveSpeed.ToString();
 			speedIncreaseAmountLabel.text		= genLevel.xDistChangeMoveSpeed.ToString();
@@ -146,7 +146,6 @@ namespace JungleFrenzy
 
 		public void ModifyPointsPerPickup(int _value)
 		{
-			// This reads and writes player.pickupScore, while the label shows manager.pickupScore.
 			int newVal = player.pickupScore + (_value * pointsPerPickupStep);
 
 			player.pickupScore = Mathf.Clamp(newVal, minPointsPerPickup, maxPointsPerPickup);

@@ -458,6 +458,8 @@ namespace UnityEngine
 		public bool IsSleeping() { return sleeping; }
 		public bool IsAwake() { return !sleeping; }
 		public bool IsTouching(Collider2D other) { return GetComponentsInChildren<Collider2D>().Any(c => Physics2D.Touching(c, other)); }
+		/// <summary>Leaving the simulation with its object, the body comes back at rest.</summary>
+		internal override void OnEngineDisable() { velocity = Vector2.zero; angularVelocity = 0; force = Vector2.zero; torque = 0; }
 		internal bool Moving { get { return simulated && !sleeping && bodyType != RigidbodyType2D.Static && gameObject.activeInHierarchy; } }
 	}
 
@@ -654,17 +656,20 @@ namespace UnityEngine
 			}
 
 			Collider2D[] all = Colliders();
+			// Each collider's body and flat bounds, found once a step; a push brings its body's bounds up to date.
+			Rigidbody2D[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
+			Bounds[] flat = all.Select(c => Flat(c.bounds)).ToArray();
 			var now = new Dictionary<long, Contact>();
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++)
 				{
 					Collider2D a = all[i], b = all[j];
-					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					Rigidbody2D ra = bodies[i], rb = bodies[j];
 					if ((ra == null || !ra.simulated) && (rb == null || !rb.simulated) || ra == rb) continue;
 					long key = Key(a, b);
 					if (ignored.Contains(key) || ignoredLayers.Contains(Math.Min(a.gameObject.layer, b.gameObject.layer) * 64L + Math.Max(a.gameObject.layer, b.gameObject.layer))) continue;
 					Vector3 push;
-					Bounds ba = Flat(a.bounds), bb = Flat(b.bounds);
+					Bounds ba = flat[i], bb = flat[j];
 					ba.extents += new Vector3(0.001f, 0.001f, 1); bb.extents += new Vector3(0.001f, 0.001f, 1);
 					if (!Overlap.Push(ba, bb, true, out push)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
@@ -676,6 +681,8 @@ namespace UnityEngine
 						push -= push.normalized * 0.001f;
 						if (da) Resolve(ra, db ? push * 0.5f : push, n);
 						if (db) Resolve(rb, da ? -push * 0.5f : -push, -n);
+						for (int k = 0; k < all.Length; k++)
+							if (bodies[k] != null && (da && bodies[k] == ra || db && bodies[k] == rb)) flat[k] = Flat(all[k].bounds);
 					}
 					now[key] = new Contact { a = a, b = b, trigger = trigger, normal = n };
 				}

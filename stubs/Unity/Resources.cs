@@ -39,7 +39,7 @@ namespace UnityEngine
 		/// <summary>Registers any other asset under its Resources path. An untyped Load of a path that is
 		/// neither registered nor a text file gives a blank AudioClip under an Audio folder, a Material under a
 		/// Materials folder, nothing under Prefabs and a Texture2D elsewhere; the player registers the art that differs.</summary>
-		public static void RegisterAsset(string path, Object asset) { Assets.registered[path] = asset; }
+		public static void RegisterAsset(string path, Object asset) { Assets.registered[path] = asset; Assets.Forget(path); }
 	}
 
 	static class Assets
@@ -51,6 +51,12 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
 		internal static void Reset() { cache.Clear(); Building = 0; }
+
+		/// <summary>Drops what earlier loads of the path found, so the next load finds what is registered now.</summary>
+		internal static void Forget(string path)
+		{
+			foreach (string key in cache.Keys.Where(k => k.StartsWith(path + "|")).ToArray()) cache.Remove(key);
+		}
 
 		internal static GameObject Build(Func<GameObject> builder)
 		{
