@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using JungleFrenzy;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Jungle Frenzy, opened from the games menu and run through GameBase.</summary>
@@ -164,5 +165,73 @@ public class JungleFrenzyTests : PlayerSession
 		Do("click ResumeButton", "wait 1");
 		Assert.False(GameBase.Instance.IsPaused());
 		Assert.True(level.distanceTravelled > distance + 300);
+	}
+
+	[Fact]
+	public void InADebugRunEachDebugOptionChangesWhatItNames()
+	{
+		MCP.isDebug = true;
+		try
+		{
+			Play();
+			RunAfterCountdown();
+			PlayerController runner = manager.playerObj.GetComponent<PlayerController>();
+			Assert.StartsWith("Dist: ", Text("DistText"));
+			Do("click DebugButton");
+			Assert.True(manager.paused);
+			var steps = new Dictionary<string, Func<float>>
+			{
+				{ "MaxLives", () => manager.maxLives }, { "DistBetweenSigns", () => level.signpostDist },
+				{ "PointsPerPickup", () => runner.pickupScore }, { "MinMoveSpeed", () => level.minMoveSpeed },
+				{ "MaxMoveSpeed", () => level.maxMoveSpeed }, { "SpeedIncreaseAmount", () => level.xDistChangeMoveSpeed },
+				{ "DistVanityMultiplier", () => manager.distToVanityMultiplier }, { "JumpStrength", () => runner.jumpStrength },
+				{ "CatchUpSpeed", () => runner.catchUpSpeed }, { "StopRunningDist", () => runner.rayDist },
+			};
+			foreach (KeyValuePair<string, Func<float>> step in steps)
+			{
+				float before = step.Value();
+				Do("click DebugPanel/" + step.Key + "/Plus");
+				Assert.True(step.Value() > before, step.Key);
+				Assert.Equal(step.Value().ToString(), Text("DebugPanel/" + step.Key + "/Value"));
+				Do("click DebugPanel/" + step.Key + "/Minus");
+				Assert.Equal(before, step.Value(), 3);
+			}
+			Do("click DebugPanel/MaxLives/Plus");
+			Assert.Equal(4, manager.lives);
+			Do("click DebugPanel/MaxLives/Minus");
+
+			Object("DebugPanel/CatchUpPos").GetComponent<Slider>().value = 50;
+			Assert.Equal(50, runner.catchUpXPos);
+			Object("DebugPanel/ShowFlowerChance").GetComponent<Slider>().value = 0;
+			Assert.Equal(0, ChanceToDisable.staticPercentToEnable);
+			Object("DebugPanel/ForceSegmentNumber").GetComponent<Slider>().value = Spikes;
+			Do("click DebugPanel/ForceSegment", "click DebugPanel/Invincibility", "click DebugKeysToggle");
+			Assert.Equal("3", Text("DebugPanel/ForceSegmentNumberValue"));
+			Assert.True(level.debugForceSegment && level.debugForceSegmentNumber == Spikes - 1 && runner.debugForceInvincible);
+			Assert.NotNull(Object("DebugKeysPanel"));
+			for (int i = 0; i < 4; i++) Do("click DebugPanel/DistBetweenSigns/Minus");
+
+			// Signs every 100 m over spikes that do no harm, on new grass without flowers.
+			Do("click DebugButton");
+			Assert.False(manager.paused);
+			Assert.True(EngineLoop.RunUntil(() => Object("Signpost(Clone)") != null, 10));
+			Assert.Equal("100", Text("Signpost(Clone)/Distance"));
+			Assert.True(EngineLoop.RunUntil(() => Text("Signpost(Clone)/Distance") == "200", 10));
+			Assert.Equal(3, manager.lives);
+			Assert.False(level.groundObjects[level.groundObjects.Count - 1].transform.Find("Flower").gameObject.activeSelf);
+
+			// The keys: D hits the runner once it is no longer invincible, F stops its physics.
+			Do("key D");
+			Assert.Equal(3, manager.lives);
+			Do("click DebugButton", "click DebugPanel/Invincibility", "click DebugButton", "key D");
+			Assert.Equal(2, manager.lives);
+			Do("key F");
+			Assert.False(manager.playerObj.GetComponent<Rigidbody2D>().simulated);
+		}
+		finally
+		{
+			MCP.isDebug = false;
+			ChanceToDisable.staticPercentToEnable = 20;
+		}
 	}
 }

@@ -678,6 +678,9 @@ namespace JungleFrenzy
 
             signpostObj.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text = distStr;
 
+            // Cleared a frame on, once Update has stored this coroutine; a run that ended without
+            // yielding would be cleared before that and hold back every later sign.
+            yield return null;
             spawnSignpostCoroutine = null;
         }
 
