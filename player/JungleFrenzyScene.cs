@@ -212,6 +212,7 @@ public static partial class Scenes
 		generate.platformParentObj = pool.platformParent.gameObject;
 		generate.platformSegmentPrefabs = new List<TextAsset>();
 		for (int i = 1; i <= 4; i++) generate.platformSegmentPrefabs.Add(Resources.Load<TextAsset>(JungleArt + "Segments/Segment" + i));
+		// A list that the game fills but never makes, as the engine gives every serialized list.
 		generate.collectableObjects = new List<GameObject>();
 		generate.underwaterFrames = JungleFrames("Water/Underwater", 4);
 		generate.chestFrames = JungleFrames("Chest/Chest", 4);

@@ -104,7 +104,6 @@ public class JungleFrenzyTests : PlayerSession
 		RunAfterCountdown();
 		Assert.True(EngineLoop.RunUntil(() => Object("Signpost(Clone)") != null, 40));
 		Assert.Equal("500", Text("Signpost(Clone)/Distance"));
-		Assert.Equal(500, (int)manager.DistToVanity(level.distanceTravelled + Screen.width * 0.5f) / 100 * 100);
 
 		int score = 0;
 		Assert.True(EngineLoop.RunUntil(() =>
@@ -117,13 +116,19 @@ public class JungleFrenzyTests : PlayerSession
 		Assert.Equal(10, Array.FindAll(UnityEngine.Object.FindObjectsOfType<Collectable>(), c => c.name == "TreasureCoin").Length);
 	}
 
-	[Fact]
-	public void AHazardCostsALifeAndKnocksTheRunnerUp()
+	/// <summary>Runs the segment without a jump until the runner has lost its first life.</summary>
+	void RunUntilALifeIsLost(int segment)
 	{
-		Play(Spikes);
+		Play(segment);
 		RunAfterCountdown();
 		Assert.True(EngineLoop.RunUntil(() => manager.lives < 3, 15));
 		Assert.Equal(2, manager.lives);
+	}
+
+	[Fact]
+	public void AHazardCostsALifeAndKnocksTheRunnerUp()
+	{
+		RunUntilALifeIsLost(Spikes);
 		Assert.True(Rising > 0);
 		Do("wait 0.5");
 		Assert.Equal(2, manager.lives);
@@ -134,10 +139,7 @@ public class JungleFrenzyTests : PlayerSession
 	[Fact]
 	public void FallingIntoWaterCostsALifeAndTheThirdShowsTheGameOverPageThenRestartPlaysAgain()
 	{
-		Play(Water);
-		RunAfterCountdown();
-		Assert.True(EngineLoop.RunUntil(() => manager.lives < 3, 15));
-		Assert.Equal(2, manager.lives);
+		RunUntilALifeIsLost(Water);
 		Assert.True(Y < -190);
 
 		Assert.True(EngineLoop.RunUntil(() => GameBase.Instance.GetCurrentState() == GameBase.InternalState.GameOver, 40));

@@ -656,7 +656,7 @@ namespace UnityEngine
 			}
 
 			Collider2D[] all = Colliders();
-			// Each collider's body and flat bounds, found once a step; a push brings its body's bounds up to date.
+			// Each collider's body and flat bounds, found once a step; a push brings the bounds under the pushed body up to date.
 			Rigidbody2D[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
 			Bounds[] flat = all.Select(c => Flat(c.bounds)).ToArray();
 			var now = new Dictionary<long, Contact>();
@@ -682,7 +682,7 @@ namespace UnityEngine
 						if (da) Resolve(ra, db ? push * 0.5f : push, n);
 						if (db) Resolve(rb, da ? -push * 0.5f : -push, -n);
 						for (int k = 0; k < all.Length; k++)
-							if (bodies[k] != null && (da && bodies[k] == ra || db && bodies[k] == rb)) flat[k] = Flat(all[k].bounds);
+							if (da && all[k].transform.IsChildOf(ra.transform) || db && all[k].transform.IsChildOf(rb.transform)) flat[k] = Flat(all[k].bounds);
 					}
 					now[key] = new Contact { a = a, b = b, trigger = trigger, normal = n };
 				}
