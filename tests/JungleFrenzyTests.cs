@@ -32,6 +32,8 @@ public class JungleFrenzyTests : PlayerSession
 
 	float Rising { get { return manager.playerObj.GetComponent<Rigidbody2D>().velocity.y; } }
 
+	float GroundEnd() { return level.groundObjects[level.groundObjects.Count - 1].transform.localPosition.x; }
+
 	static string Text(string path) { return Object(path).GetComponent<TextMeshProUGUI>().text; }
 
 	[Fact]
@@ -49,10 +51,11 @@ public class JungleFrenzyTests : PlayerSession
 		Assert.Equal(new[] { "3", "2", "1", "GO!" }, shown);
 
 		GameObject firstColumn = level.groundObjects[0];
+		float groundEnd = GroundEnd();
 		Do("wait 8");
 		Assert.True(level.distanceTravelled > 2500);
 		Assert.False(firstColumn.activeSelf);
-		Assert.True(level.groundObjects.Count >= 36);
+		Assert.True(GroundEnd() > groundEnd + 2000);
 		Assert.NotEmpty(level.platformObjects);
 		Assert.Equal(-190, Y, 0);
 		Assert.Equal(3, manager.lives);
@@ -79,9 +82,9 @@ public class JungleFrenzyTests : PlayerSession
 		Assert.True(EngineLoop.RunUntil(() => Rising == 0, 3));
 		Assert.Equal(ground, Y, 0);
 
-		Do("mouse 960 1000", "down", "up", "wait 0.2");
+		Do("mouse 10 " + (Screen.height - 10), "down", "up", "wait 0.2");
 		Assert.Equal(ground, Y, 0);
-		Do("mouse 960 500", "down", "up", "wait 0.2");
+		Do("mouse 10 " + Screen.height / 2, "down", "up", "wait 0.2");
 		Assert.True(Y > ground + 100);
 	}
 
@@ -213,14 +216,15 @@ public class JungleFrenzyTests : PlayerSession
 			Assert.NotNull(Object("DebugKeysPanel"));
 			for (int i = 0; i < 4; i++) Do("click DebugPanel/DistBetweenSigns/Minus");
 
-			// Signs every 100 m over spikes that do no harm, on new grass without flowers.
+			// Signs every 100 m over spikes that do no harm, on new grass without flowers (the column before
+			// the newest: a flower decides when it starts).
 			Do("click DebugButton");
 			Assert.False(manager.paused);
 			Assert.True(EngineLoop.RunUntil(() => Object("Signpost(Clone)") != null, 10));
 			Assert.Equal("100", Text("Signpost(Clone)/Distance"));
 			Assert.True(EngineLoop.RunUntil(() => Text("Signpost(Clone)/Distance") == "200", 10));
 			Assert.Equal(3, manager.lives);
-			Assert.False(level.groundObjects[level.groundObjects.Count - 1].transform.Find("Flower").gameObject.activeSelf);
+			Assert.False(level.groundObjects[level.groundObjects.Count - 4].transform.Find("Flower").gameObject.activeSelf);
 
 			// The keys: D hits the runner once it is no longer invincible, F stops its physics.
 			Do("key D");
