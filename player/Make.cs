@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Helpers that build the scenes' objects: canvases, panels, texts, buttons, toggles and input fields,
-/// placed in canvas pixels from the parent's centre.
+/// placed in canvas pixels from the parent's centre (a screen canvas is laid out at 1920x1080).
 /// </summary>
 public static class Make
 {
@@ -14,7 +14,10 @@ public static class Make
 	{
 		var go = new GameObject(name, typeof(RectTransform));
 		go.AddComponent<Canvas>();
-		go.AddComponent<CanvasScaler>();
+		// Laid out at 1920x1080 and scaled to the window.
+		var scaler = go.AddComponent<CanvasScaler>();
+		scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+		scaler.referenceResolution = new Vector2(1920, 1080);
 		go.AddComponent<GraphicRaycaster>();
 		return go;
 	}

@@ -28,6 +28,8 @@ public class Player
 	public bool Start(string scene, bool named)
 	{
 		EngineLoop.Reset();
+		// The window opens at the app's own default size, the one the splash sets on a first run.
+		Screen.SetResolution(1024, 576, false);
 		Scenes.Register();
 		SceneManager.sceneLoaded += (s, mode) => output.WriteLine("loaded scene " + s.name);
 		SceneManager.sceneUnloaded += s => { if (s.buildIndex >= 0) output.WriteLine("unloaded scene " + s.name); };
@@ -129,8 +131,11 @@ public class Player
 	{
 		var sel = go.GetComponent<Selectable>();
 		if (sel != null && sel.enabled) return sel.IsInteractable() && go.transform is RectTransform ? EngineLoop.ScreenRect((RectTransform)go.transform).center : (Vector2?)null;
+		// A collider is clickable when a script of its object takes the mouse, or when it is part of a
+		// canvas, where a script finds it under the mouse.
 		bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
-		if (!collider || !go.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)) return null;
+		bool takesMouse = go.transform is RectTransform || go.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+		if (!collider || !takesMouse) return null;
 		Camera cam = Camera.main;
 		return cam == null ? (Vector2?)null : (Vector2)cam.WorldToScreenPoint(go.transform.position);
 	}

@@ -189,7 +189,7 @@ namespace UnityEngine
 				if (parentT == null && go != null)
 				{
 					var canvas = go.GetComponent<Canvas>();
-					if (canvas != null && canvas.renderMode != RenderMode.WorldSpace) s = new Vector2(Screen.width, Screen.height);
+					if (canvas != null && canvas.renderMode != RenderMode.WorldSpace) s = new Vector2(Screen.width / localScl.x, Screen.height / localScl.y);
 				}
 				else s += Vector2.Scale(ParentRect().size, anchorMax - anchorMin);
 				return new Rect(-pivot.x * s.x, -pivot.y * s.y, s.x, s.y);

@@ -561,6 +561,22 @@ namespace UnityEngine.UI
 		public float matchWidthOrHeight;
 		public float scaleFactor = 1;
 		public float referencePixelsPerUnit = 100;
+
+		/// <summary>Scales a root screen-overlay canvas to the screen, as the engine does each frame.</summary>
+		void Update()
+		{
+			var canvas = GetComponent<Canvas>();
+			if (canvas == null || canvas.renderMode != RenderMode.ScreenSpaceOverlay || transform.parent != null) return;
+			float s = scaleFactor;
+			if (uiScaleMode == ScaleMode.ScaleWithScreenSize)
+			{
+				float w = Mathf.Log(Screen.width / referenceResolution.x, 2), h = Mathf.Log(Screen.height / referenceResolution.y, 2);
+				s = Mathf.Pow(2, Mathf.Lerp(w, h, matchWidthOrHeight));
+			}
+			canvas.scaleFactor = s;
+			transform.localScale = new Vector3(s, s, s);
+		}
+		void OnEnable() { Update(); }
 	}
 
 	public class GraphicRaycaster : BaseRaycaster
