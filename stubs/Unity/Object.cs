@@ -261,7 +261,11 @@ namespace UnityEngine
 			{
 				case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
 				case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
-				case PrimitiveType.Plane: case PrimitiveType.Quad: go.AddComponent<MeshCollider>(); break;
+				case PrimitiveType.Plane: case PrimitiveType.Quad:
+					// A quad is flat, 1 by 1 facing the camera; a plane is 10 by 10, lying flat.
+					go.GetComponent<MeshFilter>().mesh.bounds = new Bounds(Vector3.zero, type == PrimitiveType.Quad ? new Vector3(1, 1, 0) : new Vector3(10, 0, 10));
+					go.AddComponent<MeshCollider>();
+					break;
 				default: go.AddComponent<BoxCollider>(); break;
 			}
 			return go;
