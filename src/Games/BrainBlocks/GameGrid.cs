@@ -123,7 +123,7 @@ namespace Games.BrainBlocks
 
 			if (gridBG == null)
 			{
-				gridBG = GameObject.CreatePrimitive(PrimitiveType.Cube);
+				gridBG = GameObject.CreatePrimitive(PrimitiveType.Quad);
 				gridBG.transform.parent = gridHolder.transform;
 				gridBG.GetComponent<Renderer>().material = new Material(GameBase.Instance.unlitTransparentShader);
 				Material tmp = gridBG.GetComponent<Renderer>().material;
