@@ -219,9 +219,20 @@ namespace UnityEngine
 		string failure;
 		Dictionary<string, string> headersIn = new Dictionary<string, string>();
 
-		/// <summary>Stand-in: rewrites a request's address before it is sent (the player's setting for
-		/// addresses that this machine cannot reach).</summary>
-		public static Func<string, string> Redirect;
+		/// <summary>Stand-in: rewrites a request's address before it is sent. The setting
+		/// UNITY_WWW_EXTERNAL (an address on this machine) sends every request for another host there,
+		/// path and query kept, as this machine reaches no other host.</summary>
+		public static Func<string, string> Redirect = External(Environment.GetEnvironmentVariable("UNITY_WWW_EXTERNAL"));
+
+		public static Func<string, string> External(string local)
+		{
+			if (string.IsNullOrEmpty(local)) return null;
+			return url =>
+			{
+				var u = new Uri(url);
+				return u.IsLoopback ? url : local.TrimEnd('/') + u.PathAndQuery;
+			};
+		}
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
