@@ -82,6 +82,9 @@ namespace UnityEngine
 
 		static Object CloneAsset(Object original)
 		{
+			// A material keeps its properties in a read-only table: its copy constructor copies them.
+			var material = original as Material;
+			if (material != null) return new Material(material) { name = original.name + "(Clone)" };
 			var copy = (Object)FormatterServices.GetUninitializedObject(original.GetType());
 			CopyFields(original, copy, new Dictionary<Object, Object>(), true);
 			copy.destroyed = false;
