@@ -109,6 +109,7 @@ namespace UnityEngine
 			clicks.Clear();
 			typing.Clear();
 			defaultSkin = null;
+			GUIUtility.systemCopyBuffer = "";
 		}
 
 		static void Record(string kind, Rect r, string text) { drawing.Add(new Control { kind = kind, rect = r, text = text ?? "" }); }
@@ -191,6 +192,12 @@ namespace UnityEngine
 		public static void DragWindow(Rect position) { }
 
 		public delegate void WindowFunction(int id);
+	}
+
+	public static class GUIUtility
+	{
+		/// <summary>Stand-in: the system clipboard, a string kept for the run.</summary>
+		public static string systemCopyBuffer { get; set; } = "";
 	}
 
 	public struct Matrix4x4

@@ -745,8 +745,9 @@ namespace UnityEngine
 		static void Send(GameObject go, string message)
 		{
 			if (go == null) return;
+			// Messages reach disabled scripts too, as the engine's SendMessage does; not inactive objects.
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-				if (mb.isActiveAndEnabled) Messages.Send(mb, message, null);
+				if (go.activeInHierarchy) Messages.Send(mb, message, null);
 		}
 
 		internal static void Send()
@@ -758,7 +759,8 @@ namespace UnityEngine
 				hover = under;
 				Send(hover, "OnMouseEnter");
 			}
-			else Send(hover, "OnMouseOver");
+			// As the engine does, the frame that enters an object is also one over it.
+			Send(hover, "OnMouseOver");
 			if (Input.GetMouseButtonDown(0))
 			{
 				pressed = under;

@@ -179,9 +179,10 @@ namespace Games.MindStream {
 			// The background quad is reused between calls and only destroyed for None.
 			if(bg_color == null){
 				bg_color = GameObject.CreatePrimitive(PrimitiveType.Quad);
+				bg_color.GetComponent<Collider>().enabled = false;
 			}
-			bg_color.transform.localPosition = new Vector3(0, 0, -1f);
 			bg_color.transform.SetParent(GameBlock.masterGameParent.transform);
+			bg_color.transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, -1f);
 			Vector3 localScale = this.transform.localScale;
 			Vector3 newScale = new Vector3(localScale.x, localScale.y, -0.16f);
 			bg_color.transform.localScale = newScale;

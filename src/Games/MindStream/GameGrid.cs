@@ -641,10 +641,10 @@ namespace Games.MindStream
 			}
 
 			List<MapPosition> positions = new List<MapPosition>();
-			// The loops are exclusive at Brown and at Pentagon, so those values are never checked.
-			// Each pair is assumed to have exactly two sources when any are present.
+			// The colour loop is exclusive at Brown, which no pair uses. Each pair is assumed to have
+			// exactly two sources when any are present.
 			for (int c = (int)PositionColor.Blue; c < (int)PositionColor.Brown; c++) { // color
-				for (int s = (int)PositionShape.Circle; s < (int)PositionShape.Pentagon; s++) { // shape
+				for (int s = (int)PositionShape.Circle; s < (int)PositionShape.None; s++) { // shape
 					positions = cLevel.GetColorSourceByColor ((PositionColor)c, (PositionShape) s);
 					if (positions != null && positions.Count > 0) {
 						
@@ -745,7 +745,7 @@ namespace Games.MindStream
 					Debug.Log ("Calling level finished.");
 					
 					Camera.main.GetComponent<GameManager>().LevelComplete(); 
-					GameManager.message = "Win total percetage " + ((1f - percentage) * 100).ToString() + "% " + GetLevelStatus(1f - percentage);
+					GameManager.message = "Win total percentage " + ((1f - percentage) * 100).ToString() + "% " + GetLevelStatus(1f - percentage);
 				}
 				
 				for (int c_path = 0; c_path < path.Count; c_path++) {
