@@ -242,7 +242,7 @@ namespace Games.MindStream {
 				GUI.Label(new Rect(10, 10, 400, 30), message);
 			}
 
-			if (!MCP.isDebug || !started) {
+			if (!MCP.isDebug || !started || paused) {
 				return;
 			}
 
