@@ -207,7 +207,7 @@ namespace Games.MindStream {
 		}
 
 		/// <summary>
-		/// Pauses only from GamePlay, so the editor is never paused into play.
+		/// Acts only from GamePlay; a pause in the editor leaves the board and the state as they are.
 		/// </summary>
 		public void Pause() {
 			if (gameState != GS.GamePlay) {
