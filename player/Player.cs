@@ -143,6 +143,13 @@ public class Player
 	void Click(string path)
 	{
 		GameObject go = Find(path);
+		if (go == null && GUI.Shown.Exists(c => (c.kind == "button" || c.kind.StartsWith("toggle")) && c.text.StartsWith(path)))
+		{
+			// A button or toggle of the immediate-mode GUI, clicked by its label.
+			GUI.ClickNext(path);
+			EngineLoop.Frame();
+			return;
+		}
 		if (go == null) { output.WriteLine("No active object: " + path); return; }
 		if (go.GetComponent<Selectable>() == null && (go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null) && Camera.main != null)
 		{
