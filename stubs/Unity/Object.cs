@@ -135,10 +135,23 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			if (type == typeof(RectTransform) && !(transform is RectTransform)) return ToRectTransform();
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			EngineLoop.ComponentAdded(c);
 			return c;
+		}
+
+		/// <summary>A RectTransform added to an object takes the place of its Transform, as in the engine.</summary>
+		RectTransform ToRectTransform()
+		{
+			Transform old = transform;
+			var rt = new RectTransform { go = this, parentT = old.parentT, localPos = old.localPos, localRot = old.localRot, localScl = old.localScl };
+			rt.children.AddRange(old.children);
+			foreach (Transform c in rt.children) c.parentT = rt;
+			if (old.parentT != null) old.parentT.children[old.parentT.children.IndexOf(old)] = rt;
+			components[0] = rt;
+			return rt;
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

@@ -606,11 +606,22 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				b.extents += new Vector3(size.x / 2, size.y / 2, 0);
 				float t; Vector3 n;
-				if (!Overlap.RayBox(origin, dir, b, distance, true, out t, out n)) continue;
+				if (size == Vector2.zero && c is CircleCollider2D ? !RayCircle(origin, dir, (CircleCollider2D)c, distance, out t, out n) : !Overlap.RayBox(origin, dir, b, distance, true, out t, out n)) continue;
 				if (!queriesStartInColliders && t == 0) continue;
 				hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, normal = n, distance = t, centroid = origin + dir * t, fraction = float.IsInfinity(distance) ? 0 : t / distance });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
+		}
+
+		/// <summary>Where a ray enters a circle collider, as a distance along it (0 from inside).</summary>
+		static bool RayCircle(Vector2 origin, Vector2 dir, CircleCollider2D c, float distance, out float t, out Vector3 normal)
+		{
+			Vector2 centre = c.transform.TransformPoint(c.offset), m = origin - centre;
+			float r = c.radius * Mathf.Max(Mathf.Abs(c.transform.lossyScale.x), Mathf.Abs(c.transform.lossyScale.y));
+			float b = Vector2.Dot(m, dir), d = b * b - (m.sqrMagnitude - r * r);
+			t = m.sqrMagnitude <= r * r ? 0 : -b - Mathf.Sqrt(Mathf.Max(d, 0));
+			normal = (origin + dir * t - centre).normalized;
+			return m.sqrMagnitude <= r * r || d >= 0 && b < 0 && t <= distance;
 		}
 
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return OverlapPointAll(point, layerMask).FirstOrDefault(); }
