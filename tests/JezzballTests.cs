@@ -1,0 +1,222 @@
+using System.Linq;
+using Jezzball;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Spike Ball (scene Jezzball) played through GameBase: walls, cover, lives and levels.</summary>
+public class JezzballTests : PlayerSession
+{
+	// The open pitch in screen pixels, which the scene makes world units.
+	static readonly Rect pitch = new Rect(160, 100, 1600, 800);
+
+	static GameManager Manager { get { return Camera.main.GetComponent<GameManager>(); } }
+	static WallController Walls { get { return UnityEngine.Object.FindObjectOfType<WallController>(); } }
+	static Wall[] WallHalves { get { return UnityEngine.Object.FindObjectsOfType<Wall>(); } }
+	static Ball FirstBall { get { return Manager.balls[0].GetComponent<Ball>(); } }
+
+	/// <summary>The number that digit images show, from their sprites' names.</summary>
+	static int Digits(params string[] images)
+	{
+		return int.Parse(string.Concat(images.Select(n => Object(n).GetComponent<Image>().sprite.name)));
+	}
+
+	static string Title { get { return Object("GameOverCanvas/Title").GetComponent<TextMeshProUGUI>().text; } }
+
+	void StartLevelOne()
+	{
+		OpenGame("Spike Ball", "Jezzball");
+		Do("click Level~1", "wait 0.5");
+		Assert.True(Manager.started);
+	}
+
+	void Swipe(Vector2 from, Vector2 by)
+	{
+		Vector2 to = from + by;
+		Do(string.Format("mouse {0} {1}", from.x, from.y), "down", string.Format("mouse {0} {1}", to.x, to.y), "up");
+	}
+
+	/// <summary>Runs until no wall half is growing.</summary>
+	static void WaitForWalls()
+	{
+		Assert.True(EngineLoop.RunUntil(() => WallHalves.All(w => w.animComplete), 5));
+		Seconds(0.1f);
+	}
+
+	/// <summary>Starts a wall pair 45 pixels ahead of the ball, across its path.</summary>
+	void BlockBall()
+	{
+		Vector2 at = Vector2.zero;
+		bool across = false;
+		Rect inner = new Rect(pitch.x + 40, pitch.y + 40, pitch.width - 80, pitch.height - 80);
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			Vector3 d = FirstBall.currentDir;
+			across = Mathf.Abs(d.x) > Mathf.Abs(d.y);
+			at = (Vector2)FirstBall.transform.position + (across ? new Vector2(Mathf.Sign(d.x), 0) : new Vector2(0, Mathf.Sign(d.y))) * 45;
+			return inner.Contains(at);
+		}, 10));
+		Swipe(at, across ? new Vector2(0, 30) : new Vector2(30, 0));
+		Assert.Equal(2, WallHalves.Length);
+		WaitForWalls();
+	}
+
+	/// <summary>
+	/// Builds a wall across the open part beside the first ball, as far from it as the ball can go
+	/// while the wall grows, on the side that leaves the ball the least room; the open part shrinks
+	/// to the ball's side.
+	/// </summary>
+	Rect Cut(Rect open)
+	{
+		Vector2 b = FirstBall.transform.position;
+		float upright = Ball.speed * (open.height * 0.5f / Wall.speed + 0.2f) + 40;
+		float level = Ball.speed * (open.width * 0.5f / Wall.speed + 0.2f) + 40;
+		var cuts = new[]
+		{
+			new { x = b.x - upright, y = open.center.y, vertical = true, left = (open.xMax - b.x + upright) * open.height },
+			new { x = b.x + upright, y = open.center.y, vertical = true, left = (b.x + upright - open.xMin) * open.height },
+			new { x = open.center.x, y = b.y - level, vertical = false, left = (open.yMax - b.y + level) * open.width },
+			new { x = open.center.x, y = b.y + level, vertical = false, left = (b.y + level - open.yMin) * open.width },
+		}.Where(c => c.x > open.xMin + 30 && c.x < open.xMax - 30 && c.y > open.yMin + 30 && c.y < open.yMax - 30).OrderBy(c => c.left).ToArray();
+		if (cuts.Length == 0)
+		{
+			Seconds(0.5f);
+			return open;
+		}
+		var cut = cuts[0];
+		Swipe(new Vector2(cut.x, cut.y), cut.vertical ? new Vector2(0, 30) : new Vector2(30, 0));
+		WaitForWalls();
+		if (cut.vertical && b.x > cut.x) open.xMin = cut.x + 10;
+		else if (cut.vertical) open.xMax = cut.x - 10;
+		else if (b.y > cut.y) open.yMin = cut.y + 10;
+		else open.yMax = cut.y - 10;
+		return open;
+	}
+
+	void WinLevel()
+	{
+		Rect open = pitch;
+		for (int i = 0; i < 20 && Manager.started; i++) open = Cut(open);
+		Assert.True(EngineLoop.RunUntil(() => GameBase.Instance.GetCurrentState() == GameBase.InternalState.GameOver, 5));
+		Assert.Equal("Level complete", Title);
+	}
+
+	[Fact]
+	public void APressAndASwipeOfMoreThanTwentyPixelsStartsAWallPairAtThePress()
+	{
+		StartLevelOne();
+		Assert.Null(Object("DebugControls"));
+		// The ball starts near the middle; the press is 300 pixels above it.
+		Swipe(new Vector2(960, 800), new Vector2(15, 0));
+		Assert.Empty(WallHalves);
+		Swipe(new Vector2(960, 800), new Vector2(-30, 0));
+		Do("wait 0.5");
+		Assert.Equal(2, WallHalves.Length);
+		foreach (Wall w in WallHalves)
+		{
+			Assert.Equal(new Vector3(960, 800, 0), w.transform.position);
+			Assert.True(w.GetComponent<RectTransform>().sizeDelta.y > 100);
+		}
+		Assert.Equal(new[] { 90f, 270f }, WallHalves.Select(w => Mathf.Round(w.transform.localEulerAngles.z)).OrderBy(z => z));
+	}
+
+	[Fact]
+	public void AFinishedWallClosesOffThePartWithoutABallAndThePercentageRises()
+	{
+		StartLevelOne();
+		Assert.Equal(0, Digits("PercentTens", "PercentOnes"));
+		float ballX = FirstBall.transform.position.x;
+		float wallX = ballX > pitch.center.x ? ballX - 250 : ballX + 250;
+		Swipe(new Vector2(wallX, 500), new Vector2(0, 30));
+		WaitForWalls();
+
+		// The wall and the fill beside it, on the side away from the ball.
+		Assert.Equal(2, Walls.coverObjects.Count);
+		RectTransform fill = Walls.coverObjects[0];
+		Assert.True(Mathf.Sign(fill.position.x - wallX) != Mathf.Sign(FirstBall.transform.position.x - wallX));
+		Assert.True(fill.rect.width > 300);
+		Assert.Equal((int)Walls.coverPercent, Digits("PercentTens", "PercentOnes"));
+		Assert.InRange(Walls.coverPercent, 20, 60);
+		// The two footballers on the closed side show, and no wall starts there.
+		Assert.Equal(2, Walls.footballerObjs.Count(f => f.activeSelf));
+		Swipe(new Vector2(fill.position.x, 500), new Vector2(0, 30));
+		Assert.Empty(WallHalves.Where(w => !w.animComplete));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ABallThatHitsAGrowingWallCostsALifeAndTheLastLifeEndsTheGame()
+	{
+		StartLevelOne();
+		Assert.Equal(3, Digits("LivesOnes"));
+		BlockBall();
+		Assert.Empty(WallHalves);
+		Assert.Equal(2, Digits("LivesOnes"));
+		BlockBall();
+		Assert.Equal(1, Digits("LivesOnes"));
+		BlockBall();
+		Assert.True(EngineLoop.RunUntil(() => GameBase.Instance.GetCurrentState() == GameBase.InternalState.GameOver, 3));
+		Assert.Equal("Level failed", Title);
+		Assert.False(Object("GameOverCanvas/NextButton").GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void PassingTheTargetCompletesTheLevelAndLaterLevelsHaveMoreBalls()
+	{
+		StartLevelOne();
+		Assert.Equal(70, Digits("TargetTens", "TargetOnes"));
+		WinLevel();
+		Do("click GameOverCanvas/NextButton", "wait 0.5");
+		Assert.Equal(2, Digits("LevelTens", "LevelOnes"));
+		Assert.Single(Manager.balls);
+		WinLevel();
+		Do("click GameOverCanvas/NextButton", "wait 0.5");
+		Assert.Equal(3, Digits("LevelTens", "LevelOnes"));
+		Assert.Equal(69, Digits("TargetTens", "TargetOnes"));
+		Assert.Equal(2, Manager.balls.Count);
+		Assert.Empty(Walls.coverObjects);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void DebugControlsSetTheSpeedsSizeAndBallsAndInvincibilityKeepsTheLives()
+	{
+		bool debug = MCP.isDebug;
+		MCP.isDebug = true;
+		try
+		{
+			StartLevelOne();
+			Assert.Equal("WALL SPEED: 300.00", Object("WallSpeed/Label").GetComponent<Text>().text);
+			Object("WallSpeed/Slider").GetComponent<Slider>().value = 50;
+			Object("BallSize/Slider").GetComponent<Slider>().value = 6;
+			Object("BallSpeed/Slider").GetComponent<Slider>().value = 10;
+			Do("click AddBall", "click AddBall");
+			Assert.Equal("WALL SPEED: 500.00", Object("WallSpeed/Label").GetComponent<Text>().text);
+			Assert.Equal("BALL SIZE: 30.00", Object("BallSize/Label").GetComponent<Text>().text);
+			Assert.Equal("BALL SPEED: 100.00", Object("BallSpeed/Label").GetComponent<Text>().text);
+			Assert.Equal("BALLS: 3", Object("DebugControls/Balls").GetComponent<Text>().text);
+			Assert.Equal(new Vector2(30, 30), FirstBall.GetComponent<RectTransform>().sizeDelta);
+
+			Do("click Invincible");
+			BlockBall();
+			Assert.Empty(WallHalves);
+			Assert.Equal(3, Digits("LivesOnes"));
+		}
+		finally
+		{
+			MCP.isDebug = debug;
+		}
+	}
+
+	[Fact]
+	public void JezzballStartedAloneWaitsWithoutGameBase()
+	{
+		Assert.True(player.Start("Jezzball", true));
+		Do("wait 1");
+		Swipe(new Vector2(960, 500), new Vector2(0, 30));
+		Assert.Empty(WallHalves);
+		Assert.Null(GameBase.Instance);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+}
