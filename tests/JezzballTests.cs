@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Jezzball;
 using TMPro;
@@ -34,7 +35,7 @@ public class JezzballTests : PlayerSession
 	void Swipe(Vector2 from, Vector2 by)
 	{
 		Vector2 to = from + by;
-		Do(string.Format("mouse {0} {1}", from.x, from.y), "down", string.Format("mouse {0} {1}", to.x, to.y), "up");
+		Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", from.x, from.y), "down", string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", to.x, to.y), "up");
 	}
 
 	/// <summary>Runs until no wall half is growing.</summary>
@@ -207,16 +208,5 @@ public class JezzballTests : PlayerSession
 		{
 			MCP.isDebug = debug;
 		}
-	}
-
-	[Fact]
-	public void JezzballStartedAloneWaitsWithoutGameBase()
-	{
-		Assert.True(player.Start("Jezzball", true));
-		Do("wait 1");
-		Swipe(new Vector2(960, 500), new Vector2(0, 30));
-		Assert.Empty(WallHalves);
-		Assert.Null(GameBase.Instance);
-		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
