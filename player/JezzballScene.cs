@@ -47,12 +47,10 @@ public static partial class Scenes
 	[Scene("Jezzball")]
 	static void JezzballScene()
 	{
-		// The game takes the mouse position for a world position, as on its overlay canvas in play:
-		// the camera and the canvas sit at the screen's centre, so world units are screen pixels.
+		// The game takes the mouse position for a world position: its canvas is a screen overlay,
+		// whose world units are screen pixels, laid out at 1920x1080 and scaled to the window.
 		GameObject camera = MainCamera();
-		camera.transform.position = new Vector3(960, 540, -10);
-		GameObject canvas = CameraCanvas(camera.GetComponent<Camera>());
-		canvas.transform.position = new Vector3(960, 540, 0);
+		GameObject canvas = Make.Canvas("Canvas");
 		Transform c = canvas.transform;
 		var manager = camera.AddComponent<Jezzball.GameManager>();
 		manager.localCanvas = canvas.GetComponent<Canvas>();

@@ -193,6 +193,7 @@ public class GameBase : MonoBehaviour
 
 	public void Restart()
 	{
+		ChangeState(InternalState.Gameplay);
 		game.Restart();
 	}
 

@@ -9,8 +9,10 @@ using Xunit;
 /// <summary>Spike Ball (scene Jezzball) played through GameBase: walls, cover, lives and levels.</summary>
 public class JezzballTests : PlayerSession
 {
-	// The open pitch in screen pixels, which the scene makes world units.
-	static readonly Rect pitch = new Rect(160, 100, 1600, 800);
+	// The open pitch in screen pixels, which the scene makes world units: laid out for 1920x1080 and
+	// scaled to the window.
+	static float K { get { return Screen.width / 1920f; } }
+	static Rect pitch { get { return new Rect(160 * K, 100 * K, 1600 * K, 800 * K); } }
 
 	static GameManager Manager { get { return Camera.main.GetComponent<GameManager>(); } }
 	static WallController Walls { get { return UnityEngine.Object.FindObjectOfType<WallController>(); } }
@@ -109,15 +111,16 @@ public class JezzballTests : PlayerSession
 		StartLevelOne();
 		Assert.Null(Object("DebugControls"));
 		// The ball starts near the middle; the press is 300 pixels above it.
-		Swipe(new Vector2(960, 800), new Vector2(15, 0));
+		Vector2 press = pitch.center + new Vector2(0, 300 * K);
+		Swipe(press, new Vector2(15, 0));
 		Assert.Empty(WallHalves);
-		Swipe(new Vector2(960, 800), new Vector2(-30, 0));
+		Swipe(press, new Vector2(-30, 0));
 		Do("wait 0.5");
 		Assert.Equal(2, WallHalves.Length);
 		foreach (Wall w in WallHalves)
 		{
-			Assert.Equal(new Vector3(960, 800, 0), w.transform.position);
-			Assert.True(w.GetComponent<RectTransform>().sizeDelta.y > 100);
+			Assert.Equal((Vector3)press, w.transform.position);
+			Assert.True(w.GetComponent<RectTransform>().sizeDelta.y > 100 * K);
 		}
 		Assert.Equal(new[] { 90f, 270f }, WallHalves.Select(w => Mathf.Round(w.transform.localEulerAngles.z)).OrderBy(z => z));
 	}
@@ -128,20 +131,20 @@ public class JezzballTests : PlayerSession
 		StartLevelOne();
 		Assert.Equal(0, Digits("PercentTens", "PercentOnes"));
 		float ballX = FirstBall.transform.position.x;
-		float wallX = ballX > pitch.center.x ? ballX - 250 : ballX + 250;
-		Swipe(new Vector2(wallX, 500), new Vector2(0, 30));
+		float wallX = ballX > pitch.center.x ? ballX - 250 * K : ballX + 250 * K;
+		Swipe(new Vector2(wallX, pitch.center.y), new Vector2(0, 30));
 		WaitForWalls();
 
 		// The wall and the fill beside it, on the side away from the ball.
 		Assert.Equal(2, Walls.coverObjects.Count);
 		RectTransform fill = Walls.coverObjects[0];
 		Assert.True(Mathf.Sign(fill.position.x - wallX) != Mathf.Sign(FirstBall.transform.position.x - wallX));
-		Assert.True(fill.rect.width > 300);
+		Assert.True(fill.rect.width > 300 * K);
 		Assert.Equal((int)Walls.coverPercent, Digits("PercentTens", "PercentOnes"));
 		Assert.InRange(Walls.coverPercent, 20, 60);
 		// The two footballers on the closed side show, and no wall starts there.
 		Assert.Equal(2, Walls.footballerObjs.Count(f => f.activeSelf));
-		Swipe(new Vector2(fill.position.x, 500), new Vector2(0, 30));
+		Swipe(new Vector2(fill.position.x, pitch.center.y), new Vector2(0, 30));
 		Assert.Empty(WallHalves.Where(w => !w.animComplete));
 		Assert.Empty(EngineLoop.Exceptions);
 	}

@@ -562,7 +562,8 @@ namespace UnityEngine.UI
 		public float scaleFactor = 1;
 		public float referencePixelsPerUnit = 100;
 
-		/// <summary>Scales a root screen-overlay canvas to the screen, as the engine does each frame.</summary>
+		/// <summary>Places a root screen-overlay canvas at the screen's centre and scales it to the screen,
+		/// as the engine does each frame: its world units are then screen pixels.</summary>
 		void Update()
 		{
 			var canvas = GetComponent<Canvas>();
@@ -575,6 +576,7 @@ namespace UnityEngine.UI
 			}
 			canvas.scaleFactor = s;
 			transform.localScale = new Vector3(s, s, s);
+			transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		}
 		void OnEnable() { Update(); }
 	}
