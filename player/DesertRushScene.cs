@@ -25,6 +25,8 @@ public static partial class Scenes
 	static GameObject DesertPickup()
 	{
 		var pickup = new GameObject("Pickup");
+		// Its spawn rotation, which ResetPickup restores.
+		pickup.transform.localEulerAngles = new Vector3(-90, 0, 0);
 		pickup.AddComponent<BoxCollider>().isTrigger = true;
 		pickup.AddComponent<DesertGamePickupRotater>().rotationVectorScalar = new Vector3(0, 0, 2);
 		return pickup;
@@ -67,13 +69,10 @@ public static partial class Scenes
 		game.lanesParent = new GameObject("Lanes").transform;
 		game.desertFloor = new GameObject("DesertFloor").transform;
 		game.desertObjectsParent = new GameObject("DesertObjects").transform;
-		for (int i = 0; i < 2; i++)
-		{
-			var billboard = new GameObject("Billboard").AddComponent<DesertGameBillboard>();
-			billboard.transform.SetParent(game.desertObjectsParent, false);
-			billboard.transform.position = new Vector3(i == 0 ? -3 : 3, 0, 10);
-			billboard.gameManager = game;
-		}
+		var billboard = new GameObject("Billboard").AddComponent<DesertGameBillboard>();
+		billboard.transform.SetParent(game.desertObjectsParent, false);
+		billboard.transform.position = new Vector3(3, 0, 10);
+		billboard.gameManager = game;
 		game.cubePoolTrans = new GameObject("CubePool").transform;
 		game.pickupPoolTrans = new GameObject("PickupPool").transform;
 		game.levelCubePrefab = EngineLoop.CreatePrefab(() => DesertCube("StageCube", false, false)).transform;
@@ -91,7 +90,6 @@ public static partial class Scenes
 		player.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		var face = new GameObject("Face").AddComponent<SpriteRenderer>();
 		face.transform.SetParent(player.transform, false);
-		face.transform.localPosition = new Vector3(0, 0, -0.51f);
 		player.happySprite = Resources.Load<Sprite>("Games/DesertRush/Sprites/HappyFace");
 		player.unhappySprite = Resources.Load<Sprite>("Games/DesertRush/Sprites/UnhappyFace");
 		player.scaredSprite = Resources.Load<Sprite>("Games/DesertRush/Sprites/ScaredFace");
