@@ -47,17 +47,17 @@ public class JezzballTests : PlayerSession
 		Seconds(0.1f);
 	}
 
-	/// <summary>Starts a wall pair 45 pixels ahead of the ball, across its path.</summary>
+	/// <summary>Starts a wall pair ahead of the ball, across its path, where the ball meets it while it grows.</summary>
 	void BlockBall()
 	{
 		Vector2 at = Vector2.zero;
 		bool across = false;
-		Rect inner = new Rect(pitch.x + 40, pitch.y + 40, pitch.width - 80, pitch.height - 80);
+		Rect inner = new Rect(pitch.x + 40 * K, pitch.y + 40 * K, pitch.width - 80 * K, pitch.height - 80 * K);
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
 			Vector3 d = FirstBall.currentDir;
 			across = Mathf.Abs(d.x) > Mathf.Abs(d.y);
-			at = (Vector2)FirstBall.transform.position + (across ? new Vector2(Mathf.Sign(d.x), 0) : new Vector2(0, Mathf.Sign(d.y))) * 45;
+			at = (Vector2)FirstBall.transform.position + (across ? new Vector2(Mathf.Sign(d.x), 0) : new Vector2(0, Mathf.Sign(d.y))) * (Ball.speed * 0.8f + 20) * K;
 			return inner.Contains(at);
 		}, 10));
 		Swipe(at, across ? new Vector2(0, 30) : new Vector2(30, 0));
