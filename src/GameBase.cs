@@ -307,10 +307,10 @@ public class GameBase : MonoBehaviour
 		}
 	}
 
-	/// <summary>Hides the game-over page before the game starts again.</summary>
+	/// <summary>Hides the game-over page and shows the gameplay bar again before the game starts again.</summary>
 	public void CleanUpGameOver()
 	{
-		gameOverCanvas.SetActive(false);
+		ChangeState(InternalState.Gameplay);
 	}
 
 	// - - - - - - - - - - - - - - - - - - - - - - - - - - - - //

@@ -355,6 +355,8 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
 
         Debug.LogWarning("GAME OVER");
         gameIsOver = true;
+        // The shown score stops easing here, so it is set to the final score.
+        scoreUIText.text = "Score: " + score.ToString("F0");
 
         startButton.interactable = true;
         // Pans the camera target to the middle slab so the whole tower can be framed; with 7 slabs
@@ -373,7 +375,10 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
         // Waits for the camera pan before handing over to the game-over state.
         yield return new WaitForSeconds(2f);
 
-        GameBase.Instance.ChangeState(GameBase.InternalState.GameOver);
+        if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
+        {
+            GameBase.Instance.ChangeState(GameBase.InternalState.GameOver);
+        }
 
         uiHeightText.gameObject.SetActive(false);
     }
@@ -681,7 +686,11 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
 
         cameraFollow.SetOffset(new Vector3(5, 1.5f, 5));
         CreateNewSlab();
-        GameBase.Instance.StartTimer(false, 0f);
+
+        if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
+        {
+            GameBase.Instance.StartTimer(false, 0f);
+        }
     }
 
     public float GetTargetFOV()
@@ -739,14 +748,13 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
             currentSide = 0;
         }
 
-        // Each slab moves a little faster, with the move duration floored at 0.5 seconds. With 2 s
-        // start and 0.0075 change, the floor is reached after 200 slabs. The floor here is fixed
-        // at 0.5, not minMoveDuration.
+        // Each slab moves a little faster, with the move duration floored at minMoveDuration. With
+        // 2 s start, 0.0075 change and the 0.5 floor, the floor is reached after 200 slabs.
         moveDuration -= durationChange;
 
-        if (moveDuration <= 0.5f)
+        if (moveDuration <= minMoveDuration)
         {
-            moveDuration = 0.5f;
+            moveDuration = minMoveDuration;
         }
     }
 
@@ -1083,8 +1091,7 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
     public void SetBonusSize(float size)
     {
         Debug.Log("Bonus Size Changed: " + bonusSizeSlider.value.ToString());
-        // The bonus slider sets minMoveDuration, not accuracyBonusScale.
-        minMoveDuration = bonusSizeSlider.value;
+        accuracyBonusScale = bonusSizeSlider.value;
     }
 
     public void SetColorSteps(int steps)
