@@ -17,6 +17,8 @@ public abstract class EngineTest : IDisposable
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
 		Application.dataPath = Application.persistentDataPath;
 		EngineLoop.Reset();
+		// The same random numbers on every run, so a test sees the same play each time.
+		UnityEngine.Random.InitState(1);
 		// Each test is a new run of the app in this process: the singletons of the last run go, and
 		// the sound manager's flag that the last run ended (set when it was destroyed) is cleared.
 		SceneTransitionManager.DestroyInstance();
