@@ -17,7 +17,9 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
-		public static float smoothDeltaTime { get { return frameDelta; } }
+		/// <summary>Stand-in: the frame's scaled delta, unsmoothed; while time is stopped it keeps its last
+		/// value, as the engine's smoothing is not updated then.</summary>
+		public static float smoothDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
 		public static float fixedTime { get; internal set; }
@@ -35,6 +37,7 @@ namespace UnityEngine
 			frameCount++;
 			unscaledDeltaTime = dt;
 			frameDelta = dt * scale;
+			if (scale > 0) smoothDeltaTime = frameDelta;
 			time += frameDelta;
 			unscaledTime += dt;
 			realtimeSinceStartup += dt;
@@ -42,7 +45,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			frameDelta = 0; scale = 1; time = 0; unscaledTime = 0; realtimeSinceStartup = 0; unscaledDeltaTime = 0;
+			frameDelta = 0; smoothDeltaTime = 0; scale = 1; time = 0; unscaledTime = 0; realtimeSinceStartup = 0; unscaledDeltaTime = 0;
 			fixedDeltaTime = 0.02f; fixedTime = 0; frameCount = 0; inFixedStep = false; inEndOfFrame = false;
 		}
 	}
@@ -160,9 +163,10 @@ namespace UnityEngine
 			typed = nextTyped = "";
 			mousePosition = Vector3.zero;
 			MouseEvents.Reset();
+			EventSystems.UIHover.Reset();
 		}
 
-		internal static void SendMouseEvents() { MouseEvents.Send(); }
+		internal static void SendMouseEvents() { MouseEvents.Send(); EventSystems.UIHover.Send(); }
 	}
 
 	public enum KeyCode

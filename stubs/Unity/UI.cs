@@ -186,6 +186,43 @@ namespace UnityEngine.EventSystems
 				.Select(g => g.gameObject).Reverse().ToArray();
 		}
 	}
+
+	/// <summary>
+	/// Sends pointer enter and exit as the mouse moves, as the event system does: the topmost UI object
+	/// under the mouse and its parents are entered, and what the mouse has left is exited. An object
+	/// that a scripted click entered is exited when the mouse next moves.
+	/// </summary>
+	static class UIHover
+	{
+		static readonly List<GameObject> entered = new List<GameObject>();
+		static Vector3 last;
+
+		internal static void Reset() { entered.Clear(); last = Vector3.zero; }
+
+		internal static void Entered(GameObject go) { if (!entered.Contains(go)) entered.Add(go); }
+
+		internal static void Send()
+		{
+			if (Input.mousePosition == last) return;
+			last = Input.mousePosition;
+			var data = new PointerEventData(EventSystem.current) { position = last };
+			var now = new List<GameObject>();
+			GameObject top = UIPointer.Under(last).FirstOrDefault();
+			for (Transform t = top != null ? top.transform : null; t != null; t = t.parent) now.Add(t.gameObject);
+			foreach (GameObject go in entered.ToArray())
+			{
+				if (now.Contains(go)) continue;
+				entered.Remove(go);
+				if (go != null && go.activeInHierarchy) foreach (IPointerExitHandler h in go.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+			}
+			foreach (GameObject go in now)
+			{
+				if (entered.Contains(go)) continue;
+				entered.Add(go);
+				foreach (IPointerEnterHandler h in go.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+			}
+		}
+	}
 }
 
 namespace UnityEngine
@@ -206,6 +243,7 @@ namespace UnityEngine
 			var data = new PointerEventData(EventSystem.current) { position = go.transform is RectTransform ? UIPointer.ScreenRect((RectTransform)go.transform).center : (Vector2)Input.mousePosition, clickCount = 1, pointerPress = go };
 			bool any = false;
 			foreach (IPointerEnterHandler h in go.GetComponents<IPointerEnterHandler>()) { h.OnPointerEnter(data); }
+			UIHover.Entered(go);
 			foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); any = true; }
 			foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) { h.OnPointerUp(data); any = true; }
 			foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) { h.OnPointerClick(data); any = true; }
@@ -413,7 +451,7 @@ namespace UnityEngine.UI
 		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
 	}
 
-	public class Slider : Selectable
+	public class Slider : Selectable, IPointerDownHandler, IDragHandler
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
@@ -425,7 +463,7 @@ namespace UnityEngine.UI
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
 		public float value { get { return m_Value; } set { Set(value, true); } }
-		public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
+		public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
 		public void SetValueWithoutNotify(float v) { Set(v, false); }
 		void Set(float v, bool notify)
 		{
@@ -435,6 +473,17 @@ namespace UnityEngine.UI
 			m_Value = v;
 			if (notify) onValueChanged.Invoke(v);
 		}
+
+		/// <summary>A press or a drag sets the value from where the pointer is along the slider.</summary>
+		public virtual void OnPointerDown(PointerEventData eventData)
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			Rect r = EngineLoop.ScreenRect((RectTransform)transform);
+			bool vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
+			float t = vertical ? Mathf.InverseLerp(r.yMin, r.yMax, eventData.position.y) : Mathf.InverseLerp(r.xMin, r.xMax, eventData.position.x);
+			normalizedValue = direction == Direction.RightToLeft || direction == Direction.TopToBottom ? 1 - t : t;
+		}
+		public virtual void OnDrag(PointerEventData eventData) { OnPointerDown(eventData); }
 	}
 
 	public class Scrollbar : Selectable
