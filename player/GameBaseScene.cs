@@ -33,6 +33,16 @@ public static partial class Scenes
 		return button.gameObject;
 	}
 
+	/// <summary>A button of the in-game side menu, with the colours it shows while the menu is closed, open and hovered.</summary>
+	static void GizmoButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick, string label, float y)
+	{
+		var look = Make.Button(name, parent, onClick, label, 0, y, 300).gameObject.AddComponent<ChangeButtonTextColorManual>();
+		look.bgHoverColor = new Color(0.114f, 0.431f, 0.702f);
+		look.bgDisabledColor = new Color(1f, 1f, 1f, 0.25f);
+		look.fgNormalColor = new Color(0.251f, 0.251f, 0.251f);
+		look.fgDisabledColor = new Color(0.251f, 0.251f, 0.251f, 0.25f);
+	}
+
 	[Scene("GameBase")]
 	static void GameBaseScene()
 	{
@@ -83,6 +93,10 @@ public static partial class Scenes
 		var gizmo = Make.Panel("SideMenu", menuCanvas.transform, -700, 0, 400, 800).AddComponent<GameGizmoMenu>();
 		gizmo.clickBlocker = blocker.transform;
 		gizmo.versionTextObj = Make.Text("Version", gizmo.transform, "", 0, -350);
+		GizmoButton("SettingsButton", gizmo.transform, gizmo.OnSettingsButtonPress, "Settings", 250);
+		GizmoButton("ContactButton", gizmo.transform, gizmo.OnSupportButtonPress, "Contact", 150);
+		GizmoButton("SupportButton", gizmo.transform, gizmo.OpenSupportLink, "Support", 50);
+		GizmoButton("LogoutButton", gizmo.transform, gizmo.OnLogoutButtonPress, "Log out", -50);
 		Make.Button("SideMenuButton", menuCanvas.transform, gizmo.ToggleSideGizmo, "Menu", -880, 480, 120, 60);
 	}
 }

@@ -63,6 +63,7 @@ public static partial class Scenes
 		var splash = canvas.AddComponent<Splash_Screen>();
 		splash.localCanvas = canvas;
 		splash.logoImage = Make.Image("Logo", canvas.transform, 0, 0, 600, 300);
+		splash.logoImage.gameObject.AddComponent<BuildSpriteSwapper>().m_asMapper = EditionSprites("GUI/Logos/logo");
 		splash.levelToLoad = "Login_Screen";
 		splash.fadeInDuration = 1f;
 		splash.holdDuration = 1f;
@@ -95,7 +96,14 @@ public static partial class Scenes
 		login.usernameIcon = (RectTransform)Make.Image("UsernameIcon", c, -240, 100, 40, 40).transform;
 		login.passwordInputObj = Make.InputField("PasswordInput", c, 0, 20, true);
 		login.passwordIcon = (RectTransform)Make.Image("PasswordIcon", c, -240, 20, 40, 40).transform;
+		login.usernameInputObj.gameObject.AddComponent<BuildSpriteSwapper_Input>().m_asMapper = EditionSprites("GUI/Inputs/inputHighlight");
+		login.passwordInputObj.gameObject.AddComponent<BuildSpriteSwapper_Input>().m_asMapper = EditionSprites("GUI/Inputs/inputHighlight");
 		login.rememberMeObj = Make.Toggle("RememberMe", c, -180, -50);
+		login.rememberMeObj.gameObject.AddComponent<ChangeToggleColor>().m_asMapper = new[]
+		{
+			new ToggleColorTypeMapper(EBuildID.ZP3050W, ZingUpUtility.ColorType.White, ZingUpUtility.ColorType.GreyDark, ZingUpUtility.ColorType.GreyDark, ZingUpUtility.ColorType.White, 1f, 1f, 1f, 0.25f),
+			new ToggleColorTypeMapper(EBuildID.ZP30Y, ZingUpUtility.ColorType.GreyDark, ZingUpUtility.ColorType.White, ZingUpUtility.ColorType.White, ZingUpUtility.ColorType.GreyDark, 1f, 1f, 1f, 0.25f)
+		};
 		login.rememberMeObj.onValueChanged.AddListener(on => login.OnRememberMeClicked());
 		login.loginButton = Make.Button("LoginButton", c, () => login.LoginClicked(true), "Log in", 0, -130);
 		Make.Button("ForgotPasswordButton", c, login.ResetPassword, "Forgot password", 0, -210, 300);
@@ -116,7 +124,7 @@ public static partial class Scenes
 
 		login.purchacePopupObj = Make.Panel("PurchasePopup", c, 0, 0, 800, 500, false);
 		Make.Text("Description", login.purchacePopupObj.transform, "Your course has not started yet.", 0, 60, 700);
-		Make.Button("DismissButton", login.purchacePopupObj.transform, null, "OK", 0, -180);
+		Make.Button("DismissButton", login.purchacePopupObj.transform, null, "", 0, -180).transform.Find("Text").gameObject.AddComponent<StringLocalizer>().stringID = "login_popup_button01";
 
 		login.loggingInPopupObj = Make.Panel("LoggingInPopup", c, 0, 0, 600, 200, false);
 		Make.Text("Text", login.loggingInPopupObj.transform, "Logging in...");
@@ -189,9 +197,36 @@ public static partial class Scenes
 	{
 		GameObject tile = Make.Panel("GameButton", null, 0, 0, 300, 400);
 		Button icon = Make.Button("Icon", tile.transform, null, null, 0, 60, 260, 260);
-		Make.Text("GameNameText", tile.transform, "", 0, -100, 280);
+		var font = Make.Text("GameNameText", tile.transform, "", 0, -100, 280).gameObject.AddComponent<BuildFontSwapper>();
+		font.m_asMapper = new FontTypeMapper[5];
+		for (int i = 0; i < 5; i++)
+		{
+			font.m_asMapper[i] = new FontTypeMapper((EBuildID)i, null, Resources.Load<TMP_FontAsset>("Fonts/Edition" + (i + 1) + "TMP"), 1f, i < 3 ? FontStyles.Normal : FontStyles.Bold, 0);
+		}
+		font.gameObject.AddComponent<BuildOutlineSwapper>().m_asMapper = new[]
+		{
+			new OutlineMapper(EBuildID.ZP30Y, ZingUpUtility.ColorType.GreyDark, 1f, 0.2f),
+			new OutlineMapper(EBuildID.ZP30J, ZingUpUtility.ColorType.GreyDark, 1f, 0.3f)
+		};
 		Make.Button("PlayButton", tile.transform, null, "Play", 0, -160);
 		return tile;
+	}
+
+	/// <summary>A sprite for each of the five editions, from the path with the edition's number after it.</summary>
+	static SpriteMapper[] EditionSprites(string path)
+	{
+		var map = new SpriteMapper[5];
+		for (int i = 0; i < 5; i++)
+		{
+			map[i] = new SpriteMapper((EBuildID)i, Resources.Load<Sprite>(path + (i + 1)));
+		}
+		return map;
+	}
+
+	/// <summary>A side-menu button: while the menu is open, a press on it does not close the menu.</summary>
+	static void SideGizmoButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick, string label, float x, float y, float w = 200)
+	{
+		Make.Button(name, parent, onClick, label, x, y, w).gameObject.AddComponent<ButtonHighlightCheck>().eventTriggerName = "SideGizmo";
 	}
 
 	[Scene("Games_Screen")]
@@ -199,6 +234,16 @@ public static partial class Scenes
 	{
 		GameObject canvas = Make.Canvas("Canvas");
 		Transform c = canvas.transform;
+		// The side menu slides the whole canvas aside with its animator.
+		canvas.AddComponent<Animator>();
+		Make.Image("Background", c, 0, 0, 1920, 1080).gameObject.AddComponent<BuildColorSwapperManual>().m_asMapper = new[]
+		{
+			new ColorMapperRGB(EBuildID.ZP3050W, new Color(0.114f, 0.431f, 0.702f)),
+			new ColorMapperRGB(EBuildID.BUSINESS, new Color(0.2f, 0.24f, 0.31f)),
+			new ColorMapperRGB(EBuildID.SPORT, new Color(0.298f, 0.686f, 0.314f)),
+			new ColorMapperRGB(EBuildID.ZP30Y, new Color(0.835f, 0.361f, 0.067f)),
+			new ColorMapperRGB(EBuildID.ZP30J, new Color(0.61f, 0.35f, 0.71f))
+		};
 		var menu = new GameObject("GamesScreen").AddComponent<GamesScreen>();
 		menu.localCanvas = canvas;
 		menu.gameDisplay = Make.Panel("GameDisplay", c, 0, 0, 1600, 600);
@@ -215,5 +260,54 @@ public static partial class Scenes
 			return pip.gameObject;
 		}).transform;
 		menu.gameButtonPrefab = EngineLoop.CreatePrefab(GameButtonPrefab).transform;
+		Make.Button("AppInfoButton", c, () => menu.ToggleAppInfoPanel(true), "Info", 850, -480, 120, 60).gameObject.AddComponent<DebugOnly>();
+		Make.Button("CloseButton", menu.debugAppInfoPanel.transform, () => menu.ToggleAppInfoPanel(false), "Close", 0, -150);
+
+		GameObject top = Make.Panel("TopButtons", c, 0, 480, 600, 80);
+		var topButtons = top.AddComponent<TopButtons>();
+		Make.Button("GamesButton", top.transform, topButtons.OnGamesButtonPressed, "Games", -150, 0);
+		Make.Button("WebsiteButton", top.transform, topButtons.OpenWebsite, "Website", 150, 0);
+		Make.Button("CompanionAppButton", c, OpenAppUtility.OpenZPTabletApp, "Get the app", 500, 480, 240, 60);
+		Button share = Make.Button("ShareButton", c, null, "Share", 780, 480);
+		share.onClick.AddListener(share.gameObject.AddComponent<ShareCommitment>().ShareWeeklyCommitment);
+
+		// Back follows the history of menu screens; editions 1 and 2 show the label beside the icon.
+		Button back = Make.Button("BackButton", c, null, null, -700, 480, 120, 60);
+		back.onClick.AddListener(back.gameObject.AddComponent<Back>().BackButton);
+		Make.Text("BackText", Make.Image("Icon", back.transform, 0, 0, 60, 60).transform, "Back", 60, 0, 100);
+		back.gameObject.AddComponent<BuildPositionOffset>().m_asMapper = new[]
+		{
+			new PositionOffset(EBuildID.ZP3050W, new Vector3(-680, 480, 0)),
+			new PositionOffset(EBuildID.BUSINESS, new Vector3(-680, 480, 0))
+		};
+
+		GameObject message = Make.Panel("ServerMessage", c, 0, 360, 1000, 120);
+		message.AddComponent<ServerMessage>();
+		GameObject messagePanel = Make.Image("ServerMessagePanel", message.transform, 0, 0, 1000, 120).gameObject;
+		messagePanel.SetActive(false);
+		messagePanel.AddComponent<BuildColorSwapper>().m_asMapper = new[]
+		{
+			new ColorTypeMapper(EBuildID.ZP3050W, ZingUpUtility.ColorType.GreyDark, 0.8f),
+			new ColorTypeMapper(EBuildID.ZP30J, ZingUpUtility.ColorType.White, 0.9f)
+		};
+		Make.Text("Server Message", messagePanel.transform, "", 0, 10, 900, 80).gameObject.AddComponent<BuildTextColorSwapper>().m_asMapper = new[]
+		{
+			new ColorTypeMapper(EBuildID.ZP3050W, ZingUpUtility.ColorType.White, 1f),
+			new ColorTypeMapper(EBuildID.ZP30J, ZingUpUtility.ColorType.GreyDark, 1f)
+		};
+		var closeMessage = messagePanel.AddComponent<GoToScene>();
+		Make.Button("CloseButton", messagePanel.transform, closeMessage.DisableThisObject, "X", 460, 30, 60, 60);
+
+		GameObject side = Make.Panel("SideGizmo", c, -640, 0, 240, 600);
+		var gizmo = side.AddComponent<SideGizmo>();
+		gizmo.localCanvas = canvas;
+		gizmo.versionTextObj = Make.Text("Version", side.transform, "", 0, -260, 240);
+		SideGizmoButton("SettingsButton", side.transform, gizmo.OnSoundButtonPress, "Settings", 0, 200);
+		SideGizmoButton("ContactButton", side.transform, gizmo.OnContactButtonPress, "Contact", 0, 100);
+		SideGizmoButton("LogoutButton", side.transform, gizmo.OnLogoutButtonPress, "Log out", 0, 0);
+		SideGizmoButton("QuitButton", side.transform, gizmo.ExitApp, "Quit", 0, -100);
+		SideGizmoButton("MenuButton", c, gizmo.MoveSideGizmo, "Menu", -880, 480, 120);
+
+		new GameObject("Idle").AddComponent<Idle>();
 	}
 }
