@@ -7,14 +7,6 @@ using Xunit;
 /// <summary>DesertRush: the cube rolled through the gaps of the walls, from the menu and started alone.</summary>
 public class DesertRushTests : PlayerSession
 {
-	readonly bool debug = MCP.isDebug;
-
-	public override void Dispose()
-	{
-		MCP.isDebug = debug;
-		base.Dispose();
-	}
-
 	static DesertGame Game { get { return Camera.main.GetComponent<DesertGame>(); } }
 
 	static string Cell(Transform t) { return Game.GetCoordIndexX(t.position.x) + "," + Game.GetCoordIndexY(t.position.y); }

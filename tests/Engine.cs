@@ -19,9 +19,11 @@ public abstract class EngineTest : IDisposable
 		EngineLoop.Reset();
 		// The same random numbers on every run, so a test sees the same play each time.
 		UnityEngine.Random.InitState(1);
-		// Each test is a new run of the app in this process: the singletons of the last run go, and
-		// the sound manager's flag that the last run ended (set when it was destroyed) is cleared.
+		// Each test is a new run of the app in this process: the singletons of the last run go, the
+		// debug tools are off, and the sound manager's flag that the last run ended (set when it was
+		// destroyed) is cleared.
 		SceneTransitionManager.DestroyInstance();
+		MCP.isDebug = false;
 		typeof(SoundManager).GetField("isQuitting", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
 	}
 

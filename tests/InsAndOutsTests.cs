@@ -10,11 +10,8 @@ public class InsAndOutsTests : PlayerSession
 {
 	// Level 1 (3x2): "in" fruit on tiles (0,0) and (1,0), "out" fruit on (2,0) and (1,1).
 	static readonly string[] levelOneLoop = { "0,0", "1,0", "2,0", "2,1", "1,1", "0,1", "0,0" };
-	readonly bool debugBefore = MCP.isDebug;
-
 	public override void Dispose()
 	{
-		MCP.isDebug = debugBefore;
 		// The game's flags are static: they would carry into the next run in this process.
 		InsAndOutsGameManager.paused = InsAndOutsGameManager.editorMode = InsAndOutsGameManager.levelComplete = InsAndOutsGameManager.mouseDown = false;
 		base.Dispose();

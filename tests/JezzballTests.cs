@@ -186,30 +186,22 @@ public class JezzballTests : PlayerSession
 	[Fact]
 	public void DebugControlsSetTheSpeedsSizeAndBallsAndInvincibilityKeepsTheLives()
 	{
-		bool debug = MCP.isDebug;
 		MCP.isDebug = true;
-		try
-		{
-			StartLevelOne();
-			Assert.Equal("WALL SPEED: 300.00", Object("WallSpeed/Label").GetComponent<Text>().text);
-			Object("WallSpeed/Slider").GetComponent<Slider>().value = 50;
-			Object("BallSize/Slider").GetComponent<Slider>().value = 6;
-			Object("BallSpeed/Slider").GetComponent<Slider>().value = 10;
-			Do("click AddBall", "click AddBall");
-			Assert.Equal("WALL SPEED: 500.00", Object("WallSpeed/Label").GetComponent<Text>().text);
-			Assert.Equal("BALL SIZE: 30.00", Object("BallSize/Label").GetComponent<Text>().text);
-			Assert.Equal("BALL SPEED: 100.00", Object("BallSpeed/Label").GetComponent<Text>().text);
-			Assert.Equal("BALLS: 3", Object("DebugControls/Balls").GetComponent<Text>().text);
-			Assert.Equal(new Vector2(30, 30), FirstBall.GetComponent<RectTransform>().sizeDelta);
+		StartLevelOne();
+		Assert.Equal("WALL SPEED: 300.00", Object("WallSpeed/Label").GetComponent<Text>().text);
+		Object("WallSpeed/Slider").GetComponent<Slider>().value = 50;
+		Object("BallSize/Slider").GetComponent<Slider>().value = 6;
+		Object("BallSpeed/Slider").GetComponent<Slider>().value = 10;
+		Do("click AddBall", "click AddBall");
+		Assert.Equal("WALL SPEED: 500.00", Object("WallSpeed/Label").GetComponent<Text>().text);
+		Assert.Equal("BALL SIZE: 30.00", Object("BallSize/Label").GetComponent<Text>().text);
+		Assert.Equal("BALL SPEED: 100.00", Object("BallSpeed/Label").GetComponent<Text>().text);
+		Assert.Equal("BALLS: 3", Object("DebugControls/Balls").GetComponent<Text>().text);
+		Assert.Equal(new Vector2(30, 30), FirstBall.GetComponent<RectTransform>().sizeDelta);
 
-			Do("click Invincible");
-			BlockBall();
-			Assert.Empty(WallHalves);
-			Assert.Equal(3, Digits("LivesOnes"));
-		}
-		finally
-		{
-			MCP.isDebug = debug;
-		}
+		Do("click Invincible");
+		BlockBall();
+		Assert.Empty(WallHalves);
+		Assert.Equal(3, Digits("LivesOnes"));
 	}
 }

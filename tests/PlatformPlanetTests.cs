@@ -7,14 +7,6 @@ using Xunit;
 /// <summary>PlatformPlanet: building the stack, cutting, snapping and the bonus, UFOs, the end and the developer panel.</summary>
 public class PlatformPlanetTests : PlayerSession
 {
-	readonly bool debugBefore = MCP.isDebug;
-
-	public override void Dispose()
-	{
-		MCP.isDebug = debugBefore;
-		base.Dispose();
-	}
-
 	static PlatformPlanetGameManager Manager() { return Camera.main.GetComponent<PlatformPlanetGameManager>(); }
 
 	/// <summary>A slab of the stack, counted from the top: 1 is the one sliding.</summary>
