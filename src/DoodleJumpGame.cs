@@ -240,8 +240,8 @@ public class DoodleJumpGame : MonoBehaviour, IGame
 				startSpotForPlayer.transform.localPosition.z
 			);
 
-		//Freeze movings in the x axis after start settings
-		player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX;
+		//Keep the player upright after start settings
+		player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
 
 		//Show tutorial at the start
 		tutorialSystem.SetupTutorialSigns(true);
@@ -940,7 +940,7 @@ public class DoodleJumpGame : MonoBehaviour, IGame
 		else
 		{
 			//Save physic parameters when game is to be unpaused, and restore appropriately
-			player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX;
+			player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
 			player.GetComponent<Rigidbody2D>().velocity = rigidbodyVelocityForPause;
 
 			//Unpause particles
@@ -981,7 +981,7 @@ public class DoodleJumpGame : MonoBehaviour, IGame
 		else
 		{
 			//Restore physic parameters when game is to be unpaused
-			player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX;
+			player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
 
 			//Unpause particles
 			foreach(Transform pe in particleEffects)
@@ -1116,7 +1116,7 @@ public class DoodleJumpGame : MonoBehaviour, IGame
 		}
 
 		//Reset child collider
-		platformToBeReset.GetComponentInChildren<BoxCollider2D>().enabled = true;
+		platformToBeReset.GetComponentInChildren<BoxCollider2D>(true).enabled = true;
 	}
 
 	public void ResetBullet(Transform bulletToBeReset)
