@@ -173,6 +173,8 @@ public static partial class Scenes
 		tutorial.gameManager = game;
 		tutorial.desktopSigns = new[] { Make.Text("MoveSign", u, "A / D or the arrow keys to move", -500, -200, 500).transform, Make.Text("ShootSign", u, "Click or Space to shoot", 500, -200, 500).transform };
 		tutorial.mobileSigns = new[] { Make.Text("TiltSign", u, "Tilt to move, tap to shoot", 0, -200, 500).transform };
+		foreach (Transform sign in tutorial.desktopSigns) sign.gameObject.SetActive(false);
+		tutorial.mobileSigns[0].gameObject.SetActive(false);
 		game.monsterArrows = new Transform[3];
 		for (int i = 0; i < 3; i++)
 		{

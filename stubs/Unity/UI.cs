@@ -739,8 +739,26 @@ namespace TMPro
 		public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
 		public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 		public void RefreshShownValue() { if (captionText != null) captionText.text = m_Value < options.Count ? options[m_Value].text : ""; }
-		public void Show() { }
-		public void Hide() { }
+		/// <summary>Opens the list as the engine does: a child "Dropdown List" with a toggle "Item N: text"
+		/// for each option; clicking one chooses it and closes the list.</summary>
+		public void Show()
+		{
+			if (transform.Find("Dropdown List") != null) return;
+			var list = new UnityEngine.GameObject("Dropdown List", typeof(UnityEngine.RectTransform));
+			list.transform.SetParent(transform, false);
+			for (int i = 0; i < options.Count; i++)
+			{
+				int index = i;
+				var item = new UnityEngine.GameObject("Item " + i + ": " + options[i].text, typeof(UnityEngine.RectTransform));
+				item.transform.SetParent(list.transform, false);
+				item.transform.localPosition = new UnityEngine.Vector3(0, -40 * (i + 1), 0);
+				((UnityEngine.RectTransform)item.transform).sizeDelta = ((UnityEngine.RectTransform)transform).sizeDelta;
+				var toggle = item.AddComponent<Toggle>();
+				toggle.SetIsOnWithoutNotify(i == m_Value);
+				toggle.onValueChanged.AddListener(on => { value = index; Hide(); });
+			}
+		}
+		public void Hide() { UnityEngine.Transform list = transform.Find("Dropdown List"); if (list != null) UnityEngine.Object.Destroy(list.gameObject); }
 		public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
 	}
 }
