@@ -23,11 +23,17 @@ public class MountBounceTests : PlayerSession
 		if (clear) Clear();
 	}
 
+	/// <summary>Takes every platform away, as the destroyer below the screen does.</summary>
+	void TakePlatforms()
+	{
+		foreach (Transform t in game.GetUsedPlatforms()) game.ResetPlatform(t);
+	}
+
 	/// <summary>Takes every platform away but one out of reach at the side: a run ends when no
 	/// platform is near.</summary>
 	void Clear()
 	{
-		foreach (Transform t in game.GetUsedPlatforms()) game.ResetPlatform(t);
+		TakePlatforms();
 		Lay(PlatformType.NORMAL, -600, 0);
 	}
 
@@ -53,6 +59,14 @@ public class MountBounceTests : PlayerSession
 		return top;
 	}
 
+	/// <summary>The settings that the debug panel names, in its order.</summary>
+	float[] Settings()
+	{
+		return new float[] { game.GetSideMovementForceDesktop(), game.GetSideMovementForceMobile(), game.GetAccelerometerDeadZone(),
+			game.GetMinNumberPlatformsInSegment(), game.GetMaxNumberPlatformsInSegment(), game.GetMinNumberAdditionalBrokenPlatformsInSegment(),
+			game.GetMaxNumberAdditionalBrokenPlatformsInSegment(), game.GetScoreOffset(), game.GetMobileMovementLogicType() };
+	}
+
 	public override void Dispose()
 	{
 		MCP.isDebug = false;
@@ -71,11 +85,10 @@ public class MountBounceTests : PlayerSession
 		Do("wait 4");
 		Assert.True(game.started);
 		Assert.Equal(GameBase.InternalState.Gameplay, GameBase.Instance.GetCurrentState());
-		int score = game.GetPoints();
-		Assert.True(score > 0);
+		Assert.True(game.GetPoints() > 0);
 		Assert.Null(Object("GameEventSystem"));
 
-		foreach (Transform t in game.GetUsedPlatforms()) game.ResetPlatform(t);
+		TakePlatforms();
 		Assert.True(EngineLoop.RunUntil(() => GameBase.Instance.GetCurrentState() == GameBase.InternalState.GameOver, 3));
 		Assert.Equal(game.GetPoints().ToString(), Object("GameOverCanvas/Score").GetComponent<TextMeshProUGUI>().text);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -86,7 +99,7 @@ public class MountBounceTests : PlayerSession
 	{
 		Start(true);
 		Ladder();
-		float highest = 0, lowest = 0;
+		float highest = 0;
 		bool fell = false, rose = false;
 		EngineLoop.RunUntil(() =>
 		{
@@ -235,9 +248,8 @@ public class MountBounceTests : PlayerSession
 		Start(true);
 		Ladder();
 		Do("wait 3");
-		int score = game.GetPoints();
-		Assert.True(score > 100);
-		foreach (Transform t in game.GetUsedPlatforms()) game.ResetPlatform(t);
+		Assert.True(game.GetPoints() > 100);
+		TakePlatforms();
 		Do("wait 1");
 		Assert.True(game.GameDeathTriggered());
 		Assert.True(Object("UICanvas/GameOver").activeSelf);
@@ -259,15 +271,11 @@ public class MountBounceTests : PlayerSession
 		Do("type DesktopMovementField 12", "type MobileMovementField 300", "type AccelerometerDeadzoneField 0.5", "type MinPlatformsField 4",
 			"type MaxPlatformsField 6", "type MinBrokenPlatformsField 1", "type MaxBrokenPlatformsField 2", "type PointsOffsetField 1000",
 			"click MobileMovementLogicButton");
-		Assert.Equal(new float[] { 12, 300, 0.5f, 4, 6, 1, 2, 1000, 0 }, new float[] { game.GetSideMovementForceDesktop(), game.GetSideMovementForceMobile(), game.GetAccelerometerDeadZone(),
-			game.GetMinNumberPlatformsInSegment(), game.GetMaxNumberPlatformsInSegment(), game.GetMinNumberAdditionalBrokenPlatformsInSegment(),
-			game.GetMaxNumberAdditionalBrokenPlatformsInSegment(), game.GetScoreOffset(), game.GetMobileMovementLogicType() });
+		Assert.Equal(new float[] { 12, 300, 0.5f, 4, 6, 1, 2, 1000, 0 }, Settings());
 		Do("type DesktopMovementField fast");
 		Assert.Equal(6, game.GetSideMovementForceDesktop());
 		Do("click MinBrokenPlatformsReset", "click MaxBrokenPlatformsReset", "click ResetAllButton");
-		Assert.Equal(new float[] { 6, 450, 0.015f, 8, 10, 3, 5, 0, 1 }, new float[] { game.GetSideMovementForceDesktop(), game.GetSideMovementForceMobile(), game.GetAccelerometerDeadZone(),
-			game.GetMinNumberPlatformsInSegment(), game.GetMaxNumberPlatformsInSegment(), game.GetMinNumberAdditionalBrokenPlatformsInSegment(),
-			game.GetMaxNumberAdditionalBrokenPlatformsInSegment(), game.GetScoreOffset(), game.GetMobileMovementLogicType() });
+		Assert.Equal(new float[] { 6, 450, 0.015f, 8, 10, 3, 5, 0, 1 }, Settings());
 
 		Do("click AddRocketButton", "click AddShieldButton", "click EnemyDropdown", "click Item 4: Bird", "click AddEnemyButton");
 		Assert.Contains(game.GetUsedPlatforms(), p => p.Find("Rocket") != null);
