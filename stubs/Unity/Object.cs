@@ -135,10 +135,23 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			if (type == typeof(RectTransform) && !(transform is RectTransform)) return ToRectTransform();
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			EngineLoop.ComponentAdded(c);
 			return c;
+		}
+
+		/// <summary>A RectTransform added to an object takes the place of its Transform, as in the engine.</summary>
+		RectTransform ToRectTransform()
+		{
+			Transform old = transform;
+			var rt = new RectTransform { go = this, parentT = old.parentT, localPos = old.localPos, localRot = old.localRot, localScl = old.localScl };
+			rt.children.AddRange(old.children);
+			foreach (Transform c in rt.children) c.parentT = rt;
+			if (old.parentT != null) old.parentT.children[old.parentT.children.IndexOf(old)] = rt;
+			components[0] = rt;
+			return rt;
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -261,7 +274,11 @@ namespace UnityEngine
 			{
 				case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
 				case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
-				case PrimitiveType.Plane: case PrimitiveType.Quad: go.AddComponent<MeshCollider>(); break;
+				case PrimitiveType.Plane: case PrimitiveType.Quad:
+					// A quad is flat, 1 by 1 facing the camera; a plane is 10 by 10, lying flat.
+					go.GetComponent<MeshFilter>().mesh.bounds = new Bounds(Vector3.zero, type == PrimitiveType.Quad ? new Vector3(1, 1, 0) : new Vector3(10, 0, 10));
+					go.AddComponent<MeshCollider>();
+					break;
 				default: go.AddComponent<BoxCollider>(); break;
 			}
 			return go;
