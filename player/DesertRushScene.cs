@@ -48,7 +48,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>A tuning field of the debug panel, set on end of edit, with its reset button.</summary>
-	static TMP_InputField DesertDebugField(string name, Transform parent, float y, UnityAction change, UnityAction reset)
+	static TMP_InputField DebugField(string name, Transform parent, float y, UnityAction change, UnityAction reset)
 	{
 		TMP_InputField field = Make.InputField(name, parent, -60, y);
 		field.onEndEdit.AddListener(s => change());
@@ -130,12 +130,12 @@ public static partial class Scenes
 		debug.currentPositionText = Make.Text("CurrentPositionText", debugCanvas.transform, "", -750, 320, 300);
 		Transform p = Make.Panel("DebugPanel", debugCanvas.transform, 0, 0, 1400, 900, false).transform;
 		debug.debugPanel = p;
-		debug.playerRotateTimeField = DesertDebugField("PlayerRotateTime", p, 400, debug.ChangePlayerRotateTime, debug.ResetPlayerRotateTime);
-		debug.startWallSpeedField = DesertDebugField("StartWallSpeed", p, 320, debug.ChangeStartWallSpeed, debug.ResetStartWallSpeed);
-		debug.maxWallSpeedField = DesertDebugField("MaxWallSpeed", p, 240, debug.ChangeMaxWallSpeed, debug.ResetMaxWallSpeed);
-		debug.pointsField = DesertDebugField("Points", p, 160, debug.ChangePoints, debug.ResetPoints);
-		debug.minStepsFromHoleField = DesertDebugField("MinStepsFromHole", p, 80, debug.ChangeMinStepsFromHole, debug.ResetMinStepsFromHole);
-		debug.maxStepsFromHoleField = DesertDebugField("MaxStepsFromHole", p, 0, debug.ChangeMaxStepsFromHole, debug.ResetMaxStepsFromHole);
+		debug.playerRotateTimeField = DebugField("PlayerRotateTime", p, 400, debug.ChangePlayerRotateTime, debug.ResetPlayerRotateTime);
+		debug.startWallSpeedField = DebugField("StartWallSpeed", p, 320, debug.ChangeStartWallSpeed, debug.ResetStartWallSpeed);
+		debug.maxWallSpeedField = DebugField("MaxWallSpeed", p, 240, debug.ChangeMaxWallSpeed, debug.ResetMaxWallSpeed);
+		debug.pointsField = DebugField("Points", p, 160, debug.ChangePoints, debug.ResetPoints);
+		debug.minStepsFromHoleField = DebugField("MinStepsFromHole", p, 80, debug.ChangeMinStepsFromHole, debug.ResetMinStepsFromHole);
+		debug.maxStepsFromHoleField = DebugField("MaxStepsFromHole", p, 0, debug.ChangeMaxStepsFromHole, debug.ResetMaxStepsFromHole);
 		debug.forceStageDropdown = Make.Add<TMP_Dropdown>("ForceStageDropdown", p, -60, -80, 400, 60);
 		debug.forceStageDropdown.captionText = Make.Text("Label", debug.forceStageDropdown.transform, "", 0, 0, 380, 50);
 		debug.forceStageDropdown.onValueChanged.AddListener(v => debug.ChangeForceStageSelection());

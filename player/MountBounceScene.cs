@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -53,15 +52,6 @@ public static partial class Scenes
 		enemy.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
 		enemy.gameObject.AddComponent<DoodleJumpEnemy>();
 		return enemy.gameObject;
-	}
-
-	/// <summary>An input field of the debug panel, with its button that puts the value back.</summary>
-	static TMP_InputField MountBounceDebugField(string name, Transform panel, float y, UnityAction change, UnityAction reset)
-	{
-		TMP_InputField field = Make.InputField(name + "Field", panel, -100, y);
-		field.onEndEdit.AddListener(s => change());
-		Make.Button(name + "Reset", panel, reset, "Reset", 220, y, 120);
-		return field;
 	}
 
 	[Scene("MountBounce")]
@@ -194,14 +184,14 @@ public static partial class Scenes
 		debug.movementForceAppliedText = Make.Text("ForceText", d, "", -700, 260, 400);
 		debug.debugPanel = Make.Panel("DebugPanel", d, 0, 0, 800, 1000, false).transform;
 		Transform p = debug.debugPanel;
-		debug.desktopMovementField = MountBounceDebugField("DesktopMovement", p, 420, debug.ChangeDesktopMovement, debug.ResetDesktopMovement);
-		debug.mobileMovementField = MountBounceDebugField("MobileMovement", p, 340, debug.ChangeMobileMovement, debug.ResetMobileMovement);
-		debug.accelerometerDeadzoneField = MountBounceDebugField("AccelerometerDeadzone", p, 260, debug.ChangeAccelerometerDeadzone, debug.ResetAccelerometerDeadzone);
-		debug.pointsOffsetField = MountBounceDebugField("PointsOffset", p, 180, debug.ChangePointsOffset, debug.ResetPointsOffset);
-		debug.minNumberOfPlatformsField = MountBounceDebugField("MinPlatforms", p, 100, debug.ChangeMinPlatformsForSegment, debug.ResetMinPlatformsForSegment);
-		debug.maxNumberOfPlatformsField = MountBounceDebugField("MaxPlatforms", p, 20, debug.ChangeMaxPlatformsForSegment, debug.ResetMaxPlatformsForSegment);
-		debug.minNumberOfAdditionalBrokenPlatformsField = MountBounceDebugField("MinBrokenPlatforms", p, -60, debug.ChangeMinAdditionalBrokenPlatformsForSegment, debug.ResetMinAdditionalBrokenPlatformsForSegment);
-		debug.maxNumberOfAdditionalBrokenPlatformsField = MountBounceDebugField("MaxBrokenPlatforms", p, -140, debug.ChangeMaxAdditionalBrokenPlatformsForSegment, debug.ResetMaxAdditionalBrokenPlatformsForSegment);
+		debug.desktopMovementField = DebugField("DesktopMovement", p, 420, debug.ChangeDesktopMovement, debug.ResetDesktopMovement);
+		debug.mobileMovementField = DebugField("MobileMovement", p, 340, debug.ChangeMobileMovement, debug.ResetMobileMovement);
+		debug.accelerometerDeadzoneField = DebugField("AccelerometerDeadzone", p, 260, debug.ChangeAccelerometerDeadzone, debug.ResetAccelerometerDeadzone);
+		debug.pointsOffsetField = DebugField("PointsOffset", p, 180, debug.ChangePointsOffset, debug.ResetPointsOffset);
+		debug.minNumberOfPlatformsField = DebugField("MinPlatforms", p, 100, debug.ChangeMinPlatformsForSegment, debug.ResetMinPlatformsForSegment);
+		debug.maxNumberOfPlatformsField = DebugField("MaxPlatforms", p, 20, debug.ChangeMaxPlatformsForSegment, debug.ResetMaxPlatformsForSegment);
+		debug.minNumberOfAdditionalBrokenPlatformsField = DebugField("MinBrokenPlatforms", p, -60, debug.ChangeMinAdditionalBrokenPlatformsForSegment, debug.ResetMinAdditionalBrokenPlatformsForSegment);
+		debug.maxNumberOfAdditionalBrokenPlatformsField = DebugField("MaxBrokenPlatforms", p, -140, debug.ChangeMaxAdditionalBrokenPlatformsForSegment, debug.ResetMaxAdditionalBrokenPlatformsForSegment);
 		Make.Button("MobileMovementLogicButton", p, debug.SwitchMobileMovementLogicType, "Switch tilt logic", -100, -220, 400);
 		Make.Button("MobileMovementLogicReset", p, debug.ResetMobileMovementLogicType, "Reset", 220, -220, 120);
 		debug.enemyDropdown = Make.Add<TMP_Dropdown>("EnemyDropdown", p, -100, -300, 400, 60);

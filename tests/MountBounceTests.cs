@@ -268,11 +268,11 @@ public class MountBounceTests : PlayerSession
 		Assert.True(game.paused);
 		Assert.NotNull(Object("DebugPanel"));
 
-		Do("type DesktopMovementField 12", "type MobileMovementField 300", "type AccelerometerDeadzoneField 0.5", "type MinPlatformsField 4",
-			"type MaxPlatformsField 6", "type MinBrokenPlatformsField 1", "type MaxBrokenPlatformsField 2", "type PointsOffsetField 1000",
+		Do("type DesktopMovement 12", "type MobileMovement 300", "type AccelerometerDeadzone 0.5", "type MinPlatforms 4",
+			"type MaxPlatforms 6", "type MinBrokenPlatforms 1", "type MaxBrokenPlatforms 2", "type PointsOffset 1000",
 			"click MobileMovementLogicButton");
 		Assert.Equal(new float[] { 12, 300, 0.5f, 4, 6, 1, 2, 1000, 0 }, Settings());
-		Do("type DesktopMovementField fast");
+		Do("type DesktopMovement fast");
 		Assert.Equal(6, game.GetSideMovementForceDesktop());
 		Do("click MinBrokenPlatformsReset", "click MaxBrokenPlatformsReset", "click ResetAllButton");
 		Assert.Equal(new float[] { 6, 450, 0.015f, 8, 10, 3, 5, 0, 1 }, Settings());
