@@ -132,9 +132,11 @@ public class Player
 		var sel = go.GetComponent<Selectable>();
 		if (sel != null && sel.enabled) return sel.IsInteractable() && go.transform is RectTransform ? EngineLoop.ScreenRect((RectTransform)go.transform).center : (Vector2?)null;
 		// A collider is clickable when a script of its object takes the mouse, or when it is part of a
-		// canvas, where a script finds it under the mouse.
+		// screen canvas, where a script finds it under the mouse.
 		bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
-		bool takesMouse = go.transform is RectTransform || go.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
+		Canvas canvas = go.GetComponentInParent<Canvas>();
+		bool onScreenCanvas = go.transform is RectTransform && canvas != null && canvas.rootCanvas.renderMode != RenderMode.WorldSpace;
+		bool takesMouse = onScreenCanvas || go.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
 		if (!collider || !takesMouse) return null;
 		Camera cam = Camera.main;
 		return cam == null ? (Vector2?)null : (Vector2)cam.WorldToScreenPoint(go.transform.position);
