@@ -31,6 +31,7 @@ public static partial class Scenes
 	public static void Register()
 	{
 		EngineLoop.RegisterAsset("ZingAudioMixer", new UnityEngine.Audio.AudioMixer("Master", "sfx", "music") { name = "ZingAudioMixer" });
+		EngineLoop.RegisterAsset("GUI/NewZingSkin", new GUISkin { name = "NewZingSkin" });
 		foreach (MethodInfo m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).OrderBy(m => m.Name))
 		{
 			var scene = (SceneAttribute)Attribute.GetCustomAttribute(m, typeof(SceneAttribute));
