@@ -23,7 +23,7 @@ namespace Games.Synapse {
             if (Input.GetMouseButton(0)) {
                 switch (Camera.main.GetComponent<controllerScript>().selectedCell) {
                     case controllerScript.CellType.Blocker:
-                        if (grid.grid[(int)position.x, (int)position.y] != null) {
+                        if (grid.getGridCell(position) != null) {
                             grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                         }
                         // The new component is added to the same GameObject the grid slot held, so
@@ -31,7 +31,7 @@ namespace Games.Synapse {
                         grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<Blocker>().Init(position, grid, controller);
                         break;
                     case controllerScript.CellType.Key:
-                        if (grid.grid[(int)position.x, (int)position.y] != null) {
+                        if (grid.getGridCell(position) != null) {
                             grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                         }
                         grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<Key>().Init(position, grid, controller);
@@ -44,7 +44,7 @@ namespace Games.Synapse {
                             myCell.Rotate();
                         } else {
 
-                            if (grid.grid[(int)position.x, (int)position.y] != null) {
+                            if (grid.getGridCell(position) != null) {
                                 grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                             }
                             grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<Deflector>().Init(position, Deflector.facingDirection.ne, grid, controller);
@@ -61,7 +61,7 @@ namespace Games.Synapse {
                             rotatingDeflector.Rotate();
                         } else {
 
-                            if (grid.grid[(int)position.x, (int)position.y] != null) {
+                            if (grid.getGridCell(position) != null) {
                                 grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                             }
                             grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<RotatingDeflector>().Init(position, RotatingDeflector.facingDirection.ne, RotatingDeflector.rotatingDirection.clockwise, grid, controller);
@@ -87,7 +87,7 @@ namespace Games.Synapse {
                             myCell.ChangeColor((Teleport.Colour)(((int)myCell.colour + 1) % 4));
                         } else {
 
-                            if (grid.grid[(int)position.x, (int)position.y] != null) {
+                            if (grid.getGridCell(position) != null) {
                                 grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                             }
                             grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<Teleport>().Init(position, position, Teleport.Colour.green, grid, controller);
@@ -106,7 +106,7 @@ namespace Games.Synapse {
                             grid.grid[x, y].GetComponent<Cell>().Destroy();
                             grid.grid[x, y] = null;
                         }
-                        if (grid.grid[(int)position.x, (int)position.y] != null) {
+                        if (grid.getGridCell(position) != null) {
                             grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                         }
                         grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<StartPos>().Init(position, grid, controller);
@@ -122,7 +122,7 @@ namespace Games.Synapse {
                             grid.grid[x, y].GetComponent<Cell>().Destroy();
                             grid.grid[x, y] = null;
                         }
-                        if (grid.grid[(int)position.x, (int)position.y] != null) {
+                        if (grid.getGridCell(position) != null) {
                             grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                         }
                         grid.grid[(int)position.x, (int)position.y].gameObject.AddComponent<EndPos>().Init(position, true, grid, controller);
@@ -138,7 +138,7 @@ namespace Games.Synapse {
 
             // Right button held over a square clears it and rechecks the grid.
             if (Input.GetMouseButton(1)) {
-                if (grid.grid[(int)position.x, (int)position.y] != null) {
+                if (grid.getGridCell(position) != null) {
                     grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
                     grid.grid[(int)position.x, (int)position.y] = null;
                     controller.GridCheck();

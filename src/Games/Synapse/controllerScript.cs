@@ -544,7 +544,7 @@ namespace Games.Synapse {
 
 			for (int a = 0; a < grid.width; a++) {
 				for (int b = 0; b < grid.height; b++) {
-					if (grid.grid[a, b] != null) {
+					if (grid.getGridCell (new Vector2 (a, b)) != null) {
 						grid.grid[a, b].GetComponent<Cell> ().Destroy ();
 					}
 					grid.grid[a, b] = null;
