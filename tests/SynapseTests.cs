@@ -177,7 +177,7 @@ public class SynapseTests : PlayerSession
 
 	void PlaceAt(controllerScript.CellType type, int x, int y)
 	{
-		GUI.ClickNext(type.ToString());
+		GUI.ClickNext("Place " + type);
 		Do("wait 0.1");
 		foreach (ClickAble square in UnityEngine.Object.FindObjectsOfType<ClickAble>())
 		{

@@ -205,7 +205,7 @@ namespace Games.Synapse {
 				return;
 			}
 
-			string[] cellTypes = Enum.GetNames (typeof (controllerScript.CellType));
+			string[] cellTypes = Array.ConvertAll (Enum.GetNames (typeof (controllerScript.CellType)), n => "Place " + n);
 			controller.selectedCell = (controllerScript.CellType)GUI.SelectionGrid (new Rect (10, 10, 200, 30 * cellTypes.Length), (int)controller.selectedCell, cellTypes, 1);
 			float y = 20 + 30 * cellTypes.Length;
 			GUI.Label (new Rect (10, y, 120, 30), "Minimum moves");
