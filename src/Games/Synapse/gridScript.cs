@@ -56,6 +56,7 @@ namespace Games.Synapse {
 			if (grid != null) {
 				controller.RemoveLevel ();
 			}
+			// The lists are static, and a level left for the menu keeps its entries.
 			RotatingDeflector.positions.Clear ();
 			Teleport.positions.Clear ();
 
