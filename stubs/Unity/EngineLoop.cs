@@ -347,7 +347,10 @@ namespace UnityEngine
 		/// and assets: a clean engine for the next test.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parentT == null && !go.isAsset) DestroyNow(go);
+			// A script's OnDisable or OnDestroy may make new objects (a singleton asked for again):
+			// those go too.
+			for (int pass = 0; pass < 10 && objects.Any(o => !o.destroyed && !o.isAsset); pass++)
+				foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parentT == null && !go.isAsset) DestroyNow(go);
 			objects.Clear();
 			pendingDestroy.Clear();
 			pendingAwake.Clear();
