@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics, 2D and 3D, kept plain: bodies integrate gravity, velocity,
-// forces and drag; colliders overlap by their axis-aligned bounds (boxes, circles and polygons alike);
-// a contact stops motion along its normal and raises OnCollision*/OnTrigger*; queries answer from the
-// same bounds. OnMouse* messages go to the collider under the mouse.
+// forces and drag; colliders overlap by their axis-aligned bounds (boxes and circles), 2D polygons and
+// edges by their convex outlines, so that hexagons stack and slide on one another; a contact stops motion
+// along its normal and raises OnCollision*/OnTrigger*, except between sleeping bodies; queries answer
+// from the bounds. OnMouse* messages go to the collider under the mouse.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -531,7 +532,7 @@ namespace UnityEngine
 		class Contact
 		{
 			public Collider2D a, b;
-			public bool trigger;
+			public bool trigger, resting;
 			public Vector2 normal;
 		}
 
@@ -654,36 +655,216 @@ namespace UnityEngine
 			}
 
 			Collider2D[] all = Colliders();
+			// Each collider's body, padded bounds and outline, moved along as contacts push its body.
+			Rigidbody2D[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
+			Bounds[] boxes = all.Select(Padded).ToArray();
+			Vector2[][] outlines = all.Select(Outline).ToArray();
+			// Polygons and edges are looked for a little further, so that a contact holds while the bodies
+			// part by a hair: a twentieth of the smaller side of their bounds.
+			float[] reach = all.Select((c, k) => c is PolygonCollider2D || c is EdgeCollider2D ? 0.05f * Mathf.Min(boxes[k].size.x, boxes[k].size.y) : 0).ToArray();
+			var parts = new Dictionary<Rigidbody2D, List<int>>();
+			for (int k = 0; k < all.Length; k++)
+				if (bodies[k] != null)
+				{
+					if (!parts.ContainsKey(bodies[k])) parts[bodies[k]] = new List<int>();
+					parts[bodies[k]].Add(k);
+				}
+			Action<Rigidbody2D, Vector3> moved = (body, by) =>
+			{
+				if (body == null || by == Vector3.zero) return;
+				foreach (int k in parts[body])
+				{
+					boxes[k].center += by;
+					if (outlines[k] != null) for (int v = 0; v < outlines[k].Length; v++) outlines[k][v] += (Vector2)by;
+				}
+			};
+			// Contacts between bodies that are all asleep or still stay as they were, untested and silent.
+			bool[] awake = bodies.Select(Awake).ToArray();
 			var now = new Dictionary<long, Contact>();
+			foreach (KeyValuePair<long, Contact> p in contacts)
+				if (p.Value.a != null && p.Value.b != null && p.Value.a.Live && p.Value.b.Live && !Awake(p.Value.a.attachedRigidbody) && !Awake(p.Value.b.attachedRigidbody))
+					now[p.Key] = new Contact { a = p.Value.a, b = p.Value.b, trigger = p.Value.trigger, normal = p.Value.normal, resting = true };
+			var touches = new List<Touch>();
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++)
 				{
+					if (!awake[i] && !awake[j]) continue;
+					float near = Mathf.Max(reach[i], reach[j]);
+					Vector3 li = boxes[i].min, hi = boxes[i].max, lj = boxes[j].min, hj = boxes[j].max;
+					if (li.x - near > hj.x || lj.x - near > hi.x || li.y - near > hj.y || lj.y - near > hi.y) continue;
 					Collider2D a = all[i], b = all[j];
-					Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					Rigidbody2D ra = bodies[i], rb = bodies[j];
 					if ((ra == null || !ra.simulated) && (rb == null || !rb.simulated) || ra == rb) continue;
 					long key = Key(a, b);
 					if (ignored.Contains(key) || ignoredLayers.Contains(Math.Min(a.gameObject.layer, b.gameObject.layer) * 64L + Math.Max(a.gameObject.layer, b.gameObject.layer))) continue;
 					Vector3 push;
-					Bounds ba = Flat(a.bounds), bb = Flat(b.bounds);
-					ba.extents += new Vector3(0.001f, 0.001f, 1); bb.extents += new Vector3(0.001f, 0.001f, 1);
-					if (!Overlap.Push(ba, bb, true, out push)) continue;
-					bool trigger = a.isTrigger || b.isTrigger;
-					bool da = ra != null && ra.simulated && ra.bodyType == RigidbodyType2D.Dynamic, db = rb != null && rb.simulated && rb.bodyType == RigidbodyType2D.Dynamic;
-					if (!trigger && !da && !db && !(ra != null && ra.useFullKinematicContacts) && !(rb != null && rb.useFullKinematicContacts)) continue;
-					Vector2 n = ((Vector2)push).normalized;
-					if (!trigger)
+					// Polygons and edges meet by their outlines, not their bounds.
+					bool shaped = (a is PolygonCollider2D || a is EdgeCollider2D || b is PolygonCollider2D || b is EdgeCollider2D) && outlines[i] != null && outlines[j] != null;
+					Vector2 n;
+					float depth;
+					if (shaped)
 					{
-						push -= push.normalized * 0.001f;
-						if (da) Resolve(ra, db ? push * 0.5f : push, n);
-						if (db) Resolve(rb, da ? -push * 0.5f : -push, -n);
+						if (!Separation(outlines[i], outlines[j], near, out n, out depth)) continue;
+						push = n * depth;
+					}
+					else if (!Overlap.Push(boxes[i], boxes[j], true, out push)) continue;
+					else
+					{
+						depth = push.magnitude;
+						n = ((Vector2)push).normalized;
+					}
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (!trigger && !Dynamic(ra) && !Dynamic(rb) && !(ra != null && ra.useFullKinematicContacts) && !(rb != null && rb.useFullKinematicContacts)) continue;
+					if (shaped && depth <= 0 && trigger) continue;
+					if (!trigger && shaped)
+					{
+						// The upper body gives way to the one under it; side by side, both do.
+						float up = -Vector2.Dot(n, gravity.normalized);
+						if (Dynamic(ra) || Dynamic(rb))
+							touches.Add(new Touch
+							{
+								a = i, b = j, normal = n, friction = Friction(a) * Friction(b),
+								share = !Dynamic(ra) ? 0 : !Dynamic(rb) ? 1 : up > 0.01f ? 1 : up < -0.01f ? 0 : 0.5f,
+								level = Mathf.Max(Centre(outlines[i]), Centre(outlines[j])) - Mathf.Abs(up) * 1e-3f, near = near
+							});
+						if (depth <= 0) continue;
+					}
+					else if (!trigger && (Awake(ra) || Awake(rb)))
+					{
+						Vector3 ma, mb;
+						Separate(ra, rb, push, out ma, out mb);
+						moved(ra, ma);
+						moved(rb, mb);
 					}
 					now[key] = new Contact { a = a, b = b, trigger = trigger, normal = n };
 				}
+			// Polygons and edges in contact are solved over positionIterations passes: from the lowest upper
+			// body up and, for one body, what holds it from below first, the upper body giving way, so that
+			// a stack of them holds up. Each pass pushes them apart and adds to the contact's impulse, which
+			// stops them moving into each other, never pulls, and brakes their sliding by friction.
+			Action<Rigidbody2D, Vector3> shift = (body, by) =>
+			{
+				if (body == null || by == Vector3.zero) return;
+				body.transform.position += by;
+				moved(body, by);
+			};
+			Touch[] order = touches.OrderBy(t => t.level).ToArray();
+			for (int pass = 0; pass < Math.Max(1, positionIterations); pass++)
+				foreach (Touch t in order)
+				{
+					Rigidbody2D ra = bodies[t.a], rb = bodies[t.b];
+					if (!Awake(ra) && !Awake(rb)) continue;
+					Vector2 n;
+					float depth;
+					if (!Separation(outlines[t.a], outlines[t.b], t.near, out n, out depth)) depth = -t.near;
+					if (depth > 0.001f)
+					{
+						Vector3 push = n * (depth - 0.001f);
+						if (t.share > 0) shift(ra, push * t.share);
+						if (t.share < 1) shift(rb, -push * (1 - t.share));
+					}
+					// Bodies apart may come together by the gap between them within the step.
+					float gap = Mathf.Max(0.001f - depth, 0);
+					Vector2 rel = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
+					float pushed = Mathf.Max(t.pushed - Vector2.Dot(rel, t.normal) - gap / dt, 0);
+					Vector2 change = t.normal * (pushed - t.pushed);
+					t.pushed = pushed;
+					Vector2 along = new Vector2(-t.normal.y, t.normal.x);
+					float rubbed = Mathf.Clamp(t.rubbed - Vector2.Dot(rel + change, along), -t.friction * pushed, t.friction * pushed);
+					change += along * (rubbed - t.rubbed);
+					t.rubbed = rubbed;
+					if (t.share > 0) ra.velocity += change * t.share;
+					if (t.share < 1) rb.velocity -= change * (1 - t.share);
+				}
 			Dictionary<long, Contact> before = contacts;
 			contacts = now;
-			foreach (KeyValuePair<long, Contact> p in now) Raise(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
+			foreach (KeyValuePair<long, Contact> p in now)
+				if (!p.Value.resting) Raise(p.Value, before.ContainsKey(p.Key) ? "Stay" : "Enter");
 			foreach (KeyValuePair<long, Contact> p in before)
 				if (!now.ContainsKey(p.Key) && p.Value.a != null && p.Value.b != null) Raise(p.Value, "Exit");
+		}
+
+		/// <summary>The corners of a polygon, edge or box collider in the world; null for other shapes.</summary>
+		static Vector2[] Outline(Collider2D c)
+		{
+			Vector2[] local = c is PolygonCollider2D ? ((PolygonCollider2D)c).points : c is EdgeCollider2D ? ((EdgeCollider2D)c).points : null;
+			var box = c as BoxCollider2D;
+			if (box != null) local = new[] { new Vector2(-box.size.x, -box.size.y) / 2, new Vector2(box.size.x, -box.size.y) / 2, box.size / 2, new Vector2(-box.size.x, box.size.y) / 2 };
+			if (local == null) return null;
+			var world = new Vector2[local.Length];
+			for (int i = 0; i < local.Length; i++) world[i] = c.transform.TransformPoint(local[i] + c.offset);
+			return world;
+		}
+
+		/// <summary>How far two convex outlines (a polygon, or the segment of a two-point edge) go into each
+		/// other along the axis of least depth, as the separating axes of their sides tell, with the same 0.001
+		/// margin on each outline as boxes have; below 0 when apart. The normal moves the first out of the second.
+		/// False when they are further apart than near.</summary>
+		static bool Separation(Vector2[] a, Vector2[] b, float near, out Vector2 normal, out float depth)
+		{
+			normal = Vector2.zero;
+			depth = float.MaxValue;
+			foreach (Vector2[] shape in new[] { a, b })
+				for (int i = 0; i < shape.Length; i++)
+				{
+					Vector2 side = shape[(i + 1) % shape.Length] - shape[i];
+					if (side.sqrMagnitude < 1e-12f) continue;
+					Vector2 n = new Vector2(-side.y, side.x).normalized;
+					float minA, maxA, minB, maxB;
+					Project(a, n, out minA, out maxA);
+					Project(b, n, out minB, out maxB);
+					float d = Mathf.Min(maxA - minB, maxB - minA) + 0.002f;
+					if (d <= -near || d <= 0 && near <= 0) return false;
+					if (d < depth)
+					{
+						depth = d;
+						normal = maxA - minB < maxB - minA ? -n : n;
+					}
+				}
+			return true;
+		}
+
+		/// <summary>The height of an outline's middle, against gravity.</summary>
+		static float Centre(Vector2[] shape) { return shape.Average(v => Vector2.Dot(v, -gravity.normalized)); }
+
+		static void Project(Vector2[] shape, Vector2 axis, out float min, out float max)
+		{
+			min = max = Vector2.Dot(shape[0], axis);
+			for (int i = 1; i < shape.Length; i++)
+			{
+				float d = Vector2.Dot(shape[i], axis);
+				if (d < min) min = d;
+				if (d > max) max = d;
+			}
+		}
+
+		/// <summary>The friction of a collider's material, 0.4 without one; two colliders' frictions combine as
+		/// the square root of their product.</summary>
+		static float Friction(Collider2D c) { return Mathf.Sqrt(c.sharedMaterial != null ? c.sharedMaterial.friction : 0.4f); }
+
+		static bool Dynamic(Rigidbody2D rb) { return rb != null && rb.simulated && rb.bodyType == RigidbodyType2D.Dynamic; }
+
+		/// <summary>Bodies that sleep, stand still or are absent are not pushed apart when they only touch each other.</summary>
+		static bool Awake(Rigidbody2D rb) { return rb != null && rb.Moving; }
+
+		static Bounds Padded(Collider2D c)
+		{
+			Bounds b = Flat(c.bounds);
+			b.extents += new Vector3(0.001f, 0.001f, 1);
+			return b;
+		}
+
+		/// <summary>Pushes the dynamic bodies of a contact apart, half each when both move, leaving 0.001
+		/// between them; tells how far each moved.</summary>
+		static void Separate(Rigidbody2D ra, Rigidbody2D rb, Vector3 push, out Vector3 movedA, out Vector3 movedB)
+		{
+			bool da = Dynamic(ra), db = Dynamic(rb);
+			Vector2 n = ((Vector2)push).normalized;
+			push -= push.normalized * 0.001f;
+			movedA = da ? (db ? push * 0.5f : push) : Vector3.zero;
+			movedB = db ? (da ? -push * 0.5f : -push) : Vector3.zero;
+			if (da) Resolve(ra, movedA, n);
+			if (db) Resolve(rb, movedB, -n);
 		}
 
 		static void Resolve(Rigidbody2D rb, Vector3 push, Vector2 n)
@@ -691,6 +872,15 @@ namespace UnityEngine
 			rb.transform.position += push;
 			float into = Vector2.Dot(rb.velocity, n);
 			if (into < 0) rb.velocity -= n * into;
+		}
+
+		/// <summary>A contact of polygons or edges, as the passes solve it: the colliders, the normal that
+		/// pushes the first away, the share of the push the first takes, and the impulses added up so far.</summary>
+		class Touch
+		{
+			public int a, b;
+			public Vector2 normal;
+			public float share, friction, level, near, pushed, rubbed;
 		}
 
 		static void Raise(Contact c, string phase)
