@@ -3007,8 +3007,8 @@ namespace Games.HoneycombHex
         {
 
             levels.Clear();
-            // Levels are always read from the levelsFile asset, not from pathToLevelsFile.
-            levels.AddRange(JsonMapper.ToObject<Level[]>(levelsFile.text));
+            // Levels are read from the file that the editor writes, so a saved level can be loaded.
+            levels.AddRange(JsonMapper.ToObject<Level[]>(File.ReadAllText(pathToLevelsFile)));
 
             // If lvlNb is out of range, the current settings are kept, and only the colour set
             // below is rebuilt.
