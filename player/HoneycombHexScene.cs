@@ -151,8 +151,13 @@ public static partial class Scenes
 	[Scene("HoneycombHex")]
 	static void HoneycombHexScene()
 	{
-		// The game registers with GameBase as it starts, as it does when the menu opens it.
-		if (GameBase.Instance == null) GameBaseScene();
+		// The game registers with GameBase as it starts: GameBase is built here, for this scene, as the menu
+		// would open it.
+		if (GameBase.Instance == null)
+		{
+			GameBase.sceneToLoad = "HoneycombHex";
+			GameBaseScene();
+		}
 
 		GameObject camera = MainCamera();
 		Camera cam = camera.GetComponent<Camera>();

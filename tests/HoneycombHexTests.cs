@@ -164,6 +164,7 @@ public class HoneycombHexTests : PlayerSession
 		Assert.Contains(Board, c => c.causedGameOver && c.IsConnectedToTheGround());
 		Seconds(2.5f);
 		Assert.Equal(GameBase.InternalState.GameOver, GameBase.Instance.GetCurrentState());
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	static JsonData LevelsFile() { return JsonMapper.ToObject(File.ReadAllText(Path.Combine(Application.persistentDataPath, "CrystalCrushLevels.txt"))); }
