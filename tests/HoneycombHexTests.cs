@@ -11,14 +11,6 @@ using Xunit;
 /// <summary>HoneycombHex started by its scene name and played through GameBase, and its debug level editor.</summary>
 public class HoneycombHexTests : PlayerSession
 {
-	readonly bool debugBefore = MCP.isDebug;
-
-	public override void Dispose()
-	{
-		MCP.isDebug = debugBefore;
-		base.Dispose();
-	}
-
 	static HoneycombHexGameManager Manager { get { return Camera.main.GetComponent<HoneycombHexGameManager>(); } }
 
 	static List<Crystal> Board { get { return Manager.activeCrystals.Where(c => c != null && !c.destroyed).ToList(); } }
@@ -62,8 +54,6 @@ public class HoneycombHexTests : PlayerSession
 	/// <summary>Opens the game as a user would: its scene, the instructions, then the level.</summary>
 	void StartGame()
 	{
-		// The board's colours and rocks are random: a fixed seed makes them the same on each run.
-		Random.InitState(3);
 		player.Start("HoneycombHex", true);
 		Do("wait 0.5", "click InstructionCanvas/PlayButton", "wait 0.2", "click Level~1");
 		Assert.True(EngineLoop.RunUntil(() => Manager.gameReady && Manager.allSnapped, 5));
