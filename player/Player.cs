@@ -145,10 +145,11 @@ public class Player
 	void Click(string path)
 	{
 		GameObject go = Find(path);
-		if (go == null && GUI.Shown.Exists(c => (c.kind == "button" || c.kind.StartsWith("toggle")) && c.text.StartsWith(path)))
+		var control = go == null ? GUI.Shown.Find(c => (c.kind == "button" || c.kind.StartsWith("toggle")) && c.text.StartsWith(path)) : null;
+		if (control != null)
 		{
-			// A button or toggle of the immediate-mode GUI, clicked by its label.
-			GUI.ClickNext(path);
+			// A button or toggle of the immediate-mode GUI, clicked by its label, less a toggle's mark.
+			GUI.ClickNext(control.kind == "button" ? control.text : control.text.Substring(0, control.text.Length - 4));
 			EngineLoop.Frame();
 			return;
 		}
