@@ -1,3 +1,4 @@
+using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -5,6 +6,24 @@ using UnityEngine.UI;
 /// <summary>The scene GameBase, its prefabs, and the shared toast prefab.</summary>
 public static partial class Scenes
 {
+	/// <summary>A game started on its own hands over to GameBase as the games menu's Play does, with the menu's
+	/// music playing, and GameBase loads it again beside itself. False where GameBase already runs.</summary>
+	static bool HandedOverToGameBase(string scene)
+	{
+		if (GameBase.Instance != null) return false;
+		GameBase.sceneToLoad = scene;
+		SolriVioUtility.RunGlobalCoroutine("LoadMenu", SolriVioUtility.GenerateUniqueID(), HandOverToGameBase());
+		return true;
+	}
+
+	static IEnumerator HandOverToGameBase()
+	{
+		// The sound manager made while a scene is built wakes a frame later.
+		yield return null;
+		SoundManager.Instance.CrossFadeMusic(MCP.menuMusic, 2.5f);
+		yield return SolriVioUtility.LoadMenu("GameBase");
+	}
+
 	[Prefab("Prefabs/GUI Elements/ToastMessage")]
 	static GameObject Toast()
 	{

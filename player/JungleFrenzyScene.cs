@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -184,24 +183,10 @@ public static partial class Scenes
 		debug.forceSegmentToggle.onValueChanged.AddListener(on => debug.ToggleForceSegment());
 	}
 
-	static IEnumerator HandOverToGameBase()
-	{
-		yield return null;
-		SoundManager.Instance.CrossFadeMusic(MCP.menuMusic, 2.5f);
-		yield return SolriVioUtility.LoadMenu("GameBase");
-	}
-
 	[Scene("JungleFrenzy")]
 	static void JungleFrenzyScene()
 	{
-		// The game runs inside GameBase: started on its own, the scene hands over to GameBase as the
-		// games menu does, with the menu's music playing, and GameBase loads it again beside itself.
-		if (GameBase.Instance == null)
-		{
-			GameBase.sceneToLoad = "JungleFrenzy";
-			SolriVioUtility.RunGlobalCoroutine("LoadMenu", SolriVioUtility.GenerateUniqueID(), HandOverToGameBase());
-			return;
-		}
+		if (HandedOverToGameBase("JungleFrenzy")) return;
 
 		// The intro music runs a second past the countdown's "GO!", which shows until it ends.
 		EngineLoop.RegisterAsset("Audio/Music/SwayThisWayIntro", AudioClip.Create("SwayThisWayIntro", 4000, 1, 1000, false));

@@ -15,14 +15,7 @@ public static partial class Scenes
 	[Scene("Synapse")]
 	static void SynapseScene()
 	{
-		// The game runs inside GameBase: started on its own, the scene hands over to GameBase as the
-		// games menu does, and GameBase loads it again beside itself.
-		if (GameBase.Instance == null)
-		{
-			GameBase.sceneToLoad = "Synapse";
-			SolriVioUtility.RunGlobalCoroutine("LoadMenu", SolriVioUtility.GenerateUniqueID(), SolriVioUtility.LoadMenu("GameBase"));
-			return;
-		}
+		if (HandedOverToGameBase("Synapse")) return;
 
 		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 		camera.transform.position = new Vector3(0, 0, -10);
