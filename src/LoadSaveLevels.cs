@@ -243,6 +243,12 @@ public class LoadSaveLevels : MonoBehaviour
 
 	public void SaveLevelsFile()
 	{
+		Debug.LogWarning("Saving levels to levels file");
+
+		//Save levels as JSON where the levels file lives, and read them back from what was written
+		levelJSON = JsonMapper.ToJson(levels);
+		System.IO.File.WriteAllText(Application.dataPath + "/Resources/Games/InsAndOuts/InsAndOutsLevels.json", levelJSON);
+		levelsFile = new TextAsset(levelJSON);
 	}
 
 	public void OnCurrentLevelNameEdit()

@@ -30,8 +30,21 @@ public abstract class EngineTest : IDisposable
 	public virtual void Dispose()
 	{
 		EngineLoop.Reset();
+		EngineLoop.ResourcesPath = null;
 		Directory.Delete(Application.persistentDataPath, true);
 	}
 
 	protected static void Seconds(float s) { EngineLoop.Run(s); }
+
+	/// <summary>Resources.Load reads a copy of the data files in the test's data folder, where the editors save.</summary>
+	protected static void CopyResources()
+	{
+		string from = EngineLoop.ResourcesPath, to = Path.Combine(Application.dataPath, "Resources");
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(to + file.Substring(from.Length)));
+			File.Copy(file, to + file.Substring(from.Length));
+		}
+		EngineLoop.ResourcesPath = to;
+	}
 }

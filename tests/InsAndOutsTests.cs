@@ -125,6 +125,31 @@ public class InsAndOutsTests : PlayerSession
 	}
 
 	[Fact]
+	public void ALevelSavedUnderANewNameAndALevelDeletedStaySoWhenThePlayerStartsAgain()
+	{
+		CopyResources();
+		OpenLibrary();
+		Do("click Content/Level 3", "click LoadButton", "wait 1.2", "click LevelLibraryButton");
+		Do("type LevelNameInput My Level", "click SaveButton", "click Content/Level 2", "click DeleteButton", "wait 0.1");
+		Assert.NotNull(Object("Content/My Level"));
+		Assert.Null(Object("Content/Level 2"));
+
+		OpenLibrary();
+		Assert.Equal("My Level ( 4x3 )", Object("Content/My Level/Text").GetComponent<Text>().text);
+		Assert.Null(Object("Content/Level 2"));
+		Assert.Equal(30, Object("LevelLibrary/Content").transform.childCount);
+	}
+
+	[Fact]
+	public void ANameThatExistsIsRefused()
+	{
+		OpenLibrary();
+		Do("type LevelNameInput Level 3", "click SaveButton");
+		Assert.Equal("Name already exists!", Object("LevelNameInput/Placeholder").GetComponent<Text>().text);
+		Assert.Equal(30, Object("LevelLibrary/Content").transform.childCount);
+	}
+
+	[Fact]
 	public void InTheEditorIOAndESetTheChosenTileAndCClearsThemAll()
 	{
 		OpenLibrary();
