@@ -16,14 +16,21 @@ public abstract class EngineTest : IDisposable
 		Debug.ToConsole = Environment.GetEnvironmentVariable("TEST_LOG") == "1";
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
 		Application.dataPath = Application.persistentDataPath;
-		EngineLoop.Reset();
+		// Each test is a new run of the app in this process, with the debug tools off.
+		NewRun();
+		MCP.isDebug = false;
 		// The same random numbers on every run, so a test sees the same play each time.
 		UnityEngine.Random.InitState(1);
-		// Each test is a new run of the app in this process: the singletons of the last run go, the
-		// debug tools are off, and the sound manager's flag that the last run ended (set when it was
-		// destroyed) is cleared.
+	}
+
+	/// <summary>
+	/// Ends the last run of the app in this process: its objects and the singletons of the last run go,
+	/// and the sound manager's flag that the last run ended (set when it was destroyed) is cleared.
+	/// </summary>
+	protected static void NewRun()
+	{
+		EngineLoop.Reset();
 		SceneTransitionManager.DestroyInstance();
-		MCP.isDebug = false;
 		typeof(SoundManager).GetField("isQuitting", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
 	}
 

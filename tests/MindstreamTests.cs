@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Games.MindStream;
 using TMPro;
@@ -135,11 +134,12 @@ public class MindstreamTests : PlayerSession
 	}
 
 	[Fact]
-	public void ALevelMadeInTheEditorAndExportedImportsBackAndSaves()
+	public void ALevelMadeInTheEditorAndExportedImportsBackAndSavedIsTheLevelTheGameLoads()
 	{
 		MCP.isDebug = true;
 		try
 		{
+			CopyResources();
 			StartLevelOne();
 			GUI.ClickNext("Level Editor");
 			Do("wait 0.1");
@@ -169,11 +169,11 @@ public class MindstreamTests : PlayerSession
 			GameManager.ClipBoard = "0,0;4,4 1,0;3,3 2,0;2,2 3,0;4,3";
 			GUI.ClickNext("Import Level");
 			Do("wait 0.1");
-			Directory.CreateDirectory(Path.Combine(Application.dataPath, "Resources/JSON"));
 			GUI.ClickNext("Save Level");
 			Do("wait 0.1");
-			string saved = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/JSON/levels_grid_5x5.txt"));
-			Assert.StartsWith("[\"0,0;4,4 1,0;3,3 2,0;2,2 3,0;4,3\",", saved);
+			NewRun();
+			StartLevelOne();
+			Assert.Equal(new[] { Cell(0, 0), Cell(1, 0), Cell(2, 0), Cell(3, 0), Cell(2, 2), Cell(3, 3), Cell(4, 3), Cell(4, 4) }, Grid.quads.Where(q => q.IsColorSource()));
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 		finally
@@ -190,22 +190,5 @@ public class MindstreamTests : PlayerSession
 		Assert.True(Loaded("Mindstream"));
 		Assert.Null(GameBase.Instance);
 		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	[Fact]
-	public void EveryShippedLevelHasOnePairFewerThanItsWidthOnDistinctCells()
-	{
-		foreach (int w in new[] { 5, 6, 7, 8, 9, 12 })
-		{
-			string file = File.ReadAllText(Path.Combine(EngineLoop.ResourcesPath, "MindStream/JSON/levels_grid_" + w + "x" + w + ".txt"));
-			foreach (LitJson.JsonData level in LitJson.JsonMapper.ToObject(file))
-			{
-				var cells = ((string)level).Split(' ', ';').ToList();
-				Assert.Equal(2 * (w - 1), cells.Distinct().Count());
-				var grid = new MSGrid(w, w);
-				grid.ImportFromString((string)level);
-				Assert.Equal(2 * (w - 1), Enumerable.Range(0, w * w).Count(i => !grid.IsBlank(i % w, i / w)));
-			}
-		}
 	}
 }

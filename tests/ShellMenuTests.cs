@@ -27,15 +27,10 @@ public class ShellMenuTests : PlayerSession
 		Do("wait 1");
 	}
 
-	/// <summary>
-	/// A new run of the app from the scene, in this process: MCP keeps what the last run learnt of the
-	/// user. The last run ends first, and its sound manager's flag that it ended is cleared, as
-	/// EngineTest does.
-	/// </summary>
+	/// <summary>A new run of the app from the scene, in this process: MCP keeps what the last run learnt of the user.</summary>
 	void RunFrom(string scene)
 	{
-		EngineLoop.Reset();
-		typeof(SoundManager).GetField("isQuitting", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+		NewRun();
 		player.Start(scene, true);
 	}
 

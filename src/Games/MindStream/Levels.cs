@@ -135,9 +135,8 @@ namespace Games.MindStream{
 			
 			string new_string = LitJson.JsonMapper.ToJson(array);
 
-			// Writes to a different folder from the one ReadToFileArray reads, and the combined
-			// list is not updated.
-			string other_file_name = Application.dataPath + "/Resources/JSON/" + file_name + ".txt";
+			// Writes to the folder that ReadToFileArray reads; the combined list is not updated.
+			string other_file_name = Application.dataPath + "/Resources/MindStream/JSON/" + file_name + ".txt";
 			
 			Debug.Log(Application.persistentDataPath);
 			
