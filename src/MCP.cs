@@ -235,8 +235,8 @@ public static class MCP
 	}
 
 	/// <summary>
-	/// The text of a key, from the text file (the default one when none is loaded yet). Surrounding
-	/// spaces of the key are ignored; a missing key gives the key back.
+	/// The text of a key, from the text file (the default one when none is loaded yet); a missing key
+	/// gives the key back.
 	/// </summary>
 	public static string Text(string _key)
 	{
@@ -246,7 +246,7 @@ public static class MCP
 			texts = file != null ? JsonMapper.ToObject<Dictionary<string, string>>(file.text) : new Dictionary<string, string>();
 		}
 		string text;
-		return _key != null && texts.TryGetValue(_key.Trim(), out text) ? text : _key;
+		return _key != null && texts.TryGetValue(_key, out text) ? text : _key;
 	}
 
 	public static string Text(int _id)

@@ -183,7 +183,7 @@ public class TopButtons : MonoBehaviour
                                 {
                                     if (MCP.daysOnCourse.ToString() == MCP.userInfo.currentCourseInfo.duration)
                                     {
-                                        string background_text = MCP.userInfo.nextProductType == "4" ? (MCP.Text("completion_maintenance_popovertext03 ") + MCP.Text("completion_maintenance_popovertext05")) : (MCP.Text("completion_extension_popovertext03") + MCP.Text("completion_extension_popovertext05"));
+                                        string background_text = MCP.userInfo.nextProductType == "4" ? (MCP.Text("completion_maintenance_popovertext03") + MCP.Text("completion_maintenance_popovertext05")) : (MCP.Text("completion_extension_popovertext03") + MCP.Text("completion_extension_popovertext05"));
                                         popup.transform.GetChild(0).GetChild(1).gameObject.GetComponent<TMPro.TextMeshProUGUI>().text = background_text;
                                     }
                                     else if (MCP.daysOnCourse < int.Parse(MCP.userInfo.currentCourseInfo.duration))
