@@ -1,6 +1,6 @@
 /// <summary>
-/// Shapes of the grid's sources. Circle comes first and Pentagon last, so a loop from Circle up to
-/// Pentagon covers every shape before Pentagon.
+/// Shapes of the grid's sources. Circle comes first and None last, after Pentagon, so a loop from
+/// Circle up to None, as GameGrid's, covers every shape.
 /// </summary>
 public enum PositionShape {
 	Circle,
