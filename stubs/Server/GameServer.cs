@@ -19,6 +19,7 @@ public class GameServer : IDisposable
 	readonly HttpListener listener = new HttpListener();
 	readonly JsonData data;
 	readonly object gate = new object();
+	readonly HashSet<string> paid = new HashSet<string>();
 	Thread thread;
 
 	public int Port { get; private set; }
@@ -57,7 +58,11 @@ public class GameServer : IDisposable
 	/// <summary>Sets a user paid or unpaid. Only code in this process can call it: no request does.</summary>
 	public void SetPaid(string username, bool paid)
 	{
-		lock (gate) User("username", username)["hasPaid"] = paid ? "1" : "0";
+		lock (gate)
+		{
+			if (paid) this.paid.Add(username);
+			else this.paid.Remove(username);
+		}
 	}
 
 	/// <summary>Sets a user's value in memory, as the site would (for example a course or a state).</summary>
@@ -217,8 +222,8 @@ public class GameServer : IDisposable
 		return Error("no such page: " + page);
 	}
 
-	/// <summary>A good name and password hash give the user, an account in another state gives its
-	/// code, anything else a failed login ("0").</summary>
+	/// <summary>A good name and password hash give the user, unpaid unless SetPaid says otherwise; an
+	/// account in another state gives its code, anything else a failed login ("0").</summary>
 	JsonData Login(Dictionary<string, string> form)
 	{
 		var reply = new JsonData();
@@ -231,7 +236,8 @@ public class GameServer : IDisposable
 		}
 		reply["loginSuccess"] = user["state"];
 		if ((string)user["state"] != "1") return reply;
-		foreach (string key in new[] { "guid", "firstName", "hasPaid", "courseStart", "eulaAgreed", "disclaimerAgreed", "isMentor", "nextProductType", "zingBits" })
+		reply["hasPaid"] = paid.Contains(name) ? "1" : "0";
+		foreach (string key in new[] { "guid", "firstName", "courseStart", "eulaAgreed", "disclaimerAgreed", "isMentor", "nextProductType", "zingBits" })
 			reply[key] = user[key];
 		return reply;
 	}
