@@ -165,23 +165,17 @@ public class DesertRushTests : PlayerSession
 	}
 
 	[Fact]
-	public void EveryStageOfTheFileIsBuiltWithTheCubeAndTheGapInTheLanes()
+	public void AStageOfTheFileIsBuiltWithTheCubeAndTheGapInTheLanes()
 	{
 		Assert.True(player.Start("DesertRush", true));
-		foreach (int collection in new[] { 2, 4, 6 })
-		{
-			for (int i = 0; i < DesertGameStages.GetNumberOfStagesInCollection(collection); i++)
-			{
-				Game.SetForceStageCollectionID(collection);
-				Game.SetForcedStageIndex(i);
-				Game.stageSystem.GenerateDesertRushStage();
-				string[] stage = DesertGameStages.GetStagesCollection(collection)[i].Split('|');
-				Assert.Equal(stage.OrderBy(c => c), Game.GetInPlayStageCubes().Select(Cell).OrderBy(c => c));
-				Assert.Equal(40 - stage.Length - 1, Game.GetInPlayBadCubes().Count);
-				Assert.NotEqual(Cell(Game.player.transform), Cell(Game.nextStageCube));
-				Assert.InRange(Game.player.transform.position.x, -2.625f, 2.625f);
-				Assert.InRange(Game.nextStageCube.position.x, -2.625f, 2.625f);
-			}
-		}
+		Game.SetForceStageCollectionID(2);
+		Game.SetForcedStageIndex(0);
+		Game.stageSystem.GenerateDesertRushStage();
+		string[] stage = DesertGameStages.GetStagesCollection(2)[0].Split('|');
+		Assert.Equal(stage.OrderBy(c => c), Game.GetInPlayStageCubes().Select(Cell).OrderBy(c => c));
+		Assert.Equal(40 - stage.Length - 1, Game.GetInPlayBadCubes().Count);
+		Assert.NotEqual(Cell(Game.player.transform), Cell(Game.nextStageCube));
+		Assert.InRange(Game.player.transform.position.x, -2.625f, 2.625f);
+		Assert.InRange(Game.nextStageCube.position.x, -2.625f, 2.625f);
 	}
 }

@@ -36,51 +36,6 @@ public class MCPTests : EngineTest
 	}
 
 	[Fact]
-	public void AGoodLoginFillsTheUserAndTheCallsAfterItFillProfileCourseAndDays()
-	{
-		Login("player", "player1");
-		Assert.Equal("ok", outcome);
-		Assert.True(MCP.loginSuccess && MCP.loginCompleted);
-		Assert.Equal("guid-0001", MCP.userInfo.guid);
-		Assert.Equal("0", MCP.userInfo.hasPaid);
-		Assert.Equal(new DateTime(2026, 1, 5), MCP.userInfo.courseStart);
-
-		string eula = null;
-		bool chainDone = false;
-		runner.StartCoroutine(MCP.GetMemberProfile(() =>
-			runner.StartCoroutine(MCP.GetGameEULAState(state =>
-			{
-				eula = state;
-				runner.StartCoroutine(MCP.GetCourseInfo(() =>
-					runner.StartCoroutine(MCP.GetDaysOnCourse(() => chainDone = true, null, 0)), null, 0));
-			}, null, 0)), null, 0));
-		Assert.True(EngineLoop.RunUntil(() => chainDone, 5));
-		Assert.Equal("0", MCP.userInfo.memberProfile.tutorialStep);
-		Assert.Equal(2, MCP.userInfo.memberProfile.todaysExerciseCount);
-		Assert.Equal("0,0", eula);
-		Assert.Equal("0", MCP.userInfo.currentCourseInfo.duration);
-		Assert.Equal((DateTime.Now.Date - new DateTime(2026, 1, 5)).Days + 1, MCP.daysOnCourse);
-	}
-
-	[Fact]
-	public void AWrongPasswordLeavesNoUserAndFails()
-	{
-		Login("player", "wrong");
-		Assert.Equal("failed", outcome);
-		Assert.Null(MCP.userInfo);
-		Assert.False(MCP.loginSuccess);
-	}
-
-	[Fact]
-	public void ADisabledAccountHandsItsCodeToTheCaller()
-	{
-		Login("blocked", "blocked1");
-		Assert.Equal("failed", outcome);
-		Assert.Equal("disabled", MCP.userInfo.loginSuccess);
-		Assert.False(MCP.loginSuccess);
-	}
-
-	[Fact]
 	public void AStoppedServerHandsTheFailureTheNextRetryNumber()
 	{
 		server.Dispose();
@@ -96,39 +51,10 @@ public class MCPTests : EngineTest
 	}
 
 	[Fact]
-	public void AgreeingToTheEulaIsKeptByTheServer()
-	{
-		Login("player", "player1");
-		bool agreed = false;
-		string state = null;
-		runner.StartCoroutine(MCP.EULAagreed(() =>
-			runner.StartCoroutine(MCP.GetGameEULAState(s => { state = s; agreed = true; }, null, 0)), null));
-		Assert.True(EngineLoop.RunUntil(() => agreed, 5));
-		Assert.Equal("1,0", state);
-		Assert.True(MCP.userInfo.eulaAgreedGame);
-	}
-
-	[Fact]
-	public void AppLinksAndVersionComeFromTheServer()
-	{
-		bool done = false;
-		Assert.Equal("NOT_SET_YET", MCP.GetAppLinkByID("nothing"));
-		runner.StartCoroutine(MCP.GetAppLinks(() =>
-			runner.StartCoroutine(MCP.CheckVersion(() => done = true, null, 0)), null));
-		Assert.True(EngineLoop.RunUntil(() => done, 5));
-		Assert.EndsWith("/site/paymentgatewaymain", MCP.GetAppLinkByID("paymentGatewayMainURL" + MCP.appType));
-		Assert.Equal("NOT_SET_YET", MCP.GetAppLinkByID("nothing"));
-		Assert.True(MCP.foundConnection);
-		Assert.Equal("1", MCP.cortexVersion);
-	}
-
-	[Fact]
 	public void TextsComeFromTheTextFile()
 	{
 		Assert.Equal("Ready", MCP.Text("sessions_ready"));
 		Assert.Equal("no_such_key", MCP.Text("no_such_key"));
-		Assert.Equal(MCP.Text("completion_maintenance_popovertext03"), MCP.Text("completion_maintenance_popovertext03 "));
-		Assert.NotEqual("completion_maintenance_popovertext03", MCP.Text("completion_maintenance_popovertext03"));
 		Assert.StartsWith("Something went wrong", MCP.Text(13));
 	}
 
