@@ -65,12 +65,6 @@ public class GameServer : IDisposable
 		}
 	}
 
-	/// <summary>Sets a user's value in memory, as the site would (for example a course or a state).</summary>
-	public void SetUserValue(string username, string key, string value)
-	{
-		lock (gate) User("username", username)[key] = value;
-	}
-
 	void Serve()
 	{
 		while (listener.IsListening)
