@@ -39,9 +39,30 @@ public class Player
 			if (named) { Ended = true; return false; }
 			output.WriteLine("Running with no scene.");
 		}
-		else SceneManager.LoadScene(scene);
+		else
+		{
+			// Past the splash the app already holds the app links: they are fetched as the splash does.
+			if (scene != FirstScene) FetchAppLinks();
+			SceneManager.LoadScene(scene);
+		}
 		EngineLoop.Frame();
 		return true;
+	}
+
+	/// <summary>Asks the server for the app links with the splash's call and retries, and runs the loop until they come or the tries are spent.</summary>
+	static void FetchAppLinks()
+	{
+		var runner = new GameObject("AppLinks").AddComponent<CoroutineHandler>();
+		bool done = false;
+		Action<int> ask = null;
+		ask = retry =>
+		{
+			if (retry > 5) done = true;
+			else runner.StartNewCoroutine(MCP.GetAppLinks(() => done = true, ask, retry));
+		};
+		ask(0);
+		EngineLoop.RunUntil(() => done, 30);
+		UnityEngine.Object.Destroy(runner.gameObject);
 	}
 
 	/// <summary>Carries out one command line; says so when it is not understood.</summary>

@@ -81,7 +81,8 @@ public static partial class Scenes
 		Make.Text("Title", background.transform, "", 0, 180, 700);
 		Make.Text("Description", background.transform, "", 0, 60, 700, 150);
 		Make.Button("NextButton", background.transform, next, "OK", 150, -180);
-		Make.Button("LeaveButton", background.transform, leave, "Leave", -150, -180);
+		// Leave shows only where the code switches it on (an optional update, some login problems).
+		Make.Button("LeaveButton", background.transform, leave, "Leave", -150, -180).gameObject.SetActive(false);
 		return popup;
 	}
 

@@ -9,18 +9,34 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public abstract class PlayerSession : EngineTest
 {
-	protected readonly GameServer server;
+	protected GameServer server;
 	protected readonly StringWriter output = new StringWriter();
 	protected readonly Player player;
 
 	protected PlayerSession()
 	{
-		server = new GameServer(GameServer.FreePort(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
-		server.Start();
-		MCP.serverURL = server.Url;
+		Serve(DataFile);
 		MCP.userInfo = null;
 		GamesScreen.returnPageIndex = -1;
 		player = new Player(output);
+	}
+
+	static readonly string DataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json");
+
+	void Serve(string dataFile)
+	{
+		server = new GameServer(GameServer.FreePort(), dataFile);
+		server.Start();
+		MCP.serverURL = server.Url;
+	}
+
+	/// <summary>Puts in place of the test's server one whose data has the text replaced, as a change on the site.</summary>
+	protected void ServeChanged(string text, string replacement)
+	{
+		server.Dispose();
+		string file = Path.Combine(Directory.CreateDirectory(Application.persistentDataPath).FullName, "data.json");
+		File.WriteAllText(file, File.ReadAllText(DataFile).Replace(text, replacement));
+		Serve(file);
 	}
 
 	public override void Dispose()

@@ -78,6 +78,44 @@ public class ShellTests : PlayerSession
 		Assert.True(MCP.userInfo.eulaAgreedGame && MCP.userInfo.disclaimerAgreedGame);
 	}
 
+	[Fact]
+	public void AMandatoryUpdateOffersNoLeaveAndItsButtonOnlyOpensTheUpdate()
+	{
+		ServeChanged("\"minimum\": \"1.0.0.9.0\"", "\"minimum\": \"1.0.0.9.5\"");
+		player.Start("Splash_Screen", false);
+		Assert.True(WaitFor("Login_Screen"));
+		Do("wait 2");
+		Assert.NotNull(Object("OutOfDatePopup/Background/NextButton"));
+		Assert.Null(Object("OutOfDatePopup/Background/LeaveButton"));
+		Do("click OutOfDatePopup/Background/NextButton");
+		Assert.Contains("OpenURL: " + MCP.GetAppLinkByID("updateGamesAppURL1"), Debug.Lines);
+		Assert.True(player.Ended);
+	}
+
+	[Fact]
+	public void AnOptionalUpdatesLeaveClosesThePopupAndTheLoginGoesOn()
+	{
+		ServeChanged("\"current\": \"1.0.0.9.1\"", "\"current\": \"1.0.0.9.5\"");
+		server.SetPaid("member", true);
+		player.Start("Splash_Screen", false);
+		Assert.True(WaitFor("Login_Screen"));
+		Do("wait 2", "click OutOfDatePopup/Background/LeaveButton");
+		Assert.Null(Object("OutOfDatePopup"));
+		Do("type UsernameInput member", "type PasswordInput member1", "click LoginButton");
+		Assert.True(WaitFor("Games_Screen"));
+	}
+
+	[Fact]
+	public void StartedAtTheGamesMenuTheLinksAreTheServers()
+	{
+		ServeChanged("/site/website", "/site/changed");
+		player.Start("Games_Screen", true);
+		Do("wait 0.5", "click WebsiteButton", "click CompanionAppButton", "click ContactButton", "wait 0.5", "click SupportLinkButton");
+		Assert.Contains("OpenURL: http://localhost:8765/site/changed", Debug.Lines);
+		Assert.Contains("OpenURL: http://localhost:8765/site/updateapp", Debug.Lines);
+		Assert.Contains("OpenURL: http://localhost:8765/site/supportlink", Debug.Lines);
+	}
+
 	static string[] Tiles()
 	{
 		var names = new System.Collections.Generic.List<string>();
