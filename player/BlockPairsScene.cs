@@ -44,6 +44,8 @@ public static partial class Scenes
 	[Scene("BlockPairs")]
 	static void BlockPairsScene()
 	{
+		if (HandedOverToGameBase("BlockPairs")) return;
+
 		// The fish sheet's 24 frames: idle right, idle left, swim right, swim left.
 		for (int i = 0; i < 24; i++)
 		{

@@ -70,6 +70,8 @@ public static partial class Scenes
 	[Scene("InsAndOuts")]
 	static void InsAndOutsScene()
 	{
+		if (HandedOverToGameBase("InsAndOuts")) return;
+
 		Camera cam = InsAndOutsCamera("Main Camera", true, 0);
 		cam.gameObject.tag = "MainCamera";
 		var manager = cam.gameObject.AddComponent<InsAndOutsGameManager>();

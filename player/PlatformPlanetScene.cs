@@ -64,6 +64,8 @@ public static partial class Scenes
 	[Scene("PlatformPlanet")]
 	static void PlatformPlanetScene()
 	{
+		if (HandedOverToGameBase("PlatformPlanet")) return;
+
 		// The main camera looks at the tower from its follow offset and carries the game.
 		var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 		camera.transform.position = new Vector3(5, 1.5f, 5);

@@ -30,7 +30,7 @@ public static partial class Scenes
 {
 	public static void Register()
 	{
-		EngineLoop.RegisterAsset("ZingAudioMixer", new UnityEngine.Audio.AudioMixer("Master", "sfx", "music") { name = "ZingAudioMixer" });
+		EngineLoop.RegisterAsset("ZingAudioMixer", new UnityEngine.Audio.AudioMixer("Master", "sfx", "sfxreverb", "sfxdelay", "duck", "music") { name = "ZingAudioMixer" });
 		EngineLoop.RegisterAsset("GUI/NewZingSkin", new GUISkin { name = "NewZingSkin" });
 		foreach (MethodInfo m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).OrderBy(m => m.Name))
 		{

@@ -149,8 +149,8 @@ public class GameBase : MonoBehaviour
 				ShowOnly(gameOverCanvas);
 				break;
 			case InternalState.Highscores:
-				ShowHighscores();
 				ShowOnly(highscoreCanvas);
+				StartCoroutine(ShowHighscores());
 				break;
 		}
 	}
@@ -186,9 +186,11 @@ public class GameBase : MonoBehaviour
 		ChangeState(InternalState.Highscores);
 	}
 
+	/// <summary>Shows the game-over page again; the result was recorded when the level ended.</summary>
 	public void BackToGameOver()
 	{
-		ChangeState(InternalState.GameOver);
+		state = InternalState.GameOver;
+		ShowOnly(gameOverCanvas);
 	}
 
 	public void Restart()
@@ -295,8 +297,10 @@ public class GameBase : MonoBehaviour
 		}
 	}
 
-	void ShowHighscores()
+	/// <summary>Fills the rows a frame after the page shows: a row finds its labels in its Start, once active.</summary>
+	IEnumerator ShowHighscores()
 	{
+		yield return null;
 		List<int> scores = LoadHighscores();
 		string player = MCP.userInfo != null ? MCP.userInfo.firstName : "You";
 		for (int i = 0; i < highscoreSlots.Length; i++)

@@ -507,28 +507,16 @@ public class InsAndOutsGameManager : MonoBehaviour, IGame
 
 	public void StartLevelTimer()
 	{
-		if (GameBase.Instance != null)
-		{
-			GameBase.Instance.StartTimer(false, 0.0f);
-		}
+		GameBase.Instance.StartTimer(false, 0.0f);
 	}
 
 	public void StopLevelTimer()
 	{
-		if (GameBase.Instance != null)
-		{
-			GameBase.Instance.TogglePauseTimer(true, true);
-		}
+		GameBase.Instance.TogglePauseTimer(true, true);
 	}
 
 	public void LevelComplete()
 	{
-		// Without the base (the game started alone) there is no menu or game-over page to go to.
-		if (GameBase.Instance == null)
-		{
-			return;
-		}
-
 		// Check for debug
 		if (GameBase.Instance.debug == true)
 		{

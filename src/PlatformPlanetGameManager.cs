@@ -375,10 +375,7 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
         // Waits for the camera pan before handing over to the game-over state.
         yield return new WaitForSeconds(2f);
 
-        if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
-        {
-            GameBase.Instance.ChangeState(GameBase.InternalState.GameOver);
-        }
+        GameBase.Instance.ChangeState(GameBase.InternalState.GameOver);
 
         uiHeightText.gameObject.SetActive(false);
     }
@@ -686,11 +683,7 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
 
         cameraFollow.SetOffset(new Vector3(5, 1.5f, 5));
         CreateNewSlab();
-
-        if (SolriVioUtility.IsSceneTransitionManagerAndGameBaseActive())
-        {
-            GameBase.Instance.StartTimer(false, 0f);
-        }
+        GameBase.Instance.StartTimer(false, 0f);
     }
 
     public float GetTargetFOV()

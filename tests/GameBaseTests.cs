@@ -71,6 +71,47 @@ public class GameBaseTests : PlayerSession
 		Assert.Equal(1f, Time.timeScale);
 	}
 
+	[Theory]
+	[InlineData("BlockPairs")]
+	[InlineData("InsAndOuts")]
+	[InlineData("PlatformPlanet")]
+	public void AGameThatNeedsGameBaseHandsOverToItWhenStartedAlone(string game)
+	{
+		StartAlone(game);
+		Assert.NotNull(Object("InstructionCanvas/PlayButton"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>Plays Desert Rush's first level from the menu until the cube, standing still, meets a wall; gives the score.</summary>
+	string DesertRushScore()
+	{
+		OpenGame("Desert Rush", "DesertRush");
+		Do("click Level~1");
+		Assert.True(EngineLoop.RunUntil(() => GameBase.Instance.GetCurrentState() == GameBase.InternalState.GameOver, 15));
+		return Object("GameOverCanvas/Score").GetComponent<TextMeshProUGUI>().text;
+	}
+
+	static string Row(int row, string label) { return Object("HighscoreCanvas/Row" + row + "/" + label).GetComponent<TextMeshProUGUI>().text; }
+
+	[Fact]
+	public void TheFirstVisitToTheHighscoresShowsTheLevelsScore()
+	{
+		string score = DesertRushScore();
+		Do("click HighscoresButton");
+		Assert.Equal("1", Row(1, "Rank"));
+		Assert.Equal("You", Row(1, "Player"));
+		Assert.Equal(score, Row(1, "Score"));
+	}
+
+	[Fact]
+	public void BackFromTheHighscoresRecordsTheScoreNoMore()
+	{
+		string score = DesertRushScore();
+		Do("click HighscoresButton", "click HighscoreCanvas/BackButton", "click HighscoresButton");
+		Assert.Equal(score, Row(1, "Score"));
+		Assert.Equal("-", Row(2, "Score"));
+	}
+
 	[Fact]
 	public void HexConnectStartedAloneRunsWithoutGameBase()
 	{

@@ -28,8 +28,8 @@ public class InsAndOutsTests : PlayerSession
 	void OpenLibrary()
 	{
 		MCP.isDebug = true;
-		player.Start("InsAndOuts", true);
-		Do("wait 0.2", "click LevelLibraryButton");
+		StartAlone("InsAndOuts");
+		Do("click LevelLibraryButton");
 	}
 
 	static InsAndOutsPath Node(string at) { return Object("path/Path " + at).GetComponent<InsAndOutsPath>(); }
@@ -105,14 +105,13 @@ public class InsAndOutsTests : PlayerSession
 	}
 
 	[Fact]
-	public void TheLevelLibraryListsTheLevelsAndLoadsTheOneChosenWhenTheGameRunsAlone()
+	public void TheLevelLibraryListsTheLevelsAndLoadsTheOneChosen()
 	{
 		OpenLibrary();
 		Assert.True(InsAndOutsGameManager.paused);
 		Assert.Equal(30, Object("LevelLibrary/Content").transform.childCount);
 		Assert.Equal("Level 3 ( 4x3 )", Object("Content/Level 3/Text").GetComponent<Text>().text);
 		Do("click Content/Level 3", "click LoadButton", "wait 1.2");
-		Assert.Null(GameBase.Instance);
 		Assert.Null(Object("LevelSaveCanvas"));
 		Assert.False(InsAndOutsGameManager.paused);
 		Assert.Equal("Level 3", Grid().GetName());
@@ -146,8 +145,8 @@ public class InsAndOutsTests : PlayerSession
 	[Fact]
 	public void TheInsideOfAConcaveLoopIsFoundAndAJumpStartsANewPath()
 	{
-		player.Start("InsAndOuts", true);
-		Do("wait 0.2", "key Alpha2");
+		StartAlone("InsAndOuts");
+		Do("key Alpha2");
 		InsAndOutsGrid grid = Grid();
 		for (int x = 0; x < 5; x++)
 			for (int y = 0; y < 4; y++) grid.SetBlockTargetStatus(x, y, 0);

@@ -36,15 +36,15 @@ public class PlatformPlanetTests : PlayerSession
 
 	void Build()
 	{
-		player.Start("PlatformPlanet", true);
-		Do("wait 0.2", "key B");
+		StartAlone("PlatformPlanet");
+		Do("key B");
 	}
 
 	[Fact]
-	public void BOrTheStartButtonBeginsBuildingWhenTheGameRunsAlone()
+	public void BOrTheStartButtonBeginsBuilding()
 	{
-		player.Start("PlatformPlanet", true);
-		Do("wait 0.5", "down", "up");
+		StartAlone("PlatformPlanet");
+		Do("down", "up");
 		Assert.Equal(0, Slabs());
 		Do("key B");
 		Assert.Equal(2, Slabs());
@@ -164,8 +164,8 @@ public class PlatformPlanetTests : PlayerSession
 	public void EachControlOfTheDeveloperPanelChangesWhatItNames()
 	{
 		MCP.isDebug = true;
-		player.Start("PlatformPlanet", true);
-		Do("wait 0.2", "click OptionsButton", "type StartSpeed 1.2", "type SpeedDelta 0.5", "type MinSpeed 0.6", "type AccuracySteps 2", "type ColorSteps 3");
+		StartAlone("PlatformPlanet");
+		Do("click OptionsButton", "type StartSpeed 1.2", "type SpeedDelta 0.5", "type MinSpeed 0.6", "type AccuracySteps 2", "type ColorSteps 3");
 		PlatformPlanetGameManager manager = Manager();
 		Assert.Equal(2, manager.accuracyBonusSteps);
 		Assert.Equal(3, manager.colorSteps);

@@ -57,6 +57,13 @@ public abstract class PlayerSession : EngineTest
 
 	protected static GameObject Object(string path) { return Player.Find(path); }
 
+	/// <summary>Starts a game alone and waits while it hands over to GameBase, which shows its instructions.</summary>
+	protected void StartAlone(string gameScene)
+	{
+		Xunit.Assert.True(player.Start(gameScene, true));
+		Xunit.Assert.True(EngineLoop.RunUntil(() => Loaded("GameBase") && Loaded(gameScene) && GameBase.Instance.titleText.text != "", 5));
+	}
+
 	/// <summary>
 	/// Opens a game from the games menu as a user would: turns the pages to its tile, presses Play,
 	/// waits for GameBase and the game's scene, and goes from the instructions to the level select.

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The start: the player's loop and its commands.</summary>
@@ -27,5 +29,17 @@ public class PlayerTests : EngineTest
 		player.Execute("quit");
 		Assert.True(player.Ended);
 		Assert.Contains("Unknown command: bogus", output.ToString());
+	}
+
+	[Fact]
+	public void DuckedReverbAndDelayEffectsPlayInTheirGroupsOfTheMixer()
+	{
+		new Player(new StringWriter()).Start(Player.FirstScene, false);
+		AudioClip duck = AudioClip.Create("duck", 44100, 1, 44100, false), reverb = AudioClip.Create("reverb", 44100, 1, 44100, false), delay = AudioClip.Create("delay", 44100, 1, 44100, false);
+		SoundManager.Instance.PlaySFXDuck(duck);
+		SoundManager.Instance.PlaySFXReverb(reverb);
+		SoundManager.Instance.PlaySFXDelay(delay);
+		foreach (var played in new[] { new { clip = duck, group = "duck" }, new { clip = reverb, group = "sfxreverb" }, new { clip = delay, group = "sfxdelay" } })
+			Assert.Equal(played.group, SoundManager.Instance.GetComponents<AudioSource>().Single(s => s.clip == played.clip && s.isPlaying).outputAudioMixerGroup.name);
 	}
 }

@@ -60,8 +60,7 @@ public class SynapseTests : PlayerSession
 	public void StartedAloneAClickBesideTheSparkSlidesItUntilABlockerStopsIt()
 	{
 		PlayerPrefs.SetInt("LevelsCompleted_synapse_0", 1);
-		Assert.True(player.Start("Synapse", true));
-		Assert.True(EngineLoop.RunUntil(() => Loaded("GameBase") && Loaded("Synapse") && GameBase.Instance.GetCurrentState() == GameBase.InternalState.Intro, 5));
+		StartAlone("Synapse");
 		Do("click InstructionCanvas/PlayButton", "click Level~2", "wait 0.5");
 		// Level 2: a blocker stands at (0, 2), above the start.
 		ClickBesideSpark(0, 200);
