@@ -9,18 +9,34 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public abstract class PlayerSession : EngineTest
 {
-	protected readonly GameServer server;
+	protected GameServer server;
 	protected readonly StringWriter output = new StringWriter();
 	protected readonly Player player;
 
 	protected PlayerSession()
 	{
-		server = new GameServer(GameServer.FreePort(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
-		server.Start();
-		MCP.serverURL = server.Url;
+		Serve(DataFile);
 		MCP.userInfo = null;
 		GamesScreen.returnPageIndex = -1;
 		player = new Player(output);
+	}
+
+	static readonly string DataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json");
+
+	void Serve(string dataFile)
+	{
+		server = new GameServer(GameServer.FreePort(), dataFile);
+		server.Start();
+		MCP.serverURL = server.Url;
+	}
+
+	/// <summary>Puts in place of the test's server one whose data has the text replaced, as a change on the site.</summary>
+	protected void ServeChanged(string text, string replacement)
+	{
+		server.Dispose();
+		string file = Path.Combine(Directory.CreateDirectory(Application.persistentDataPath).FullName, "data.json");
+		File.WriteAllText(file, File.ReadAllText(DataFile).Replace(text, replacement));
+		Serve(file);
 	}
 
 	public override void Dispose()
@@ -40,6 +56,13 @@ public abstract class PlayerSession : EngineTest
 	protected static bool WaitFor(string scene, float seconds = 10) { return EngineLoop.RunUntil(() => Loaded(scene), seconds); }
 
 	protected static GameObject Object(string path) { return Player.Find(path); }
+
+	/// <summary>Starts a game alone and waits while it hands over to GameBase, which shows its instructions.</summary>
+	protected void StartAlone(string gameScene)
+	{
+		Xunit.Assert.True(player.Start(gameScene, true));
+		Xunit.Assert.True(EngineLoop.RunUntil(() => Loaded("GameBase") && Loaded(gameScene) && GameBase.Instance.titleText.text != "", 5));
+	}
 
 	/// <summary>
 	/// Opens a game from the games menu as a user would: turns the pages to its tile, presses Play,
