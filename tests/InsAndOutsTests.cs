@@ -133,6 +133,7 @@ public class InsAndOutsTests : PlayerSession
 		Assert.NotNull(Object("Content/My Level"));
 		Assert.Null(Object("Content/Level 2"));
 
+		NewRun();
 		OpenLibrary();
 		Assert.Equal("My Level ( 4x3 )", Object("Content/My Level/Text").GetComponent<Text>().text);
 		Assert.Null(Object("Content/Level 2"));
