@@ -204,4 +204,15 @@ public class JezzballTests : PlayerSession
 		Assert.Empty(WallHalves);
 		Assert.Equal(3, Digits("LivesOnes"));
 	}
+
+	[Fact]
+	public void ADragOnTheBallSpeedSliderSetsTheBallsSpeed()
+	{
+		MCP.isDebug = true;
+		StartLevelOne();
+		// From the slider's middle to three quarters along: 22.5 of 30.
+		Rect slider = EngineLoop.ScreenRect((RectTransform)Object("BallSpeed/Slider").transform);
+		Swipe(slider.center, new Vector2(slider.width / 4, 0));
+		Assert.Equal("BALL SPEED: 225.00", Object("BallSpeed/Label").GetComponent<Text>().text);
+	}
 }

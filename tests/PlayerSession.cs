@@ -41,6 +41,13 @@ public abstract class PlayerSession : EngineTest
 
 	protected static GameObject Object(string path) { return Player.Find(path); }
 
+	/// <summary>Moves the mouse onto a UI object, presses the button and lets it go.</summary>
+	protected void ClickAt(string path)
+	{
+		Vector2 at = EngineLoop.ScreenRect((RectTransform)Object(path).transform).center;
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", at.x, at.y), "down", "up");
+	}
+
 	/// <summary>
 	/// Opens a game from the games menu as a user would: turns the pages to its tile, presses Play,
 	/// waits for GameBase and the game's scene, and goes from the instructions to the level select.

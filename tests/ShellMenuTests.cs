@@ -42,24 +42,20 @@ public class ShellMenuTests : PlayerSession
 	static SideGizmo Gizmo() { return Object("SideGizmo").GetComponent<SideGizmo>(); }
 
 	/// <summary>Moves the mouse to where the object shows and clicks there.</summary>
-	void ClickAt(string path)
-	{
-		Vector2 at = EngineLoop.ScreenRect((RectTransform)Object(path).transform).center;
-		Do("mouse " + at.x + " " + at.y, "down", "up");
-	}
-
 	static string Text(string path) { return Object(path).GetComponent<TextMeshProUGUI>().text; }
 
 	[Fact]
-	public void TheSideMenuOpensStaysOpenForItsOwnButtonsClosesOnAClickOutsideAndQuits()
+	public void TheSideMenuOpensClosesOnAClickOutsideAndOnceForItsOwnButtonAndQuits()
 	{
 		player.Start("Games_Screen", true);
 		Do("wait 0.5", "click MenuButton");
 		Assert.True(Gizmo().GetGizmoState());
 		Assert.True(Object("Canvas").GetComponent<Animator>().GetBool("SlideOn"));
-		ClickAt("SideGizmo/ContactButton");
-		Assert.True(Gizmo().GetGizmoState());
 		ClickAt("Canvas/Background");
+		Assert.False(Gizmo().GetGizmoState());
+		// A press on its own button leaves the menu to that button, which closes it once.
+		Do("click MenuButton");
+		ClickAt("SideGizmo/ContactButton");
 		Assert.False(Gizmo().GetGizmoState());
 		Do("click QuitButton");
 		Assert.True(player.Ended);

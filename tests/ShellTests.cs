@@ -87,6 +87,16 @@ public class ShellTests : PlayerSession
 	}
 
 	[Fact]
+	public void AMousePressAndReleaseOnAButtonClicksIt()
+	{
+		player.Start("Games_Screen", true);
+		Do("wait 0.5");
+		ClickAt("RightArrow");
+		Do("wait 2");
+		Assert.Equal(new[] { "Robolink", "Mount Bounce", "Platform Planet", "Space Blocks" }, Tiles());
+	}
+
+	[Fact]
 	public void TheGamesMenuShowsElevenGamesFourToAPageAndPlayOpensGameBase()
 	{
 		player.Start("Games_Screen", true);

@@ -164,9 +164,10 @@ namespace UnityEngine
 			mousePosition = Vector3.zero;
 			MouseEvents.Reset();
 			EventSystems.UIHover.Reset();
+			EventSystems.UIPress.Reset();
 		}
 
-		internal static void SendMouseEvents() { MouseEvents.Send(); EventSystems.UIHover.Send(); }
+		internal static void SendMouseEvents() { MouseEvents.Send(); EventSystems.UIHover.Send(); EventSystems.UIPress.Send(); }
 	}
 
 	public enum KeyCode

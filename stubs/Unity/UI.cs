@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's UI: events (UnityEvent), the event system's pointer handlers, the UI
 // components (Text, Image, Button, Toggle, Slider, InputField, ScrollRect...) and the text components
 // of the TMPro namespace. Nothing is drawn: each keeps its state and raises its events. A click is
-// given by EngineLoop.Click, as the player's `click` command does.
+// given by EngineLoop.Click, as the player's `click` command does, or by the mouse over the object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,6 +220,79 @@ namespace UnityEngine.EventSystems
 				if (entered.Contains(go)) continue;
 				entered.Add(go);
 				foreach (IPointerEnterHandler h in go.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Sends the left button to the topmost UI object under the mouse, as the event system does: a press
+	/// selects what it lands on (nothing, when that takes no selection) and goes to the nearest handler up
+	/// the hierarchy; a release over the pressed object clicks it; a move of the held button past the
+	/// drag threshold begins a drag, which takes the click from a pressed object that is not dragged.
+	/// </summary>
+	static class UIPress
+	{
+		static PointerEventData data;
+		static bool dragging;
+
+		internal static void Reset() { data = null; dragging = false; }
+
+		/// <summary>The handlers T of an object that take events: those of active objects and enabled components.</summary>
+		static IEnumerable<T> Handlers<T>(GameObject go)
+		{
+			return go == null ? new T[0] : go.GetComponents<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled);
+		}
+
+		/// <summary>The nearest object from go up that has a handler T.</summary>
+		static GameObject Handler<T>(GameObject go)
+		{
+			for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+				if (Handlers<T>(t.gameObject).Any()) return t.gameObject;
+			return null;
+		}
+
+		static void Send<T>(GameObject go, Action<T> call)
+		{
+			foreach (T h in Handlers<T>(go).ToArray()) call(h);
+		}
+
+		internal static void Send()
+		{
+			Vector2 at = Input.mousePosition;
+			GameObject over = UIPointer.Under(at).FirstOrDefault();
+			if (Input.GetMouseButtonDown(0))
+			{
+				data = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, clickCount = 1 };
+				dragging = false;
+				EventSystem.current.SetSelectedGameObject(Handler<ISelectHandler>(over));
+				data.pointerPress = Handler<IPointerDownHandler>(over);
+				Send<IPointerDownHandler>(data.pointerPress, h => h.OnPointerDown(data));
+				if (data.pointerPress == null) data.pointerPress = Handler<IPointerClickHandler>(over);
+				data.pointerDrag = Handler<IDragHandler>(over);
+			}
+			if (data == null) return;
+			data.delta = at - data.position;
+			data.position = at;
+			if (data.pointerDrag != null && !dragging && (at - data.pressPosition).magnitude >= EventSystem.current.pixelDragThreshold)
+			{
+				Send<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
+				dragging = true;
+			}
+			if (dragging && data.delta != Vector2.zero)
+			{
+				if (data.pointerPress != data.pointerDrag)
+				{
+					Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+					data.pointerPress = null;
+				}
+				Send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+			}
+			if (Input.GetMouseButtonUp(0))
+			{
+				Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+				if (data.pointerPress != null && data.pointerPress == Handler<IPointerClickHandler>(over)) Send<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+				if (dragging) Send<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
+				data = null;
 			}
 		}
 	}
