@@ -15,6 +15,8 @@ public class LevelEditorTests : PlayerSession
 		Directory.CreateDirectory(Path.Combine(folder, "Pack"));
 		File.WriteAllText(Path.Combine(folder, "Pack", "one.txt"), "2_0,3_0,4_0-\n3_120,4_60,1_240");
 		File.WriteAllText(Path.Combine(folder, "notes.md"), "not a level");
+		// A browser that an earlier test left open blocks the editor's input through this static.
+		RotateHex.blockHexClick = false;
 		player.Start("HexConnect", true);
 		Do("wait 0.5");
 	}
@@ -69,6 +71,14 @@ public class LevelEditorTests : PlayerSession
 		Do("click Filter3", "wait 0.1");
 		string[] shown = Object("Palette/Viewport/Content").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray();
 		Assert.Equal(new[] { "HexBlank" }.Concat(Enumerable.Range(7, 10).Select(i => "Hex" + i.ToString("d2"))), shown);
+	}
+
+	[Fact]
+	public void TabMovesFromTheWidthFieldToTheHeightField()
+	{
+		Do("click WidthInput", "key Tab");
+		Assert.True(Object("HeightInput").GetComponent<InputField>().isFocused);
+		Assert.False(Object("WidthInput").GetComponent<InputField>().isFocused);
 	}
 
 	[Fact]

@@ -56,6 +56,19 @@ public class ShellTests : PlayerSession
 	}
 
 	[Fact]
+	public void TabGoesFromTheClickedNameToThePasswordAndReturnLogsIn()
+	{
+		player.Start("Splash_Screen", false);
+		Assert.True(WaitFor("Login_Screen"));
+		ClickAt("UsernameInput");
+		Do("key Tab");
+		Assert.True(Object("PasswordInput").GetComponent<TMP_InputField>().isFocused);
+		Assert.False(Object("UsernameInput").GetComponent<TMP_InputField>().isFocused);
+		Do("type UsernameInput player", "type PasswordInput player1", "key Return", "wait 3");
+		Assert.Equal(MCP.Text("onboarding_dashboard_paymentpopover05_title"), PopupTitle());
+	}
+
+	[Fact]
 	public void ADisabledAccountIsShownItsProblem()
 	{
 		LogIn("blocked", "blocked1");

@@ -82,8 +82,13 @@ namespace UnityEngine
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		/// <summary>Stand-in: holds or releases a key (mouse buttons are Mouse0..Mouse6); the change shows as
-		/// GetKeyDown/GetKeyUp in the next frame.</summary>
-		public static void SetKey(KeyCode key, bool pressed) { if (pressed) held.Add(key); else held.Remove(key); }
+		/// GetKeyDown/GetKeyUp in the next frame, and a key that types a character (Return, a space, a letter,
+		/// a digit or a sign) adds it to that frame's inputString.</summary>
+		public static void SetKey(KeyCode key, bool pressed)
+		{
+			if (pressed && !held.Contains(key) && (key == KeyCode.Return || key >= KeyCode.Space && key < KeyCode.Delete)) nextTyped += (char)key;
+			if (pressed) held.Add(key); else held.Remove(key);
+		}
 
 		/// <summary>Stand-in: holds or releases a mouse button.</summary>
 		public static void SetMouseButton(int button, bool pressed) { SetKey(KeyCode.Mouse0 + button, pressed); }

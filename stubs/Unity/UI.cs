@@ -647,10 +647,17 @@ namespace UnityEngine.UI
 			}
 		}
 		public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
-		public void ActivateInputField() { isFocused = true; }
+		/// <summary>Focuses the field and selects it, which takes the focus from the field selected before.</summary>
+		public void ActivateInputField()
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			isFocused = true;
+			EventSystem.current.SetSelectedGameObject(gameObject);
+		}
 		public void DeactivateInputField() { if (isFocused) { isFocused = false; Ended.Invoke(m_Text); } }
 		public void ForceLabelUpdate() { }
 		public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
+		public override void OnSelect(BaseEventData eventData) { ActivateInputField(); }
 		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); }
 	}
 
@@ -841,7 +848,7 @@ namespace TMPro
 		internal override bool Hidden { get { return contentType == ContentType.Password || inputType == InputType.Password; } }
 		internal override void Show(string shown) { if (textComponent != null) textComponent.text = shown; }
 		public virtual void OnSubmit(BaseEventData eventData) { onSubmit.Invoke(text); }
-		public override void OnSelect(BaseEventData eventData) { onSelect.Invoke(text); }
+		public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); onSelect.Invoke(text); }
 		public override void OnDeselect(BaseEventData eventData) { base.OnDeselect(eventData); onDeselect.Invoke(text); }
 	}
 
