@@ -94,8 +94,10 @@ public static partial class Scenes
 		editor.localCanvas = canvas;
 		editor.hexPrefab = EngineLoop.CreatePrefab(EditorHexPrefab);
 		editor.editorScroll = Make.Add<ScrollRect>("Palette", e, -430, 0, 140, 560);
-		editor.editorScroll.viewport = (RectTransform)Make.Panel("Viewport", editor.editorScroll.transform, 0, 0, 140, 560).transform;
+		// The viewport's image takes the drags that scroll the palette; the content hangs from its top left.
+		editor.editorScroll.viewport = Make.Image("Viewport", editor.editorScroll.transform, 0, 0, 140, 560).rectTransform;
 		editor.editorScroll.content = (RectTransform)Make.Panel("Content", editor.editorScroll.viewport, -70, 280, 140, 560).transform;
+		editor.editorScroll.content.pivot = new Vector2(0, 1);
 		for (int edges = 0; edges <= 6; edges++)
 		{
 			int n = edges;
@@ -129,7 +131,8 @@ public static partial class Scenes
 		browser.currentPathObject = Make.Add<Text>("Path", browserRoot.transform, 0, 250, 800, 40).gameObject;
 		var area = Make.Add<ScrollRect>("FolderScrollArea", browserRoot.transform, 0, 0, 800, 400);
 		area.viewport = (RectTransform)Make.Panel("Viewport", area.transform, 0, 0, 800, 400).transform;
-		area.content = (RectTransform)Make.Panel("Content", area.viewport, 0, 0, 800, 400).transform;
+		area.content = (RectTransform)Make.Panel("Content", area.viewport, -400, 200, 800, 400).transform;
+		area.content.pivot = new Vector2(0, 1);
 		area.horizontalScrollbar = Make.Add<Scrollbar>("HorizontalScrollbar", area.transform, 0, -210, 800, 20);
 		area.verticalScrollbar = Make.Add<Scrollbar>("VerticalScrollbar", area.transform, 410, 0, 20, 400);
 		browser.folderScrollArea = area.gameObject;

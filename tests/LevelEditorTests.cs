@@ -82,6 +82,27 @@ public class LevelEditorTests : PlayerSession
 	}
 
 	[Fact]
+	public void ADragOverThePaletteBringsATileFromBelowThatIsThenDraggedOntoAHex()
+	{
+		Grid(3, 2);
+		Drag("Palette/Viewport/Content/Hex00", "HexConnect: 0, 0");
+		// Up by 400 pixels, in the palette's margin beside its tiles.
+		Rect palette = EngineLoop.ScreenRect((RectTransform)Object("Palette").transform);
+		Do(string.Format("mouse {0} {1}", palette.xMin + 8, palette.yMin + 50), "down", string.Format("mouse {0} {1}", palette.xMin + 8, palette.yMin + 450), "up", "wait 0.5");
+		Assert.True(palette.Contains(Camera.main.WorldToScreenPoint(Object("Palette/Viewport/Content/Hex04").transform.position)));
+		Drag("Palette/Viewport/Content/Hex04", "HexConnect: 1, 0");
+		Assert.Equal(5, Hex("1, 0").hexType);
+	}
+
+	[Fact]
+	public void TheFileBrowsersEntriesComeOntoTheScreen()
+	{
+		Do("click LoadButton", "wait 1");
+		Rect view = EngineLoop.ScreenRect((RectTransform)Object("FolderScrollArea").transform);
+		Assert.True(view.Contains(EngineLoop.ScreenRect((RectTransform)Object("FileButton(Clone)").transform).center));
+	}
+
+	[Fact]
 	public void ShuffleTurnsTheTilesAndSaveWritesALevelThatLoadsBack()
 	{
 		Grid(3, 2);

@@ -572,7 +572,10 @@ namespace UnityEngine.UI
 		public float value { get { return m_Value; } set { float v = Mathf.Clamp01(value); if (m_Value == v) return; m_Value = v; onValueChanged.Invoke(v); } }
 	}
 
-	public class ScrollRect : UIBehaviour
+	/// <summary>A drag moves the content with the mouse along the enabled axes; when no drag holds it, the
+	/// content comes back to fill the view (or, when smaller, to its start by its pivot): at once when
+	/// clamped, by a spring when elastic.</summary>
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public enum MovementType { Unrestricted, Elastic, Clamped }
@@ -604,11 +607,66 @@ namespace UnityEngine.UI
 			float hidden = Mathf.Max(0, c.size[axis] - v.size[axis]);
 			Vector3 p = content.localPosition;
 			p[axis] = v.min[axis] - value * hidden - c.min[axis];
-			if (content.localPosition != p)
+			Move(p);
+		}
+
+		void Move(Vector3 p)
+		{
+			if (content.localPosition == p) return;
+			content.localPosition = p;
+			onValueChanged.Invoke(normalizedPosition);
+		}
+
+		bool dragging;
+		Vector3 dragStart;
+
+		public virtual void OnBeginDrag(PointerEventData eventData)
+		{
+			if (!IsActive() || content == null) return;
+			dragging = true;
+			dragStart = content.localPosition;
+		}
+
+		/// <summary>Moves the content by the mouse's way from the press, from screen pixels to the view's units.</summary>
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (!dragging || !IsActive()) return;
+			Rect screen = EngineLoop.ScreenRect(View), v = View.rect;
+			Vector2 by = eventData.position - eventData.pressPosition;
+			Move(dragStart + new Vector3(horizontal ? by.x * v.width / screen.width : 0, vertical ? by.y * v.height / screen.height : 0));
+		}
+
+		public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }
+
+		/// <summary>How far the content must move along the axis to fill the view, as the engine reckons it.</summary>
+		float Offset(int axis)
+		{
+			Rect c = content.rect, v = View.rect;
+			float min = content.localPosition[axis] + c.min[axis], size = c.size[axis];
+			if (size < v.size[axis])
 			{
-				content.localPosition = p;
-				onValueChanged.Invoke(normalizedPosition);
+				min -= (v.size[axis] - size) * content.pivot[axis];
+				size = v.size[axis];
 			}
+			float toMin = v.min[axis] - min, toMax = v.max[axis] - (min + size);
+			return toMin < -0.001f ? toMin : toMax > 0.001f ? toMax : 0;
+		}
+
+		void LateUpdate()
+		{
+			if (content == null || dragging || movementType == MovementType.Unrestricted) return;
+			Vector3 p = content.localPosition;
+			Vector2 speed = velocity;
+			for (int axis = 0; axis < 2; axis++)
+			{
+				float offset = (axis == 0 ? horizontal : vertical) ? Offset(axis) : 0;
+				if (offset == 0) continue;
+				float s = speed[axis];
+				p[axis] = movementType == MovementType.Clamped ? p[axis] + offset : Mathf.SmoothDamp(p[axis], p[axis] + offset, ref s, elasticity);
+				speed[axis] = s;
+			}
+			velocity = speed;
+			Move(p);
 		}
 
 		public float horizontalNormalizedPosition { get { return Normalized(0); } set { SetNormalized(value, 0); } }
