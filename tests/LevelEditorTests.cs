@@ -15,6 +15,8 @@ public class LevelEditorTests : PlayerSession
 		Directory.CreateDirectory(Path.Combine(folder, "Pack"));
 		File.WriteAllText(Path.Combine(folder, "Pack", "one.txt"), "2_0,3_0,4_0-\n3_120,4_60,1_240");
 		File.WriteAllText(Path.Combine(folder, "notes.md"), "not a level");
+		// A browser that an earlier test left open blocks the editor's input through this static.
+		RotateHex.blockHexClick = false;
 		player.Start("HexConnect", true);
 		Do("wait 0.5");
 	}
@@ -69,6 +71,35 @@ public class LevelEditorTests : PlayerSession
 		Do("click Filter3", "wait 0.1");
 		string[] shown = Object("Palette/Viewport/Content").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray();
 		Assert.Equal(new[] { "HexBlank" }.Concat(Enumerable.Range(7, 10).Select(i => "Hex" + i.ToString("d2"))), shown);
+	}
+
+	[Fact]
+	public void TabMovesFromTheWidthFieldToTheHeightField()
+	{
+		Do("click WidthInput", "key Tab");
+		Assert.True(Object("HeightInput").GetComponent<InputField>().isFocused);
+		Assert.False(Object("WidthInput").GetComponent<InputField>().isFocused);
+	}
+
+	[Fact]
+	public void ADragOverThePaletteBringsATileFromBelowThatIsThenDraggedOntoAHex()
+	{
+		Grid(3, 2);
+		Drag("Palette/Viewport/Content/Hex00", "HexConnect: 0, 0");
+		// Up by 400 pixels, in the palette's margin beside its tiles.
+		Rect palette = EngineLoop.ScreenRect((RectTransform)Object("Palette").transform);
+		Do(string.Format("mouse {0} {1}", palette.xMin + 8, palette.yMin + 50), "down", string.Format("mouse {0} {1}", palette.xMin + 8, palette.yMin + 450), "up", "wait 0.5");
+		Assert.True(palette.Contains(Camera.main.WorldToScreenPoint(Object("Palette/Viewport/Content/Hex04").transform.position)));
+		Drag("Palette/Viewport/Content/Hex04", "HexConnect: 1, 0");
+		Assert.Equal(5, Hex("1, 0").hexType);
+	}
+
+	[Fact]
+	public void TheFileBrowsersEntriesComeOntoTheScreen()
+	{
+		Do("click LoadButton", "wait 1");
+		Rect view = EngineLoop.ScreenRect((RectTransform)Object("FolderScrollArea").transform);
+		Assert.True(view.Contains(EngineLoop.ScreenRect((RectTransform)Object("FileButton(Clone)").transform).center));
 	}
 
 	[Fact]

@@ -67,6 +67,19 @@ public class ShellTests : PlayerSession
 	}
 
 	[Fact]
+	public void TabGoesFromTheClickedNameToThePasswordAndReturnLogsIn()
+	{
+		player.Start("Splash_Screen", false);
+		Assert.True(WaitFor("Login_Screen"));
+		ClickAt("UsernameInput");
+		Do("key Tab");
+		Assert.True(Object("PasswordInput").GetComponent<TMP_InputField>().isFocused);
+		Assert.False(Object("UsernameInput").GetComponent<TMP_InputField>().isFocused);
+		Do("type UsernameInput player", "type PasswordInput player1", "key Return", "wait 3");
+		Assert.Equal(MCP.Text("onboarding_dashboard_paymentpopover05_title"), PopupTitle());
+	}
+
+	[Fact]
 	public void ADisabledAccountIsShownItsProblem()
 	{
 		LogIn("blocked", "blocked1");
@@ -133,6 +146,16 @@ public class ShellTests : PlayerSession
 		foreach (Transform t in Object("Canvas/GameDisplay").transform)
 			if (t.gameObject.activeSelf) names.Add(t.Find("GameNameText").GetComponent<TextMeshProUGUI>().text);
 		return names.ToArray();
+	}
+
+	[Fact]
+	public void AMousePressAndReleaseOnAButtonClicksIt()
+	{
+		player.Start("Games_Screen", true);
+		Do("wait 0.5");
+		ClickAt("RightArrow");
+		Do("wait 2");
+		Assert.Equal(new[] { "Robolink", "Mount Bounce", "Platform Planet", "Space Blocks" }, Tiles());
 	}
 
 	[Fact]

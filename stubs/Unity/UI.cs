@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's UI: events (UnityEvent), the event system's pointer handlers, the UI
 // components (Text, Image, Button, Toggle, Slider, InputField, ScrollRect...) and the text components
 // of the TMPro namespace. Nothing is drawn: each keeps its state and raises its events. A click is
-// given by EngineLoop.Click, as the player's `click` command does.
+// given by EngineLoop.Click, as the player's `click` command does, or by the mouse over the object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,6 +220,79 @@ namespace UnityEngine.EventSystems
 				if (entered.Contains(go)) continue;
 				entered.Add(go);
 				foreach (IPointerEnterHandler h in go.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Sends the left button to the topmost UI object under the mouse, as the event system does: a press
+	/// selects what it lands on (nothing, when that takes no selection) and goes to the nearest handler up
+	/// the hierarchy; a release over the pressed object clicks it; a move of the held button past the
+	/// drag threshold begins a drag, which takes the click from a pressed object that is not dragged.
+	/// </summary>
+	static class UIPress
+	{
+		static PointerEventData data;
+		static bool dragging;
+
+		internal static void Reset() { data = null; dragging = false; }
+
+		/// <summary>The handlers T of an object that take events: those of active objects and enabled components.</summary>
+		static IEnumerable<T> Handlers<T>(GameObject go)
+		{
+			return go == null ? new T[0] : go.GetComponents<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled);
+		}
+
+		/// <summary>The nearest object from go up that has a handler T.</summary>
+		static GameObject Handler<T>(GameObject go)
+		{
+			for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+				if (Handlers<T>(t.gameObject).Any()) return t.gameObject;
+			return null;
+		}
+
+		static void Send<T>(GameObject go, Action<T> call)
+		{
+			foreach (T h in Handlers<T>(go).ToArray()) call(h);
+		}
+
+		internal static void Send()
+		{
+			Vector2 at = Input.mousePosition;
+			GameObject over = UIPointer.Under(at).FirstOrDefault();
+			if (Input.GetMouseButtonDown(0))
+			{
+				data = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, clickCount = 1 };
+				dragging = false;
+				EventSystem.current.SetSelectedGameObject(Handler<ISelectHandler>(over));
+				data.pointerPress = Handler<IPointerDownHandler>(over);
+				Send<IPointerDownHandler>(data.pointerPress, h => h.OnPointerDown(data));
+				if (data.pointerPress == null) data.pointerPress = Handler<IPointerClickHandler>(over);
+				data.pointerDrag = Handler<IDragHandler>(over);
+			}
+			if (data == null) return;
+			data.delta = at - data.position;
+			data.position = at;
+			if (data.pointerDrag != null && !dragging && (at - data.pressPosition).magnitude >= EventSystem.current.pixelDragThreshold)
+			{
+				Send<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
+				dragging = true;
+			}
+			if (dragging && data.delta != Vector2.zero)
+			{
+				if (data.pointerPress != data.pointerDrag)
+				{
+					Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+					data.pointerPress = null;
+				}
+				Send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+			}
+			if (Input.GetMouseButtonUp(0))
+			{
+				Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+				if (data.pointerPress != null && data.pointerPress == Handler<IPointerClickHandler>(over)) Send<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+				if (dragging) Send<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
+				data = null;
 			}
 		}
 	}
@@ -499,7 +572,10 @@ namespace UnityEngine.UI
 		public float value { get { return m_Value; } set { float v = Mathf.Clamp01(value); if (m_Value == v) return; m_Value = v; onValueChanged.Invoke(v); } }
 	}
 
-	public class ScrollRect : UIBehaviour
+	/// <summary>A drag moves the content with the mouse along the enabled axes; when no drag holds it, the
+	/// content comes back to fill the view (or, when smaller, to its start by its pivot): at once when
+	/// clamped, by a spring when elastic.</summary>
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public enum MovementType { Unrestricted, Elastic, Clamped }
@@ -531,11 +607,66 @@ namespace UnityEngine.UI
 			float hidden = Mathf.Max(0, c.size[axis] - v.size[axis]);
 			Vector3 p = content.localPosition;
 			p[axis] = v.min[axis] - value * hidden - c.min[axis];
-			if (content.localPosition != p)
+			Move(p);
+		}
+
+		void Move(Vector3 p)
+		{
+			if (content.localPosition == p) return;
+			content.localPosition = p;
+			onValueChanged.Invoke(normalizedPosition);
+		}
+
+		bool dragging;
+		Vector3 dragStart;
+
+		public virtual void OnBeginDrag(PointerEventData eventData)
+		{
+			if (!IsActive() || content == null) return;
+			dragging = true;
+			dragStart = content.localPosition;
+		}
+
+		/// <summary>Moves the content by the mouse's way from the press, from screen pixels to the view's units.</summary>
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (!dragging || !IsActive()) return;
+			Rect screen = EngineLoop.ScreenRect(View), v = View.rect;
+			Vector2 by = eventData.position - eventData.pressPosition;
+			Move(dragStart + new Vector3(horizontal ? by.x * v.width / screen.width : 0, vertical ? by.y * v.height / screen.height : 0));
+		}
+
+		public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }
+
+		/// <summary>How far the content must move along the axis to fill the view, as the engine reckons it.</summary>
+		float Offset(int axis)
+		{
+			Rect c = content.rect, v = View.rect;
+			float min = content.localPosition[axis] + c.min[axis], size = c.size[axis];
+			if (size < v.size[axis])
 			{
-				content.localPosition = p;
-				onValueChanged.Invoke(normalizedPosition);
+				min -= (v.size[axis] - size) * content.pivot[axis];
+				size = v.size[axis];
 			}
+			float toMin = v.min[axis] - min, toMax = v.max[axis] - (min + size);
+			return toMin < -0.001f ? toMin : toMax > 0.001f ? toMax : 0;
+		}
+
+		void LateUpdate()
+		{
+			if (content == null || dragging || movementType == MovementType.Unrestricted) return;
+			Vector3 p = content.localPosition;
+			Vector2 speed = velocity;
+			for (int axis = 0; axis < 2; axis++)
+			{
+				float offset = (axis == 0 ? horizontal : vertical) ? Offset(axis) : 0;
+				if (offset == 0) continue;
+				float s = speed[axis];
+				p[axis] = movementType == MovementType.Clamped ? p[axis] + offset : Mathf.SmoothDamp(p[axis], p[axis] + offset, ref s, elasticity);
+				speed[axis] = s;
+			}
+			velocity = speed;
+			Move(p);
 		}
 
 		public float horizontalNormalizedPosition { get { return Normalized(0); } set { SetNormalized(value, 0); } }
@@ -574,10 +705,17 @@ namespace UnityEngine.UI
 			}
 		}
 		public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
-		public void ActivateInputField() { isFocused = true; }
+		/// <summary>Focuses the field and selects it, which takes the focus from the field selected before.</summary>
+		public void ActivateInputField()
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			isFocused = true;
+			EventSystem.current.SetSelectedGameObject(gameObject);
+		}
 		public void DeactivateInputField() { if (isFocused) { isFocused = false; Ended.Invoke(m_Text); } }
 		public void ForceLabelUpdate() { }
 		public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
+		public override void OnSelect(BaseEventData eventData) { ActivateInputField(); }
 		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); }
 	}
 
@@ -768,7 +906,7 @@ namespace TMPro
 		internal override bool Hidden { get { return contentType == ContentType.Password || inputType == InputType.Password; } }
 		internal override void Show(string shown) { if (textComponent != null) textComponent.text = shown; }
 		public virtual void OnSubmit(BaseEventData eventData) { onSubmit.Invoke(text); }
-		public override void OnSelect(BaseEventData eventData) { onSelect.Invoke(text); }
+		public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); onSelect.Invoke(text); }
 		public override void OnDeselect(BaseEventData eventData) { base.OnDeselect(eventData); onDeselect.Invoke(text); }
 	}
 
