@@ -46,7 +46,7 @@ public class ShellMenuTests : PlayerSession
 		Do("wait 0.5", "click MenuButton");
 		Assert.True(Gizmo().GetGizmoState());
 		Assert.True(Object("Canvas").GetComponent<Animator>().GetBool("SlideOn"));
-		ClickAt("Canvas/Background");
+		Do("mouse 1000 20", "down", "up");
 		Assert.False(Gizmo().GetGizmoState());
 		// A press on its own button leaves the menu to that button, which closes it once.
 		Do("click MenuButton");
