@@ -138,6 +138,15 @@ public class Player
 		bool onScreenCanvas = go.transform is RectTransform && canvas != null && canvas.rootCanvas.renderMode != RenderMode.WorldSpace;
 		bool takesMouse = onScreenCanvas || go.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null);
 		if (!collider || !takesMouse) return null;
+		return ScreenPoint(go);
+	}
+
+	/// <summary>Where a collider shows on screen: on a screen-overlay canvas by its rectangle, elsewhere
+	/// through the main camera; null when there is none.</summary>
+	static Vector2? ScreenPoint(GameObject go)
+	{
+		Canvas canvas = go.GetComponentInParent<Canvas>();
+		if (go.transform is RectTransform && canvas != null && canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay) return EngineLoop.ScreenRect((RectTransform)go.transform).center;
 		Camera cam = Camera.main;
 		return cam == null ? (Vector2?)null : (Vector2)cam.WorldToScreenPoint(go.transform.position);
 	}
@@ -154,10 +163,11 @@ public class Player
 			return;
 		}
 		if (go == null) { output.WriteLine("No active object: " + path); return; }
-		if (go.GetComponent<Selectable>() == null && (go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null) && Camera.main != null)
+		Vector2? at = ScreenPoint(go);
+		if (go.GetComponent<Selectable>() == null && (go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null) && at.HasValue)
 		{
 			// A collider is clicked with the mouse, so the engine's OnMouse* messages reach it.
-			Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+			Input.mousePosition = at.Value;
 			Input.SetMouseButton(0, true);
 			EngineLoop.Frame();
 			Input.SetMouseButton(0, false);

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Jezzball;
 using TMPro;
 using UnityEngine;
@@ -123,6 +124,16 @@ public class JezzballTests : PlayerSession
 			Assert.True(w.GetComponent<RectTransform>().sizeDelta.y > 100 * K);
 		}
 		Assert.Equal(new[] { 90f, 270f }, WallHalves.Select(w => Mathf.Round(w.transform.localEulerAngles.z)).OrderBy(z => z));
+	}
+
+	[Fact]
+	public void ShowPrintsABallWhereAPressOfTheMouseLandsOnIt()
+	{
+		StartLevelOne();
+		Do("show");
+		Match at = Regex.Match(output.ToString(), @"click Canvas/Balls/Ball\(Clone\) \((\d+), (\d+)\)");
+		Do("mouse " + at.Groups[1] + " " + at.Groups[2], "down");
+		Assert.Equal(FirstBall.GetComponent<Collider2D>(), Physics2D.OverlapPoint(Input.mousePosition));
 	}
 
 	[Fact]
