@@ -40,11 +40,11 @@ public class HoneycombHexTests : PlayerSession
 		return ((Vector2)(c.transform.position - grid)).magnitude < 0.05f;
 	}
 
-	/// <summary>Three touching crystals of one colour, the first under at least one other crystal.</summary>
-	static Crystal[] ChainOfThree()
+	/// <summary>Three touching crystals of one colour, the first, unless anywhere, under a crystal of another colour.</summary>
+	static Crystal[] ChainOfThree(bool anywhere = false)
 	{
 		List<Crystal> board = Board;
-		foreach (Crystal a in board.Where(a => board.Any(o => o.DistanceToCrystal(a) == 1 && Cell(o).y > Cell(a).y)))
+		foreach (Crystal a in board.Where(a => anywhere || board.Any(o => o.color != a.color && Cell(o) == Cell(a) + new Vector2(0, 2))))
 			foreach (Crystal b in board.Where(b => b.color == a.color && b.DistanceToCrystal(a) == 1))
 				foreach (Crystal c in board.Where(c => c != a && c.color == a.color && c.DistanceToCrystal(b) == 1))
 					if (a.rockLevel == 0 && b.rockLevel == 0 && c.rockLevel == 0) return new[] { a, b, c };
@@ -80,6 +80,23 @@ public class HoneycombHexTests : PlayerSession
 		Assert.Contains(Board, c => !before.ContainsKey(c));
 		Assert.All(Board, c => Assert.True(c.snapped && OnGrid(c)));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TenChainsInARowLeaveEveryCrystalOnTheBoardAndEachChainIsScored()
+	{
+		StartGame();
+		for (int i = 0; i < 10; i++)
+		{
+			// Without three of one colour in touch, a new row brings more.
+			Crystal[] chain = null;
+			Assert.True(EngineLoop.RunUntil(() => (chain = ChainOfThree(true)) != null, 15));
+			int before = Manager.GetScore();
+			Drag(chain);
+			Assert.True(EngineLoop.RunUntil(() => Manager.allSnappedPositions && Manager.GetScore() >= before + 50 && Text("WorldCanvas/TotalScore") == Manager.GetScore().ToString(), 15));
+			// Between the walls and above the floor: columns 0 to 10, rows from 0.
+			Assert.All(Board, c => Assert.True(OnGrid(c) && Cell(c).x >= 0 && Cell(c).x <= 10 && Cell(c).y >= 0));
+		}
 	}
 
 	[Fact]

@@ -643,6 +643,8 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
+			// How far each body moves by its velocity in this step.
+			var travel = new Dictionary<Rigidbody2D, Vector2>();
 			foreach (Rigidbody2D rb in UnityEngine.Object.FindObjectsOfType<Rigidbody2D>())
 			{
 				if (!rb.Moving) continue;
@@ -664,6 +666,7 @@ namespace UnityEngine
 				rb.force = Vector2.zero;
 				rb.torque = 0;
 				rb.transform.position += (Vector3)(v * dt);
+				travel[rb] = v * dt;
 				if (w != 0) rb.transform.rotation = Quaternion.Euler(0, 0, w * dt) * rb.transform.rotation;
 			}
 
@@ -672,6 +675,7 @@ namespace UnityEngine
 			Rigidbody2D[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
 			Bounds[] boxes = all.Select(Padded).ToArray();
 			Vector2[][] outlines = all.Select(Outline).ToArray();
+			Vector2[] moves = bodies.Select(b => b != null && travel.ContainsKey(b) ? travel[b] : Vector2.zero).ToArray();
 			// Polygons and edges are looked for a little further, so that a contact holds while the bodies
 			// part by a hair: a twentieth of the smaller side of their bounds.
 			float[] reach = all.Select((c, k) => c is PolygonCollider2D || c is EdgeCollider2D ? 0.05f * Mathf.Min(boxes[k].size.x, boxes[k].size.y) : 0).ToArray();
@@ -717,7 +721,7 @@ namespace UnityEngine
 					float depth;
 					if (shaped)
 					{
-						if (!Separation(outlines[i], outlines[j], near, out n, out depth)) continue;
+						if (!Separation(outlines[i], outlines[j], near, moves[i] - moves[j], out n, out depth)) continue;
 						push = n * depth;
 					}
 					else if (!Overlap.Push(boxes[i], boxes[j], true, out push)) continue;
@@ -731,13 +735,15 @@ namespace UnityEngine
 					if (shaped && depth <= 0 && trigger) continue;
 					if (!trigger && shaped)
 					{
-						// The upper body gives way to the one under it; side by side, both do.
+						// The body that moves into the other gives way; when neither does more, the upper body gives
+						// way to the one under it, and side by side both do.
 						float up = -Vector2.Dot(n, gravity.normalized);
+						float lead = Dynamic(ra) && Dynamic(rb) ? Vector2.Dot(ra.velocity + rb.velocity, n) : 0;
 						if (Dynamic(ra) || Dynamic(rb))
 							touches.Add(new Touch
 							{
 								a = i, b = j, normal = n, friction = Friction(a) * Friction(b),
-								share = !Dynamic(ra) ? 0 : !Dynamic(rb) ? 1 : up > 0.01f ? 1 : up < -0.01f ? 0 : 0.5f,
+								share = !Dynamic(ra) ? 0 : !Dynamic(rb) ? 1 : lead > 0.01f ? 0 : lead < -0.01f ? 1 : up > 0.01f ? 1 : up < -0.01f ? 0 : 0.5f,
 								level = Mathf.Max(Centre(outlines[i]), Centre(outlines[j])) - Mathf.Abs(up) * 1e-3f, near = near
 							});
 						if (depth <= 0) continue;
@@ -752,9 +758,9 @@ namespace UnityEngine
 					now[key] = new Contact { a = a, b = b, trigger = trigger, normal = n };
 				}
 			// Polygons and edges in contact are solved over positionIterations passes: from the lowest upper
-			// body up and, for one body, what holds it from below first, the upper body giving way, so that
-			// a stack of them holds up. Each pass pushes them apart and adds to the contact's impulse, which
-			// stops them moving into each other, never pulls, and brakes their sliding by friction.
+			// body up and, for one body, what holds it from below first, the body that gives way moving, so that
+			// a stack of them holds up. Each pass pushes them apart along the contact's normal and adds to its
+			// impulse, which stops them moving into each other, never pulls, and brakes their sliding by friction.
 			Action<Rigidbody2D, Vector3> shift = (body, by) =>
 			{
 				if (body == null || by == Vector3.zero) return;
@@ -769,10 +775,11 @@ namespace UnityEngine
 					if (!Awake(ra) && !Awake(rb)) continue;
 					Vector2 n;
 					float depth;
-					if (!Separation(outlines[t.a], outlines[t.b], t.near, out n, out depth)) depth = -t.near;
+					if (!Separation(outlines[t.a], outlines[t.b], t.near, Vector2.zero, out n, out depth)) depth = -t.near;
+					else if (depth > 0) depth = Into(outlines[t.a], outlines[t.b], t.normal);
 					if (depth > 0.001f)
 					{
-						Vector3 push = n * (depth - 0.001f);
+						Vector3 push = t.normal * (depth - 0.001f);
 						if (t.share > 0) shift(ra, push * t.share);
 						if (t.share < 1) shift(rb, -push * (1 - t.share));
 					}
@@ -812,11 +819,15 @@ namespace UnityEngine
 		/// <summary>How far two convex outlines (a polygon, or the segment of a two-point edge) go into each
 		/// other along the axis of least depth, as the separating axes of their sides tell, with the same 0.001
 		/// margin on each outline as boxes have; below 0 when apart. The normal moves the first out of the second.
-		/// False when they are further apart than near.</summary>
-		static bool Separation(Vector2[] a, Vector2[] b, float near, out Vector2 normal, out float depth)
+		/// Where the first came into the second within the step, as it moved by moved against it, they meet along
+		/// the axis that closed last and the first goes back out the way it came, so that no body passes through
+		/// another by moving past its middle in one step. False when they are further apart than near.</summary>
+		static bool Separation(Vector2[] a, Vector2[] b, float near, Vector2 moved, out Vector2 normal, out float depth)
 		{
 			normal = Vector2.zero;
 			depth = float.MaxValue;
+			Vector2 entry = Vector2.zero;
+			float entered = 0;
 			foreach (Vector2[] shape in new[] { a, b })
 				for (int i = 0; i < shape.Length; i++)
 				{
@@ -833,8 +844,32 @@ namespace UnityEngine
 						depth = d;
 						normal = maxA - minB < maxB - minA ? -n : n;
 					}
+					// Before the move the first lay above or below the second along n, apart by gap; the move closed
+					// it at this share of the step.
+					float along = Vector2.Dot(moved, n), above = minA - along - maxB, below = minB - maxA + along;
+					float gap = Mathf.Max(above, below) - 0.002f;
+					if (gap > 0 && gap / Mathf.Abs(along) > entered)
+					{
+						entered = gap / Mathf.Abs(along);
+						entry = above > below ? n : -n;
+					}
 				}
+			if (depth > 0 && entered > 0)
+			{
+				normal = entry;
+				depth = Into(a, b, entry);
+			}
 			return true;
+		}
+
+		/// <summary>How far the first outline goes into the second along a normal that moves it out, with the
+		/// same margins as Separation.</summary>
+		static float Into(Vector2[] a, Vector2[] b, Vector2 normal)
+		{
+			float minA, maxA, minB, maxB;
+			Project(a, normal, out minA, out maxA);
+			Project(b, normal, out minB, out maxB);
+			return maxB - minA + 0.002f;
 		}
 
 		/// <summary>The height of an outline's middle, against gravity.</summary>
