@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's coroutines and yield instructions: null, WaitForSeconds(Realtime),
-// WaitForEndOfFrame, WaitForFixedUpdate, nested IEnumerators, Coroutine, AsyncOperation,
-// CustomYieldInstruction (WaitUntil, WaitWhile, WWW).
+// Stand-in for the Unity engine's coroutines and yield instructions: null, WaitForSeconds,
+// WaitForEndOfFrame, nested IEnumerators, Coroutine, AsyncOperation,
+// CustomYieldInstruction (WWW).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,15 +15,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -31,20 +23,6 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -62,7 +40,7 @@ namespace UnityEngine
 
 	static class Coroutines
 	{
-		internal enum Phase { Update, Fixed, EndOfFrame }
+		internal enum Phase { Update, EndOfFrame }
 		static readonly List<Coroutine> running = new List<Coroutine>();
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name)
@@ -111,7 +89,6 @@ namespace UnityEngine
 				c.waitFor = null;
 				if (y is WaitForSeconds) c.resumeAt = Time.time + ((WaitForSeconds)y).seconds;
 				else if (y is WaitForEndOfFrame) { c.phase = Phase.EndOfFrame; c.frame = Time.inEndOfFrame ? Time.frameCount : Time.frameCount - 1; }
-				else if (y is WaitForFixedUpdate) c.phase = Phase.Fixed;
 				else if (y is Coroutine || y is AsyncOperation) c.waitFor = y;
 				else if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
 				return;

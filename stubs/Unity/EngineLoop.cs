@@ -225,14 +225,6 @@ namespace UnityEngine
 		{
 			invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
 		}
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return invokes.Any(i => i.target == (object)target && (method == null || i.method == method));
-		}
 
 		static IEnumerable<MonoBehaviour> Behaviours()
 		{
@@ -283,7 +275,6 @@ namespace UnityEngine
 				CallAll("FixedUpdate");
 				Physics2D.Step(Time.fixedDeltaTime);
 				Physics.Step(Time.fixedDeltaTime);
-				Coroutines.Resume(Coroutines.Phase.Fixed);
 				Time.inFixedStep = false;
 			}
 

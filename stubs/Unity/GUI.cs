@@ -26,7 +26,6 @@ namespace UnityEngine
 		public TextAnchor alignment;
 		public bool wordWrap, richText = true;
 		public float fixedWidth, fixedHeight;
-		public RectOffset padding = new RectOffset(), margin = new RectOffset();
 		public string name = "";
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other)
@@ -44,24 +43,14 @@ namespace UnityEngine
 
 	public class GUISkin : Object
 	{
-		public Font font;
-		public GUIStyle box = new GUIStyle(), label = new GUIStyle(), button = new GUIStyle(), toggle = new GUIStyle(), textField = new GUIStyle(), textArea = new GUIStyle(), window = new GUIStyle();
-		public GUIStyle horizontalSlider = new GUIStyle(), horizontalSliderThumb = new GUIStyle(), verticalScrollbar = new GUIStyle();
-		public GUIStyle[] customStyles = new GUIStyle[0];
-		public GUIStyle GetStyle(string name) { return customStyles.FirstOrDefault(s => s.name == name) ?? new GUIStyle { name = name }; }
+		public GUIStyle label = new GUIStyle(), toggle = new GUIStyle();
 	}
 
 	public class GUIContent
 	{
 		public string text = "";
-		public Texture image;
-		public string tooltip = "";
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-		public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-		public static GUIContent none { get { return new GUIContent(); } }
 	}
 
 	public static class GUI
@@ -89,12 +78,8 @@ namespace UnityEngine
 
 		public static GUISkin skin { get { return defaultSkin ?? (defaultSkin = new GUISkin { name = "Default" }); } set { defaultSkin = value; } }
 		public static Color color { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
-		public static int depth { get; set; }
 		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
 		internal static void BeginFrame()
 		{
@@ -117,25 +102,12 @@ namespace UnityEngine
 
 		public static void Label(Rect r, string text) { Record("label", r, text); }
 		public static void Label(Rect r, string text, GUIStyle style) { Record("label", r, text); }
-		public static void Label(Rect r, GUIContent content) { Record("label", r, content.text); }
-		public static void Label(Rect r, GUIContent content, GUIStyle style) { Record("label", r, content.text); }
-		public static void Label(Rect r, Texture image) { }
-		public static void Box(Rect r, string text) { Record("label", r, text); }
 		public static void Box(Rect r, string text, GUIStyle style) { Record("label", r, text); }
-		public static void Box(Rect r, GUIContent content) { Record("label", r, content.text); }
-		public static void Box(Rect r, Texture image) { }
 		public static void DrawTexture(Rect r, Texture image) { }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode) { }
-		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 		public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
 
 		public static bool Button(Rect r, string text) { Record("button", r, text); return Clicked(text); }
 		public static bool Button(Rect r, string text, GUIStyle style) { return Button(r, text); }
-		public static bool Button(Rect r, GUIContent content) { return Button(r, content.text); }
-		public static bool Button(Rect r, GUIContent content, GUIStyle style) { return Button(r, content.text); }
-		public static bool Button(Rect r, Texture image) { return Button(r, image != null ? image.name : ""); }
-		public static bool Button(Rect r, Texture image, GUIStyle style) { return Button(r, image); }
-		public static bool RepeatButton(Rect r, string text) { return Button(r, text); }
 
 		public static bool Toggle(Rect r, bool value, string text)
 		{
@@ -145,15 +117,8 @@ namespace UnityEngine
 			return !value;
 		}
 		public static bool Toggle(Rect r, bool value, string text, GUIStyle style) { return Toggle(r, value, text); }
-		public static bool Toggle(Rect r, bool value, GUIContent content) { return Toggle(r, value, content.text); }
-		public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style) { return Toggle(r, value, content.text); }
 
 		public static string TextField(Rect r, string text) { return Field(r, text); }
-		public static string TextField(Rect r, string text, int maxLength) { return Field(r, text); }
-		public static string TextField(Rect r, string text, GUIStyle style) { return Field(r, text); }
-		public static string TextField(Rect r, string text, int maxLength, GUIStyle style) { return Field(r, text); }
-		public static string TextArea(Rect r, string text) { return Field(r, text); }
-		public static string PasswordField(Rect r, string password, char maskChar) { return Field(r, password); }
 		static string Field(Rect r, string text)
 		{
 			Record("field", r, text);
@@ -165,8 +130,6 @@ namespace UnityEngine
 		}
 
 		public static float HorizontalSlider(Rect r, float value, float leftValue, float rightValue) { Record("slider", r, value.ToString()); return value; }
-		public static float HorizontalSlider(Rect r, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) { return HorizontalSlider(r, value, leftValue, rightValue); }
-		public static float VerticalSlider(Rect r, float value, float topValue, float bottomValue) { Record("slider", r, value.ToString()); return value; }
 
 		public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount)
 		{
@@ -177,21 +140,8 @@ namespace UnityEngine
 			}
 			return selected;
 		}
-		public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount, GUIStyle style) { return SelectionGrid(r, selected, texts, xCount); }
-		public static int Toolbar(Rect r, int selected, string[] texts) { return SelectionGrid(r, selected, texts, texts.Length); }
 
-		public static void SetNextControlName(string name) { }
-		public static string GetNameOfFocusedControl() { return ""; }
 		public static void FocusControl(string name) { }
-		public static void BeginGroup(Rect r) { }
-		public static void EndGroup() { }
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
-		public static void EndScrollView() { }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { Record("label", clientRect, text); func(id); return clientRect; }
-		public static void DragWindow() { }
-		public static void DragWindow(Rect position) { }
-
-		public delegate void WindowFunction(int id);
 	}
 
 	public static class GUIUtility
@@ -200,19 +150,10 @@ namespace UnityEngine
 		public static string systemCopyBuffer { get; set; } = "";
 	}
 
-	public struct Matrix4x4
-	{
-		public float m00, m11, m22, m33;
-		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
-		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) { return new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1 }; }
-	}
-
 	public class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Convert.ToBase64String(contents)); }
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
 		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
 	}
@@ -243,7 +184,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, new Dictionary<string, string>()) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -288,20 +228,15 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return task.Wait(30000); } }
-		public float progress { get { return isDone ? 1 : 0; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(body) : ""; } }
-		public Dictionary<string, string> responseHeaders { get { return isDone ? headersIn : new Dictionary<string, string>(); } }
-		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-		public AudioClip GetAudioClip() { return GetAudioClip(false, false); }
 		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
 		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioType.UNKNOWN); }
 		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return WavClip.Read(bytes, url); }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
 	}
 
 	/// <summary>Makes an AudioClip from WAV data: its samples, channels and rate, so its length is right.</summary>

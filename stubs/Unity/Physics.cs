@@ -24,23 +24,17 @@ namespace UnityEngine
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	public enum ForceMode { Force = 0 }
 	public enum ForceMode2D { Force = 0, Impulse = 1 }
 	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode2D { Discrete, Continuous }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
 
 	[Flags]
-	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezeAll = 7 }
 
 	[Flags]
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112 }
 
 	/// <summary>The overlap of two boxes: the push that separates the first from the second, along the axis of least depth.</summary>
 	static class Overlap
@@ -91,11 +85,8 @@ namespace UnityEngine
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-		public PhysicMaterial sharedMaterial { get; set; }
-		public PhysicMaterial material { get; set; }
 		internal virtual Bounds Local { get { return new Bounds(Vector3.zero, Vector3.one); } }
 		public Bounds bounds { get { Bounds l = Local; return Physics.WorldBounds(transform, l.center, l.size); } }
-		public Vector3 ClosestPoint(Vector3 p) { return bounds.ClosestPoint(p); }
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			float t; Vector3 n;
@@ -106,8 +97,6 @@ namespace UnityEngine
 		}
 		internal bool Live { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
-
-	public class PhysicMaterial : Object { public float bounciness { get; set; } public float dynamicFriction { get; set; } }
 
 	public class BoxCollider : Collider
 	{
@@ -123,18 +112,9 @@ namespace UnityEngine
 		internal override Bounds Local { get { return new Bounds(center, Vector3.one * radius * 2); } }
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2;
-		internal override Bounds Local { get { return new Bounds(center, new Vector3(radius * 2, height, radius * 2)); } }
-	}
-
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 		internal override Bounds Local
 		{
 			get
@@ -153,36 +133,12 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public bool detectCollisions { get; set; } = true;
 		public bool freezeRotation { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
-		public RigidbodyInterpolation interpolation { get; set; }
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: force += f; break;
-				case ForceMode.Acceleration: force += f * mass; break;
-				case ForceMode.Impulse: velocity += f / mass; break;
-				case ForceMode.VelocityChange: velocity += f; break;
-			}
-		}
-		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(f), mode); }
 		public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { angularVelocity += t / mass * (mode == ForceMode.Force ? Time.fixedDeltaTime : 1); }
 		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(t), mode); }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
-		public bool IsSleeping() { return velocity == Vector3.zero; }
 	}
 
 	public struct ContactPoint
@@ -196,20 +152,13 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
-		public int contactCount { get { return contacts.Length; } }
-		public ContactPoint GetContact(int index) { return contacts[index]; }
 	}
 
 	public static class Physics
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 		static readonly HashSet<long> ignored = new HashSet<long>();
 		static HashSet<Pair> contacts = new HashSet<Pair>();
 
@@ -232,22 +181,14 @@ namespace UnityEngine
 
 		internal static Collider[] Colliders() { return UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray(); }
 
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
-		{
-			long k = Key(a, b);
-			if (ignore) ignored.Add(k); else ignored.Remove(k);
-		}
 		static long Key(Object a, Object b) { long x = a.GetInstanceID(), y = b.GetInstanceID(); return x < y ? x << 32 | (uint)y : y << 32 | (uint)x; }
 
-		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = -5)
 		{
 			RaycastHit[] all = RaycastAll(ray, maxDistance, layerMask);
 			hit = all.FirstOrDefault();
 			return all.Length > 0;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity) { return Raycast(new Ray(origin, direction), out hit, maxDistance); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, maxDistance); }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -5)
 		{
 			var hits = new List<RaycastHit>();
@@ -257,15 +198,6 @@ namespace UnityEngine
 				if (((1 << c.gameObject.layer) & layerMask) != 0 && c.Raycast(ray, out h, maxDistance)) hits.Add(h);
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
-		}
-		public static Collider[] OverlapSphere(Vector3 position, float radius)
-		{
-			return Colliders().Where(c => (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
-		}
-		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents)
-		{
-			var b = new Bounds(center, halfExtents * 2);
-			return Colliders().Where(c => c.bounds.Intersects(b)).ToArray();
 		}
 
 		internal static void Reset() { contacts.Clear(); ignored.Clear(); }
@@ -360,7 +292,6 @@ namespace UnityEngine
 	{
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
-		public bool usedByEffector { get; set; }
 		public PhysicsMaterial2D sharedMaterial { get; set; }
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 		internal virtual Bounds Local { get { return new Bounds(offset, Vector3.one); } }
@@ -375,7 +306,6 @@ namespace UnityEngine
 		}
 		public bool OverlapPoint(Vector2 point) { Bounds b = bounds; return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y; }
 		public bool IsTouching(Collider2D other) { return Physics2D.Touching(this, other); }
-		public bool IsTouchingLayers(int layerMask = -1) { return Physics2D.Touching(this, null); }
 		internal bool Live { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
 
@@ -383,7 +313,6 @@ namespace UnityEngine
 	{
 		public Vector2 size { get; set; } = Vector2.one;
 		public float edgeRadius { get; set; }
-		public bool autoTiling { get; set; }
 		internal override Bounds Local { get { return new Bounds(offset, (Vector3)size + Vector3.one * edgeRadius * 2); } }
 	}
 
@@ -393,19 +322,10 @@ namespace UnityEngine
 		internal override Bounds Local { get { return new Bounds(offset, Vector3.one * radius * 2); } }
 	}
 
-	public class CapsuleCollider2D : Collider2D
-	{
-		public Vector2 size { get; set; } = new Vector2(0.5f, 1);
-		internal override Bounds Local { get { return new Bounds(offset, size); } }
-	}
-
 	public class PolygonCollider2D : Collider2D
 	{
 		List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 		public Vector2[] points { get { return paths[0]; } set { paths[0] = value; } }
-		public int pathCount { get { return paths.Count; } set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-		public Vector2[] GetPath(int index) { return paths[index]; }
-		public void SetPath(int index, Vector2[] points) { pathCount = Math.Max(pathCount, index + 1); paths[index] = points; }
 		internal override Bounds Local { get { return PointBounds(paths.SelectMany(p => p), offset); } }
 		internal static Bounds PointBounds(IEnumerable<Vector2> pts, Vector2 offset)
 		{
@@ -444,16 +364,9 @@ namespace UnityEngine
 			get { return (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
 			set { constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
 		}
-		public RigidbodyInterpolation2D interpolation { get; set; }
-		public CollisionDetectionMode2D collisionDetectionMode { get; set; }
 		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
-		public float rotation { get { return transform.eulerAngles.z; } set { transform.rotation = Quaternion.Euler(0, 0, value); } }
-		public void AddForce(Vector2 f) { AddForce(f, ForceMode2D.Force); }
 		public void AddForce(Vector2 f, ForceMode2D mode) { sleeping = false; if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f; }
-		public void AddRelativeForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { AddForce(transform.TransformDirection(f), mode); }
 		public void AddTorque(float t, ForceMode2D mode = ForceMode2D.Force) { sleeping = false; if (mode == ForceMode2D.Impulse) angularVelocity += t / mass * Mathf.Rad2Deg; else torque += t; }
-		public void MovePosition(Vector2 p) { position = p; }
-		public void MoveRotation(float angle) { rotation = angle; }
 		public void Sleep() { sleeping = true; }
 		public void WakeUp() { sleeping = false; }
 		public bool IsSleeping() { return sleeping; }
@@ -478,13 +391,8 @@ namespace UnityEngine
 		public Collider2D otherCollider { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
-		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
-		public Rigidbody2D otherRigidbody { get { return otherCollider.attachedRigidbody; } }
 		public Vector2 relativeVelocity { get; internal set; }
 		public ContactPoint2D[] contacts { get; internal set; }
-		public int contactCount { get { return contacts.Length; } }
-		public ContactPoint2D GetContact(int index) { return contacts[index]; }
-		public bool enabled { get { return true; } }
 	}
 
 	public struct RaycastHit2D
@@ -496,25 +404,18 @@ namespace UnityEngine
 		public float distance { get; internal set; }
 		public float fraction { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public struct LayerMask
 	{
 		public int value;
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-		public static int GetMask(params string[] layerNames) { return -1; }
-		public static int NameToLayer(string layerName) { return 0; }
 	}
 
 	public struct ContactFilter2D
 	{
 		public bool useTriggers, useLayerMask;
 		public LayerMask layerMask;
-		public ContactFilter2D NoFilter() { return new ContactFilter2D { useTriggers = true }; }
-		public void SetLayerMask(LayerMask mask) { layerMask = mask; useLayerMask = true; }
 	}
 
 	public static class Physics2D
@@ -553,14 +454,11 @@ namespace UnityEngine
 			long k = Key(a, b);
 			if (ignore) ignored.Add(k); else ignored.Remove(k);
 		}
-		public static bool GetIgnoreCollision(Collider2D a, Collider2D b) { return ignored.Contains(Key(a, b)); }
-		public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { long k = Math.Min(a, b) * 64L + Math.Max(a, b); if (ignore) ignoredLayers.Add(k); else ignoredLayers.Remove(k); }
 
 		static bool Queryable(Collider2D c, int layerMask) { return ((1 << c.gameObject.layer) & layerMask) != 0 && (queriesHitTriggers || !c.isTrigger); }
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask = DefaultRaycastLayers) { return Cast(origin, Vector2.zero, direction, distance, layerMask).FirstOrDefault(); }
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, Vector2.zero, direction, distance, layerMask); }
 		public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, Rotated(size, angle), direction, distance, layerMask).FirstOrDefault(); }
 		public static int BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, ContactFilter2D filter, RaycastHit2D[] results, float distance = float.PositiveInfinity)
 		{
@@ -570,7 +468,6 @@ namespace UnityEngine
 			Array.Copy(hits, results, n);
 			return n;
 		}
-		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, Vector2.one * radius * 2, direction, distance, layerMask).FirstOrDefault(); }
 		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return GetRayIntersectionAll(ray, distance, layerMask).FirstOrDefault(); }
 		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -629,16 +526,6 @@ namespace UnityEngine
 
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return OverlapPointAll(point, layerMask).FirstOrDefault(); }
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) { return Colliders().Where(c => Queryable(c, layerMask) && c.OverlapPoint(point)).ToArray(); }
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) { return OverlapCircleAll(point, radius, layerMask).FirstOrDefault(); }
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			return Colliders().Where(c => Queryable(c, layerMask) && ((Vector2)c.bounds.ClosestPoint(new Vector3(point.x, point.y, c.bounds.center.z)) - point).sqrMagnitude <= radius * radius).ToArray();
-		}
-		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) { return OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault(); }
-		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-		{
-			return Colliders().Where(c => Queryable(c, layerMask) && Flat(c.bounds).Intersects(new Bounds(point, Rotated(size, angle)))).ToArray();
-		}
 		static Bounds Flat(Bounds b) { return new Bounds(new Vector3(b.center.x, b.center.y, 0), new Vector3(b.size.x, b.size.y, 0)); }
 
 		internal static void Step(float dt)

@@ -8,20 +8,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-	public enum SpriteMeshType { FullRect, Tight }
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4 }
+	public enum ScaleMode { StretchToFill }
 
 	public class Texture : Object
 	{
 		internal int w = 4, h = 4;
 		public virtual int width { get { return w; } set { w = value; } }
 		public virtual int height { get { return h; } set { h = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -34,42 +28,9 @@ namespace UnityEngine
 			w = width; h = height; this.format = format;
 			pixels = new Color[width * height];
 		}
-		public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray()); return t; } }
-		public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.black, 16).ToArray()); return t; } }
-		public Color GetPixel(int x, int y) { x = Mathf.Clamp(x, 0, w - 1); y = Mathf.Clamp(y, 0, h - 1); return pixels[y * w + x]; }
-		public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * w), (int)(v * h)); }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public Color32[] GetPixels32() { return pixels.Select(c => (Color32)c).ToArray(); }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-		public void SetPixels32(Color32[] colors) { SetPixels(colors.Select(c => (Color)c).ToArray()); }
-		public void SetPixels(int x, int y, int bw, int bh, Color[] colors)
-		{
-			for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) SetPixel(x + i, y + j, colors[j * bw + i]);
-		}
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public bool Resize(int width, int height) { w = width; h = height; pixels = new Color[w * h]; return true; }
-
-		/// <summary>Reads the size from a PNG or JPEG header; the pixels stay blank.</summary>
-		public bool LoadImage(byte[] data)
-		{
-			if (data == null || data.Length < 24) return false;
-			if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-			{
-				Resize(BigEndian(data, 16), BigEndian(data, 20));
-				return true;
-			}
-			for (int i = 2; i + 8 < data.Length; i++)
-				if (data[i] == 0xFF && (data[i + 1] == 0xC0 || data[i + 1] == 0xC2))
-				{
-					Resize(data[i + 7] << 8 | data[i + 8], data[i + 5] << 8 | data[i + 6]);
-					return true;
-				}
-			return false;
-		}
-		static int BigEndian(byte[] d, int o) { return d[o] << 24 | d[o + 1] << 16 | d[o + 2] << 8 | d[o + 3]; }
 
 		/// <summary>Encodes the pixels as an 8-bit RGBA PNG.</summary>
 		public byte[] EncodeToPNG()
@@ -119,42 +80,22 @@ namespace UnityEngine
 		}
 	}
 
-	public class RenderTexture : Texture
-	{
-		public RenderTexture() { }
-		public RenderTexture(int width, int height, int depth) { w = width; h = height; }
-	}
-
-	public class Cubemap : Texture { }
-
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
-		public Bounds bounds
-		{
-			get
-			{
-				Vector2 size = rect.size / pixelsPerUnit;
-				Vector2 c = (rect.size * 0.5f - pivot) / pixelsPerUnit;
-				return new Bounds(c, size);
-			}
-		}
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
 			return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
 		}
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) { return Create(texture, rect, pivot, pixelsPerUnit); }
 	}
 
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 	}
 
 	public class Material : Object
@@ -175,57 +116,32 @@ namespace UnityEngine
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return Get("_MainTex_ST", Vector2.one); } set { props["_MainTex_ST"] = value; } }
-		public bool HasProperty(string name) { return true; }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float value) { props[name] = value; }
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetInt(string name, int value) { props[name] = (float)value; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
-		public void SetVector(string name, Vector4 value) { props[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureScale(string name, Vector2 value) { props[name + "_ST"] = value; }
 		public void SetTextureOffset(string name, Vector2 value) { props[name + "_Offset"] = value; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_Offset", Vector2.zero); }
 		public void EnableKeyword(string keyword) { }
-		public void DisableKeyword(string keyword) { }
 	}
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
-		public void RecalculateNormals() { }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) return;
-			var b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
 	}
 
 	public class Font : Object
 	{
 		public Font() { }
-		public Font(string name) { this.name = name; }
-		public int fontSize { get; set; } = 14;
 	}
 
-	public class RuntimeAnimatorController : Object { }
-	public class PhysicsMaterial2D : Object { public float bounciness { get; set; } public float friction { get; set; } = 0.4f; }
+	public class PhysicsMaterial2D : Object { public float friction { get; set; } = 0.4f; }
 
 	public class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; } = new Mesh();
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -234,84 +150,27 @@ namespace UnityEngine
 		Material[] mats = { new Material((Shader)null) };
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 		public Material material { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public Material[] materials { get { return mats; } set { mats = value; } }
-		public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public bool isVisible { get { return isEnabled && gameObject.activeInHierarchy; } }
 		public bool receiveShadows { get; set; }
 		public void UpdateGIMaterials() { }
-		public virtual Bounds bounds
-		{
-			get
-			{
-				var filter = GetComponent<MeshFilter>();
-				Bounds local = filter != null ? filter.mesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-				return Physics.WorldBounds(transform, local.center, local.size);
-			}
-		}
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
-
-	public enum SpriteDrawMode { Simple, Sliced, Tiled }
+	public class SkinnedMeshRenderer : Renderer { }
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
-		public SpriteDrawMode drawMode { get; set; }
-		public Vector2 size { get; set; } = Vector2.one;
-		public override Bounds bounds
-		{
-			get
-			{
-				Bounds local = sprite != null ? sprite.bounds : new Bounds(Vector3.zero, Vector3.zero);
-				return Physics.WorldBounds(transform, local.center, local.size);
-			}
-		}
 	}
 
-	public class LineRenderer : Renderer
-	{
-		Vector3[] points = new Vector3[2];
-		public int positionCount { get { return points.Length; } set { Array.Resize(ref points, value); } }
-		public float startWidth { get; set; } = 1;
-		public float endWidth { get; set; } = 1;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-		public bool useWorldSpace { get; set; } = true;
-		public void SetPosition(int index, Vector3 p) { points[index] = p; }
-		public Vector3 GetPosition(int index) { return points[index]; }
-		public void SetPositions(Vector3[] p) { points = (Vector3[])p.Clone(); }
-	}
-
-	public class TrailRenderer : Renderer { public float time { get; set; } = 5; public void Clear() { } }
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft, MiddleCenter }
+	public enum FontStyle { Normal, Bold, Italic }
 
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
-		public float characterSize { get; set; } = 1;
-		public TextAnchor anchor { get; set; }
-		public TextAlignment alignment { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public Font font { get; set; }
-		public float lineSpacing { get; set; } = 1;
-		public bool richText { get; set; } = true;
 	}
-
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -321,17 +180,13 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 		public int pixelWidth { get { return (int)pixelRect.width; } }
 		public int pixelHeight { get { return (int)pixelRect.height; } }
 		float? fixedAspect;
 		public float aspect { get { return fixedAspect ?? (pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight); } set { fixedAspect = value; } }
-		public void ResetAspect() { fixedAspect = null; }
 
 		public static Camera main
 		{
@@ -350,7 +205,6 @@ namespace UnityEngine
 		{
 			get { return EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).OrderByDescending(c => c.depth).ToArray(); }
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		float TanHalf { get { return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
@@ -389,24 +243,9 @@ namespace UnityEngine
 		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool overrideSorting { get; set; }
 		public float scaleFactor { get; set; } = 1;
 		public float planeDistance { get; set; } = 100;
-		public bool pixelPerfect { get; set; }
-		public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
 		public Canvas rootCanvas { get { Canvas c = this; for (Transform t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; } }
 		public Rect pixelRect { get { return new Rect(0, 0, Screen.width, Screen.height); } }
-		public static void ForceUpdateCanvases() { }
 	}
-
-	public class CanvasGroup : Behaviour
-	{
-		public float alpha { get; set; } = 1;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
-	}
-
-	public class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1; }
 }

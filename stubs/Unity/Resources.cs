@@ -65,7 +65,7 @@ namespace UnityEngine
 			finally { Building--; }
 		}
 
-		static readonly Type[] art = { typeof(Sprite), typeof(Texture2D), typeof(Texture), typeof(Material), typeof(AudioClip), typeof(Font), typeof(Shader), typeof(Mesh), typeof(RuntimeAnimatorController), typeof(PhysicsMaterial2D), typeof(GUISkin), typeof(Audio.AudioMixer), typeof(TMPro.TMP_FontAsset), typeof(Cubemap), typeof(RenderTexture) };
+		static readonly Type[] art = { typeof(Sprite), typeof(Texture2D), typeof(Texture), typeof(Material), typeof(AudioClip), typeof(Font), typeof(TMPro.TMP_FontAsset) };
 
 		static Type Guess(string path)
 		{
@@ -163,9 +163,6 @@ namespace UnityEngine
 	{
 		public static Object Load(string path) { return Assets.Load(path, null); }
 		public static T Load<T>(string path) where T : Object { return (T)Assets.Load(path, typeof(T)); }
-		public static Object Load(string path, Type systemTypeInstance) { return Assets.Load(path, systemTypeInstance); }
-		public static Object[] LoadAll(string path) { return Assets.LoadAll(path, null); }
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return Assets.LoadAll(path, systemTypeInstance); }
 		public static T[] LoadAll<T>(string path) where T : Object { return Assets.LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, null); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
@@ -181,7 +178,6 @@ namespace UnityEngine
 			op.Complete();
 			return op;
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	public class TextAsset : Object
@@ -198,13 +194,6 @@ namespace UnityEngine
 				return System.Text.Encoding.UTF8.GetString(data, skip, data.Length - skip);
 			}
 		}
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
-	}
-
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
-		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
 	}
 }

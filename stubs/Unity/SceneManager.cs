@@ -13,7 +13,6 @@ namespace UnityEngine
 		public bool isDone { get { return done; } }
 		public float progress { get { return progressValue; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 
 		internal void Complete()
@@ -58,7 +57,6 @@ namespace UnityEngine.SceneManagement
 		public bool isLoaded { get { return data != null && data.isLoaded; } }
 		public string path { get { return data == null || data.buildIndex < 0 ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
 		public int handle { get { return data == null ? 0 : data.handle; } }
-		public int rootCount { get { return data == null ? 0 : data.roots.Count(g => !g.destroyed); } }
 		public bool IsValid() { return data != null; }
 		public GameObject[] GetRootGameObjects() { return data == null ? new GameObject[0] : data.roots.Where(g => !g.destroyed).ToArray(); }
 		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
@@ -109,7 +107,6 @@ namespace UnityEngine.SceneManagement
 			builders[name] = builder;
 		}
 		internal static bool Has(string name) { return builders.ContainsKey(name); }
-		internal static void ClearRegistry() { builders.Clear(); buildOrder.Clear(); }
 
 		internal static void AddRoot(GameObject go, SceneData scene)
 		{
@@ -128,7 +125,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static int sceneCount { get { return scenes.Count; } }
-		public static int sceneCountInBuildSettings { get { return buildOrder.Count; } }
 		public static Scene GetActiveScene() { return new Scene(active); }
 		public static bool SetActiveScene(Scene scene)
 		{
@@ -140,15 +136,10 @@ namespace UnityEngine.SceneManagement
 		}
 		public static Scene GetSceneAt(int index) { return new Scene(scenes[index]); }
 		public static Scene GetSceneByName(string name) { return new Scene(scenes.FirstOrDefault(s => s.name == name)); }
-		public static Scene GetSceneByBuildIndex(int index) { return new Scene(scenes.FirstOrDefault(s => s.buildIndex == index)); }
-
-		static string NameOf(int buildIndex) { return buildIndex >= 0 && buildIndex < buildOrder.Count ? buildOrder[buildIndex] : "#" + buildIndex; }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(int buildIndex) { LoadScene(NameOf(buildIndex), LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode, null); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(int buildIndex) { return LoadSceneAsync(NameOf(buildIndex), LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			var op = new AsyncOperation();
@@ -167,7 +158,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-		public static AsyncOperation UnloadSceneAsync(int buildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(buildIndex)); }
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
 			if (!scene.IsValid() || pending.Any(p => p.unload == scene.Data)) return null;

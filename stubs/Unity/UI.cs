@@ -12,14 +12,12 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		internal List<Delegate> calls = new List<Delegate>();
 		public void RemoveAllListeners() { calls.Clear(); }
-		public int GetPersistentEventCount() { return calls.Count; }
 		protected void Call(params object[] args)
 		{
 			foreach (Delegate d in calls.ToArray())
@@ -34,7 +32,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke() { Call(); }
 	}
 
@@ -42,16 +39,7 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 		public void Invoke(T0 arg0) { Call(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { calls.Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { Call(arg0, arg1); }
 	}
 }
 
@@ -68,42 +56,28 @@ namespace UnityEngine.EventSystems
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
 	public class BaseEventData
 	{
 		public BaseEventData(EventSystem eventSystem) { }
-		public GameObject selectedObject { get; set; }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
-		public InputButton button { get; set; }
 		public int clickCount { get; set; }
-		public int pointerId { get; set; }
-		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
 	}
 
 	public struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }
-		public float distance;
 		public int index;
-		public int depth;
-		public Vector3 worldPosition;
 		public Vector2 screenPosition;
-		public bool isValid { get { return gameObject != null; } }
 	}
 
 	public class UIBehaviour : MonoBehaviour
@@ -125,10 +99,7 @@ namespace UnityEngine.EventSystems
 			set { first = value; }
 		}
 		public GameObject currentSelectedGameObject { get; private set; }
-		public GameObject firstSelectedGameObject { get; set; }
-		public bool sendNavigationEvents { get; set; } = true;
 		public int pixelDragThreshold { get; set; } = 10;
-		public bool alreadySelecting { get { return false; } }
 		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, null); }
 		public void SetSelectedGameObject(GameObject selected, BaseEventData data)
 		{
@@ -138,8 +109,6 @@ namespace UnityEngine.EventSystems
 			if (old != null) foreach (IDeselectHandler h in old.GetComponents<IDeselectHandler>()) h.OnDeselect(new BaseEventData(this));
 			if (selected != null) foreach (ISelectHandler h in selected.GetComponents<ISelectHandler>()) h.OnSelect(new BaseEventData(this));
 		}
-		public bool IsPointerOverGameObject() { return UIPointer.Under(Input.mousePosition).Any(); }
-		public bool IsPointerOverGameObject(int pointerId) { return IsPointerOverGameObject(); }
 
 		/// <summary>The active UI graphics under the pointer, topmost first.</summary>
 		public void RaycastAll(PointerEventData eventDataPointer, List<RaycastResult> raycastResults)
@@ -152,10 +121,6 @@ namespace UnityEngine.EventSystems
 		internal static void Reset() { first = null; }
 	}
 
-	public class BaseInputModule : UIBehaviour { }
-	public class StandaloneInputModule : BaseInputModule { }
-	public class BaseRaycaster : UIBehaviour { }
-	public class PhysicsRaycaster : BaseRaycaster { }
 
 	/// <summary>Finds UI objects on screen, from their RectTransforms and the canvas they are under.</summary>
 	static class UIPointer
@@ -343,54 +308,19 @@ namespace UnityEngine.UI
 		public static Material defaultGraphicMaterial { get { return new Material((Shader)null); } }
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-		public virtual Texture mainTexture { get { return null; } }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
-		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a); }
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
-		public virtual void SetNativeSize() { }
 	}
 
-	public class MaskableGraphic : Graphic
+	public class Image : Graphic
 	{
-		public bool maskable { get; set; } = true;
-	}
-
-	public class Image : MaskableGraphic
-	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-		public enum OriginHorizontal { Left, Right }
-		public enum OriginVertical { Bottom, Top }
-		public enum Origin360 { Bottom, Right, Top, Left }
-
 		public Sprite sprite;
-		public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
-		public Type type = Type.Simple;
 		public float fillAmount = 1;
-		public FillMethod fillMethod = FillMethod.Radial360;
-		public int fillOrigin;
-		public bool fillClockwise = true;
-		public bool fillCenter = true;
-		public bool preserveAspect;
-		public float alphaHitTestMinimumThreshold;
-		public override Texture mainTexture { get { return sprite != null ? sprite.texture : null; } }
-		public override void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.rect.size; }
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
-		public Texture texture;
-		public Rect uvRect = new Rect(0, 0, 1, 1);
-		public override Texture mainTexture { get { return texture; } }
 	}
 
-	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] string m_Text = "";
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
@@ -398,23 +328,6 @@ namespace UnityEngine.UI
 		public int fontSize = 14;
 		public FontStyle fontStyle;
 		public TextAnchor alignment;
-		public bool supportRichText = true;
-		public bool resizeTextForBestFit;
-		public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
-		public bool alignByGeometry;
-		public float lineSpacing = 1;
-		public HorizontalWrapMode horizontalOverflow;
-		public VerticalWrapMode verticalOverflow;
-		public float preferredWidth { get { return text.Length * fontSize * 0.5f; } }
-		public float preferredHeight { get { return (text.Count(c => c == '\n') + 1) * fontSize * lineSpacing; } }
-	}
-
-	public class Outline : Shadow { }
-	public class Shadow : UIBehaviour
-	{
-		public Color effectColor = new Color(0, 0, 0, 0.5f);
-		public Vector2 effectDistance = new Vector2(1, -1);
-		public bool useGraphicAlpha = true;
 	}
 
 	[Serializable]
@@ -438,37 +351,22 @@ namespace UnityEngine.UI
 	[Serializable]
 	public struct SpriteState
 	{
-		public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
-	}
-
-	[Serializable]
-	public struct Navigation
-	{
-		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
-		public Mode mode;
-		public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
+		public Sprite highlightedSprite;
 	}
 
 	public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+		public enum Transition { None, ColorTint, SpriteSwap }
 		[SerializeField] bool m_Interactable = true;
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public Transition transition = Transition.ColorTint;
 		public ColorBlock colors = ColorBlock.defaultColorBlock;
 		public SpriteState spriteState;
-		public Navigation navigation = Navigation.defaultNavigation;
 		public Graphic targetGraphic;
-		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-		public Animator animator { get { return GetComponent<Animator>(); } }
-		public static List<Selectable> allSelectablesArray { get { return FindObjectsOfType<Selectable>().ToList(); } }
 
 		public virtual bool IsInteractable()
 		{
-			if (!m_Interactable) return false;
-			for (Transform t = transform; t != null; t = t.parent)
-				foreach (CanvasGroup g in t.GetComponents<CanvasGroup>()) { if (!g.interactable) return false; if (g.ignoreParentGroups) return true; }
-			return true;
+			return m_Interactable;
 		}
 		public virtual void Select() { EventSystem.current.SetSelectedGameObject(gameObject); }
 		public virtual void OnPointerEnter(PointerEventData eventData) { }
@@ -477,50 +375,28 @@ namespace UnityEngine.UI
 		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, IPointerClickHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
-		public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
-	}
-
-	public class ToggleGroup : UIBehaviour
-	{
-		public bool allowSwitchOff;
-		internal readonly List<Toggle> toggles = new List<Toggle>();
-		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-		public void SetAllTogglesOff() { foreach (Toggle t in toggles.ToArray()) t.isOn = false; }
-		internal void On(Toggle on) { foreach (Toggle t in toggles.ToArray()) if (t != on && t.isOn) t.isOn = false; }
 	}
 
 	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
-		public enum ToggleTransition { None, Fade }
 		[SerializeField] bool m_IsOn;
-		[SerializeField] ToggleGroup m_Group;
 		public Graphic graphic;
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
 		public ToggleEvent onValueChanged = new ToggleEvent();
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set { if (m_Group != null) m_Group.toggles.Remove(this); m_Group = value; if (value != null && !value.toggles.Contains(this)) value.toggles.Add(this); }
-		}
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
 		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 		void Set(bool value, bool notify)
 		{
 			if (m_IsOn == value) return;
-			if (!value && m_Group != null && !m_Group.allowSwitchOff && m_Group.toggles.Contains(this) && notify && !m_Group.toggles.Any(t => t != this && t.isOn)) return;
 			m_IsOn = value;
 			if (graphic != null) graphic.enabled = true;
-			if (value && m_Group != null) m_Group.On(this);
 			if (notify) onValueChanged.Invoke(value);
 		}
-		void Awake() { if (m_Group != null) group = m_Group; }
 		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
 	}
 
@@ -531,13 +407,11 @@ namespace UnityEngine.UI
 		[SerializeField] float m_Value, m_MinValue, m_MaxValue = 1;
 		public bool wholeNumbers;
 		public Direction direction;
-		public RectTransform fillRect, handleRect;
 		public SliderEvent onValueChanged = new SliderEvent();
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
 		public float value { get { return m_Value; } set { Set(value, true); } }
 		public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
-		public void SetValueWithoutNotify(float v) { Set(v, false); }
 		void Set(float v, bool notify)
 		{
 			v = Mathf.Clamp(v, m_MinValue, m_MaxValue);
@@ -561,15 +435,7 @@ namespace UnityEngine.UI
 
 	public class Scrollbar : Selectable
 	{
-		[Serializable] public class ScrollEvent : UnityEvent<float> { }
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-		[SerializeField] float m_Value;
 		public float size = 0.2f;
-		public int numberOfSteps;
-		public Direction direction;
-		public RectTransform handleRect;
-		public ScrollEvent onValueChanged = new ScrollEvent();
-		public float value { get { return m_Value; } set { float v = Mathf.Clamp01(value); if (m_Value == v) return; m_Value = v; onValueChanged.Invoke(v); } }
 	}
 
 	/// <summary>A drag moves the content with the mouse along the enabled axes; when no drag holds it, the
@@ -579,11 +445,10 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public enum MovementType { Unrestricted, Elastic, Clamped }
-		public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
 		public RectTransform content, viewport;
-		public bool horizontal = true, vertical = true, inertia = true;
+		public bool horizontal = true, vertical = true;
 		public MovementType movementType = MovementType.Elastic;
-		public float elasticity = 0.1f, decelerationRate = 0.135f, scrollSensitivity = 1;
+		public float elasticity = 0.1f;
 		public Scrollbar horizontalScrollbar, verticalScrollbar;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public Vector2 velocity { get; set; }
@@ -669,23 +534,14 @@ namespace UnityEngine.UI
 			Move(p);
 		}
 
-		public float horizontalNormalizedPosition { get { return Normalized(0); } set { SetNormalized(value, 0); } }
-		public float verticalNormalizedPosition { get { return Normalized(1); } set { SetNormalized(value, 1); } }
 		public Vector2 normalizedPosition { get { return new Vector2(Normalized(0), Normalized(1)); } set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); } }
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
-
-	public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-	public class RectMask2D : UIBehaviour { }
 
 	/// <summary>What the two input fields share: the text with its limit, the shown text, focus and the edit events.</summary>
 	public abstract class InputFieldBase : Selectable, IPointerClickHandler
 	{
 		[SerializeField] string m_Text = "";
 		public int characterLimit;
-		public bool readOnly;
-		public Graphic placeholder;
-		public int caretPosition { get; set; }
 		public bool isFocused { get; private set; }
 		internal abstract UnityEvent<string> Changed { get; }
 		internal abstract UnityEvent<string> Ended { get; }
@@ -704,7 +560,6 @@ namespace UnityEngine.UI
 				Changed.Invoke(v);
 			}
 		}
-		public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
 		/// <summary>Focuses the field and selects it, which takes the focus from the field selected before.</summary>
 		public void ActivateInputField()
 		{
@@ -713,7 +568,6 @@ namespace UnityEngine.UI
 			EventSystem.current.SetSelectedGameObject(gameObject);
 		}
 		public void DeactivateInputField() { if (isFocused) { isFocused = false; Ended.Invoke(m_Text); } }
-		public void ForceLabelUpdate() { }
 		public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
 		public override void OnSelect(BaseEventData eventData) { ActivateInputField(); }
 		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); }
@@ -723,13 +577,11 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		public enum InputType { Standard, AutoCorrect, Password }
-		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+		public enum ContentType { Standard, Password }
+		public enum InputType { Standard, Password }
 		public Text textComponent;
 		public ContentType contentType;
 		public InputType inputType;
-		public LineType lineType;
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		internal override UnityEvent<string> Changed { get { return onValueChanged; } }
@@ -740,14 +592,11 @@ namespace UnityEngine.UI
 
 	public class CanvasScaler : UIBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 		public ScaleMode uiScaleMode;
 		public Vector2 referenceResolution = new Vector2(800, 600);
-		public ScreenMatchMode screenMatchMode;
 		public float matchWidthOrHeight;
 		public float scaleFactor = 1;
-		public float referencePixelsPerUnit = 100;
 
 		/// <summary>Places a root screen-overlay canvas at the screen's centre and scales it to the screen,
 		/// as the engine does each frame: its world units are then screen pixels.</summary>
@@ -768,62 +617,8 @@ namespace UnityEngine.UI
 		void OnEnable() { Update(); }
 	}
 
-	public class GraphicRaycaster : BaseRaycaster
+	public class GraphicRaycaster : UIBehaviour
 	{
-		public bool ignoreReversedGraphics = true;
-		public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { EventSystem.current.RaycastAll(eventData, resultAppendList); }
-	}
-
-	public class LayoutElement : UIBehaviour
-	{
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-		public bool ignoreLayout;
-	}
-
-	public class ContentSizeFitter : UIBehaviour
-	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		public FitMode horizontalFit, verticalFit;
-	}
-
-	public abstract class LayoutGroup : UIBehaviour
-	{
-		public RectOffset padding = new RectOffset();
-		public TextAnchor childAlignment;
-	}
-
-	public class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-		public float spacing;
-		public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
-	}
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-	public class GridLayoutGroup : LayoutGroup
-	{
-		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-		public Vector2 cellSize = new Vector2(100, 100), spacing;
-		public Constraint constraint;
-		public int constraintCount = 2;
-	}
-
-	public static class LayoutRebuilder
-	{
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
-	}
-}
-
-namespace UnityEngine
-{
-	[Serializable]
-	public class RectOffset
-	{
-		public int left, right, top, bottom;
-		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-		public int horizontal { get { return left + right; } }
-		public int vertical { get { return top + bottom; } }
 	}
 }
 
@@ -832,42 +627,25 @@ namespace TMPro
 	using UnityEngine.UI;
 
 	[Flags]
-	public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-
-	public enum TextAlignmentOptions
-	{
-		TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
-		Justified = 520, Midline = 4610, MidlineLeft = 4609, Capline = 16386, Baseline = 2050
-	}
-
-	public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
+	public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
 
 	public class TMP_FontAsset : UnityEngine.Object { }
 
-	public class TMP_Text : MaskableGraphic
+	public class TMP_Text : Graphic
 	{
 		[UnityEngine.SerializeField] string m_text = "";
 		public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
 		public TMP_FontAsset font;
 		public float fontSize = 36;
-		public float fontSizeMin = 18, fontSizeMax = 72;
-		public bool enableAutoSizing;
 		public FontStyles fontStyle;
-		public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
 		public bool enableWordWrapping = true;
-		public bool richText = true;
-		public TextOverflowModes overflowMode;
-		public float characterSpacing, lineSpacing, wordSpacing;
 		public UnityEngine.Vector4 margin;
-		public UnityEngine.Color32 faceColor = UnityEngine.Color.white;
 		public UnityEngine.Color32 outlineColor = UnityEngine.Color.black;
 		public float outlineWidth;
 		public float alpha { get { return color.a; } set { UnityEngine.Color c = color; c.a = value; color = c; } }
-		public bool isTextOverflowing { get { return false; } }
 		public float preferredWidth { get { return text.Length * fontSize * 0.5f; } }
 		public float preferredHeight { get { return (text.Count(c => c == '\n') + 1) * fontSize; } }
 		public void SetText(string t) { text = t; }
-		public void SetText(string format, float arg0) { text = format.Replace("{0}", arg0.ToString()); }
 		public void ForceMeshUpdate() { }
 		public float renderedWidth { get { return preferredWidth; } }
 		public float renderedHeight { get { return preferredHeight; } }
@@ -879,33 +657,27 @@ namespace TMPro
 
 	public class TextMeshPro : TMP_Text
 	{
-		public UnityEngine.Renderer renderer { get { return GetComponent<UnityEngine.Renderer>(); } }
-		public int sortingOrder { get; set; }
 	}
 
-	public class TMP_InputField : InputFieldBase, ISubmitHandler
+	public class TMP_InputField : InputFieldBase
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		[Serializable] public class SelectionEvent : UnityEvent<string> { }
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		public enum InputType { Standard, AutoCorrect, Password }
-		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+		public enum ContentType { Standard, Password }
+		public enum InputType { Standard, Password }
 		public TMP_Text textComponent;
 		public ContentType contentType;
 		public InputType inputType;
-		public LineType lineType;
 		public UnityEngine.Color caretColor = UnityEngine.Color.black;
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		public SubmitEvent onSubmit = new SubmitEvent();
 		public SelectionEvent onSelect = new SelectionEvent();
 		public SelectionEvent onDeselect = new SelectionEvent();
 		internal override UnityEvent<string> Changed { get { return onValueChanged; } }
 		internal override UnityEvent<string> Ended { get { return onEndEdit; } }
 		internal override bool Hidden { get { return contentType == ContentType.Password || inputType == InputType.Password; } }
 		internal override void Show(string shown) { if (textComponent != null) textComponent.text = shown; }
-		public virtual void OnSubmit(BaseEventData eventData) { onSubmit.Invoke(text); }
 		public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); onSelect.Invoke(text); }
 		public override void OnDeselect(BaseEventData eventData) { base.OnDeselect(eventData); onDeselect.Invoke(text); }
 	}
@@ -917,21 +689,15 @@ namespace TMPro
 		public class OptionData
 		{
 			public string text;
-			public UnityEngine.Sprite image;
 			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
-			public OptionData(string text, UnityEngine.Sprite image) { this.text = text; this.image = image; }
 		}
-		[Serializable]
-		public class OptionDataList { public List<OptionData> options = new List<OptionData>(); }
 
 		[UnityEngine.SerializeField] int m_Value;
 		public List<OptionData> options = new List<OptionData>();
-		public TMP_Text captionText, itemText;
-		public Image captionImage;
+		public TMP_Text captionText;
 		public DropdownEvent onValueChanged = new DropdownEvent();
 		public int value { get { return m_Value; } set { Set(value, true); } }
-		public void SetValueWithoutNotify(int v) { Set(v, false); }
 		void Set(int v, bool notify)
 		{
 			v = options.Count == 0 ? 0 : UnityEngine.Mathf.Clamp(v, 0, options.Count - 1);
@@ -941,8 +707,6 @@ namespace TMPro
 			if (notify) onValueChanged.Invoke(v);
 		}
 		public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
-		public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
-		public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 		public void RefreshShownValue() { if (captionText != null) captionText.text = m_Value < options.Count ? options[m_Value].text : ""; }
 		/// <summary>Opens the list as the engine does: a child "Dropdown List" with a toggle "Item N: text"
 		/// for each option; clicking one chooses it and closes the list.</summary>
