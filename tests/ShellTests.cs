@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -48,22 +46,14 @@ public class ShellTests : PlayerSession
 	[Fact]
 	public void AnUnpaidAccountStopsAtThePaymentPopupThoughTheServersDataFileSaysItPaid()
 	{
-		LitJson.JsonData data = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
-		data["users"][0]["hasPaid"] = "1";
-		string paidFile = Path.Combine(Directory.CreateDirectory(Application.dataPath).FullName, "paid.json");
-		File.WriteAllText(paidFile, data.ToJson());
-		using (var paidServer = new GameServer(GameServer.FreePort(), paidFile))
-		{
-			paidServer.Start();
-			MCP.serverURL = paidServer.Url;
-			LogIn("player", "player1");
-			Do("wait 3");
-			Assert.Equal(MCP.Text("onboarding_dashboard_paymentpopover05_title"), PopupTitle());
-			Assert.True(Loaded("Login_Screen"));
-			Assert.False(Loaded("EULA_Screen") || Loaded("Games_Screen"));
-			Do("click LoginProblemPopup/Background/NextButton");
-			Assert.Contains("OpenURL: " + MCP.GetAppLinkByID("paymentGatewayMainURL1"), Debug.Lines);
-		}
+		ServeChanged("\"firstName\": \"Player\",", "\"firstName\": \"Player\", \"hasPaid\": \"1\",");
+		LogIn("player", "player1");
+		Do("wait 3");
+		Assert.Equal(MCP.Text("onboarding_dashboard_paymentpopover05_title"), PopupTitle());
+		Assert.True(Loaded("Login_Screen"));
+		Assert.False(Loaded("EULA_Screen") || Loaded("Games_Screen"));
+		Do("click LoginProblemPopup/Background/NextButton");
+		Assert.Contains("OpenURL: " + MCP.GetAppLinkByID("paymentGatewayMainURL1"), Debug.Lines);
 	}
 
 	[Fact]
