@@ -37,7 +37,7 @@ public static partial class Scenes
 	{
 		GameObject control = Make.Panel(name, parent, x, 0, 300, 60);
 		Make.Add<Text>("Label", control.transform, 0, 15, 300, 30);
-		Slider slider = Make.Image("Slider", control.transform, 0, -20, 300, 20).gameObject.AddComponent<Slider>();
+		Slider slider = Make.Slider("Slider", control.transform, 0, -20, 300, 20);
 		slider.maxValue = max;
 		slider.value = value;
 		slider.onValueChanged.AddListener(v => changed());

@@ -130,7 +130,7 @@ public static partial class Scenes
 
 	static Slider JungleDebugSlider(Transform panel, string name, int row, float min, float max, float value)
 	{
-		var slider = Make.Image(name, panel, -100, 450 - row * 60, 300, 40).gameObject.AddComponent<Slider>();
+		var slider = Make.Slider(name, panel, -100, 450 - row * 60, 300, 40);
 		slider.minValue = min;
 		slider.maxValue = max;
 		slider.wholeNumbers = true;

@@ -63,6 +63,12 @@ public static class Make
 		return b;
 	}
 
+	/// <summary>A slider with an image, which takes the mouse as a slider's graphics do.</summary>
+	public static Slider Slider(string name, Transform parent, float x, float y, float w, float h)
+	{
+		return Image(name, parent, x, y, w, h).gameObject.AddComponent<Slider>();
+	}
+
 	public static Toggle Toggle(string name, Transform parent, float x = 0, float y = 0, bool on = false)
 	{
 		Image box = Image(name, parent, x, y, 40, 40);

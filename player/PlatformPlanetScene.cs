@@ -53,7 +53,7 @@ public static partial class Scenes
 
 	static Slider PlatformPlanetSlider(string name, Transform parent, float y, float min, float max, float value, UnityAction<float> changed)
 	{
-		Slider slider = Make.Image(name, parent, 100, y, 400, 30).gameObject.AddComponent<Slider>();
+		Slider slider = Make.Slider(name, parent, 100, y, 400, 30);
 		slider.maxValue = max;
 		slider.minValue = min;
 		slider.value = value;
