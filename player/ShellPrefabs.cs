@@ -28,7 +28,7 @@ public static partial class Scenes
 
 	static Slider SettingsSlider(string name, Transform parent, float x, float y, float max)
 	{
-		var slider = Make.Add<Slider>(name, parent, x, y, 500, 40);
+		var slider = Make.Slider(name, parent, x, y, 500, 40);
 		slider.maxValue = max;
 		slider.wholeNumbers = max > 1;
 		return slider;

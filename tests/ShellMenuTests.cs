@@ -63,9 +63,12 @@ public class ShellMenuTests : PlayerSession
 		Do("click MenuButton", "click SettingsButton", "wait 0.5");
 		Assert.False(Gizmo().GetGizmoState());
 		Assert.Equal(1f, Object("VolumeSlider").GetComponent<Slider>().value);
-		Do("click VolumeSlider");
-		Assert.Equal(0.5f, PlayerPrefs.GetFloat(MCP.ppSoundVolume), 3);
-		Assert.Equal(0.5f, SoundManager.Instance.GetSoundVolume(), 3);
+		// A drag from the slider's middle to a quarter along.
+		Rect slider = EngineLoop.ScreenRect((RectTransform)Object("VolumeSlider").transform);
+		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", slider.center.x, slider.center.y), "down",
+			string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", slider.x + slider.width / 4, slider.center.y), "up");
+		Assert.Equal(0.25f, PlayerPrefs.GetFloat(MCP.ppSoundVolume), 3);
+		Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume(), 3);
 		Do("click MusicSwitch", "wait 1");
 		Assert.False(SoundManager.Instance.GetMusicEnabled());
 		Assert.Equal(0, PlayerPrefs.GetInt(MCP.ppMusicEnabled));
