@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Games.HoneycombHex;
@@ -19,8 +18,7 @@ public class HoneycombHexTests : PlayerSession
 
 	static string MouseOn(Component c)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
-		return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y);
+		return Mouse(Camera.main.WorldToScreenPoint(c.transform.position));
 	}
 
 	/// <summary>Presses on the first crystal, moves over the others one frame each and lets go.</summary>

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -38,8 +37,7 @@ public class InsAndOutsTests : PlayerSession
 
 	void Over(string node)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(Node(node).transform.position);
-		Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+		Do(Mouse(Camera.main.WorldToScreenPoint(Node(node).transform.position)));
 	}
 
 	void Drag(params string[] nodes)

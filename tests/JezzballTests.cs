@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jezzball;
@@ -37,8 +36,7 @@ public class JezzballTests : PlayerSession
 
 	void Swipe(Vector2 from, Vector2 by)
 	{
-		Vector2 to = from + by;
-		Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", from.x, from.y), "down", string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", to.x, to.y), "up");
+		Do(Mouse(from), "down", Mouse(from + by), "up");
 	}
 
 	/// <summary>Runs until no wall half is growing.</summary>

@@ -46,7 +46,7 @@ public class LevelEditorTests : PlayerSession
 	{
 		Vector3 from = Camera.main.WorldToScreenPoint(Object(tile).transform.position);
 		Vector3 to = Camera.main.WorldToScreenPoint(Object(hex).transform.position);
-		Do(string.Format("mouse {0} {1}", from.x, from.y), "down", string.Format("mouse {0} {1}", to.x, to.y), "up", "wait 0.1");
+		Do(Mouse(from), "down", Mouse(to), "up", "wait 0.1");
 	}
 
 	[Fact]
@@ -88,7 +88,7 @@ public class LevelEditorTests : PlayerSession
 		Drag("Palette/Viewport/Content/Hex00", "HexConnect: 0, 0");
 		// Up by 400 pixels, in the palette's margin beside its tiles.
 		Rect palette = EngineLoop.ScreenRect((RectTransform)Object("Palette").transform);
-		Do(string.Format("mouse {0} {1}", palette.xMin + 8, palette.yMin + 50), "down", string.Format("mouse {0} {1}", palette.xMin + 8, palette.yMin + 450), "up", "wait 0.5");
+		Do(Mouse(new Vector2(palette.xMin + 8, palette.yMin + 50)), "down", Mouse(new Vector2(palette.xMin + 8, palette.yMin + 450)), "up", "wait 0.5");
 		Assert.True(palette.Contains(Camera.main.WorldToScreenPoint(Object("Palette/Viewport/Content/Hex04").transform.position)));
 		Drag("Palette/Viewport/Content/Hex04", "HexConnect: 1, 0");
 		Assert.Equal(5, Hex("1, 0").hexType);

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using TMPro;
@@ -124,7 +123,6 @@ public class MemoryGamesTests : PlayerSession
 	/// <summary>Presses the mouse on the cube where it shows on screen.</summary>
 	void Click(Games.BlockPairs.GameBlock cube)
 	{
-		Vector3 at = Camera.main.WorldToScreenPoint(cube.transform.position);
-		Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", at.x, at.y), "down", "up", "wait 0.4");
+		Do(Mouse(Camera.main.WorldToScreenPoint(cube.transform.position)), "down", "up", "wait 0.4");
 	}
 }

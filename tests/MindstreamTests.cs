@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using Games.MindStream;
 using TMPro;
@@ -21,8 +20,7 @@ public class MindstreamTests : PlayerSession
 
 	static string MouseOn(int x, int y)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(Cell(x, y).transform.position);
-		return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y);
+		return Mouse(Camera.main.WorldToScreenPoint(Cell(x, y).transform.position));
 	}
 
 	/// <summary>Presses on the first cell, moves over the others one frame each and lets go.</summary>

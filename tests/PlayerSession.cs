@@ -67,8 +67,13 @@ public abstract class PlayerSession : EngineTest
 	/// <summary>Moves the mouse onto a UI object, presses the button and lets it go.</summary>
 	protected void ClickAt(string path)
 	{
-		Vector2 at = EngineLoop.ScreenRect((RectTransform)Object(path).transform).center;
-		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", at.x, at.y), "down", "up");
+		Do(Mouse(EngineLoop.ScreenRect((RectTransform)Object(path).transform).center), "down", "up");
+	}
+
+	/// <summary>The player's command that moves the mouse to that screen point.</summary>
+	protected static string Mouse(Vector2 at)
+	{
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", at.x, at.y);
 	}
 
 	/// <summary>

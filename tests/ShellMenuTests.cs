@@ -36,7 +36,6 @@ public class ShellMenuTests : PlayerSession
 
 	static SideGizmo Gizmo() { return Object("SideGizmo").GetComponent<SideGizmo>(); }
 
-	/// <summary>Moves the mouse to where the object shows and clicks there.</summary>
 	static string Text(string path) { return Object(path).GetComponent<TextMeshProUGUI>().text; }
 
 	[Fact]
@@ -65,8 +64,7 @@ public class ShellMenuTests : PlayerSession
 		Assert.Equal(1f, Object("VolumeSlider").GetComponent<Slider>().value);
 		// A drag from the slider's middle to a quarter along.
 		Rect slider = EngineLoop.ScreenRect((RectTransform)Object("VolumeSlider").transform);
-		Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", slider.center.x, slider.center.y), "down",
-			string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", slider.x + slider.width / 4, slider.center.y), "up");
+		Do(Mouse(slider.center), "down", Mouse(new Vector2(slider.x + slider.width / 4, slider.center.y)), "up");
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat(MCP.ppSoundVolume), 3);
 		Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume(), 3);
 		Do("click MusicSwitch", "wait 1");

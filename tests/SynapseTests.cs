@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using Games.Synapse;
 using TMPro;
@@ -28,7 +27,7 @@ public class SynapseTests : PlayerSession
 	void ClickBesideSpark(float dx, float dy)
 	{
 		Vector2 at = Grid.GetNeuronPosition() + new Vector2(dx, dy);
-		Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", at.x, at.y), "down", "up");
+		Do(Mouse(at), "down", "up");
 		EngineLoop.RunUntil(() => Controller.neuronMovement == Vector2.zero, 5);
 	}
 
