@@ -35,6 +35,7 @@ public class Back : MonoBehaviour {
 		// These report screens always request HomeScreen.
 		if (activeScene == "InsightFeedbackReport_Screen" || activeScene == "InsightFeedbackReport_ScreenJr" || activeScene == "Overview") {
 			StartCoroutine (ZingUpUtility.LoadMenu ("HomeScreen", false, false, false, true, string.Empty));
+			return;
 		}
 
 		// The last entry is the most recent screen. It is removed before loading, and reaching
