@@ -87,8 +87,8 @@ public class ChangeScrollbarColor : MonoBehaviour
                     disableColor.a = disabledAlpha;
 
                     // The whole ColorBlock is replaced, so any tint set on the Scrollbar in the
-                    // Inspector is lost. Pressed uses the row's "selected" colour. selectedColor
-                    // stays at the struct default.
+                    // Inspector is lost. Pressed uses the row's "selected" colour, as does
+                    // selectedColor.
                     ColorBlock cb = new ColorBlock
                     {
                         colorMultiplier = 1,
@@ -96,6 +96,7 @@ public class ChangeScrollbarColor : MonoBehaviour
                         normalColor = normalColor,
                         highlightedColor = highlightedColor,
                         pressedColor = selectedColor,
+                        selectedColor = selectedColor,
                         disabledColor = disableColor
                     };
 
