@@ -80,8 +80,7 @@ public class ChangeToggleColor : MonoBehaviour
 				pressedColor.a = selectedAlpha;
 				Color disabledColor = ZingUpUtility.SetColorFromColorType(m_asMapper[i]._DisabledColorType);
 				disabledColor.a = disabledAlpha;
-				// The selected colour type feeds pressedColor; the block's own selectedColor is
-				// left at its default.
+				// The selected colour type feeds both pressedColor and the block's selectedColor.
 				ColorBlock cb = new ColorBlock
 				{
 					colorMultiplier = 1f,
@@ -89,6 +88,7 @@ public class ChangeToggleColor : MonoBehaviour
 					normalColor = normalColor,
 					highlightedColor = highlightedColor,
 					pressedColor = pressedColor,
+					selectedColor = pressedColor,
 					disabledColor = disabledColor
 				};
 				m_ToggleToSwap.colors = cb;
