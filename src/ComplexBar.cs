@@ -97,13 +97,13 @@ public class ComplexBar : MonoBehaviour {
 		GameObject frontBar = transform.Find ("FrontScoreBar").gameObject;
 		GameObject middleBar = transform.Find ("MiddleScoreBar").gameObject;
 		GameObject backBar = transform.Find ("BackScoreBar").gameObject;
-		GameObject calcScoreBar = transform.Find ("CalcScoreBar").gameObject;
+		GameObject calcScoreBar = transform.Find ("CalcScoreBar") != null ? transform.Find ("CalcScoreBar").gameObject : null;
 
 		// Add all game objects to manager
 		gomdManager.AddGameObject (frontBar);
 		gomdManager.AddGameObject (middleBar);
 		gomdManager.AddGameObject (backBar);
-		// Find returns null when the child is absent, so this calls .gameObject on null first.
+		// Find returns null when the child is absent, so calcScoreBar may be null here.
 		if (calcScoreBar != null) {
 			gomdManager.AddGameObject(calcScoreBar);
 		}
