@@ -82,9 +82,14 @@ public class Crypto_JAS
 
 		byte[] plainTextData = new byte[cipherData.Length];
 
-		cryptoStream.Read (plainTextData, 0, plainTextData.Length);
+		int total = 0;
+		int read;
+		while ((read = cryptoStream.Read (plainTextData, total, plainTextData.Length - total)) > 0)
+		{
+			total += read;
+		}
 
-		return Encoding.ASCII.GetString(plainTextData);
+		return Encoding.ASCII.GetString(plainTextData, 0, total);
 	}
 
 	public static string getRandomIV()

@@ -67,6 +67,6 @@ public class MCPTests : EngineTest
 
 		Crypto_JAS.key = "0123456789abcdef0123456789abcdef";
 		string jas = Crypto_JAS.ENCRYPT("another message");
-		Assert.Equal("another message", Crypto_JAS.DECRYPT(jas).TrimEnd('\0'));
+		Assert.Equal("another message", Crypto_JAS.DECRYPT(jas));
 	}
 }
