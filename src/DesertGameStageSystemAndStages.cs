@@ -388,11 +388,12 @@ public class DesertGameStageSystem : MonoBehaviour
         }
         Vector3 playerPosition = Vector3.zero;
         // Keeps drawing path cells until one lies between the min and max step distance from the
-        // gap. It only stops once such a cell exists in the remaining list.
+        // gap. It stops once such a cell is found or every remaining cell has been tried.
         if (possiblePathForRemoval.Count > 0)
         {
             bool positionSelected = false;
-            while (!positionSelected)
+            HashSet<int> rejectedSelections = new HashSet<int>();
+            while (!positionSelected && rejectedSelections.Count < possiblePathForRemoval.Count)
             {
                 int playerSelection = Random.Range(0,possiblePathForRemoval.Count);
                 int stepsAway
@@ -409,6 +410,10 @@ public class DesertGameStageSystem : MonoBehaviour
                     Debug.Log(generatedPositionString);
                     playerPosition = possiblePathForRemoval[playerSelection].position;
                     possiblePathForRemoval.RemoveAt(possiblePathForRemoval.IndexOf(possiblePathForRemoval[playerSelection]));
+                }
+                else
+                {
+                    rejectedSelections.Add(playerSelection);
                 }
             }
         }
@@ -471,7 +476,11 @@ public class DesertGameStageSystem : MonoBehaviour
         //we also flip the x coordinate if need be
         int flipLevels = UnityEngine.Random.Range(0, 2);
         //will use this to store string parameters for the level
-        if (!desertRushStage.Contains("|"))
+        if (desertRushStage.Length == 0)
+        {
+            //an empty layout places no stage cubes
+        }
+        else if (!desertRushStage.Contains("|"))
         {
             string[] whichStageSpot = desertRushStage.Split(',');
             LevelCubeCoord gridLocationToLevel = new LevelCubeCoord( (flipLevels == 0 && gameManager.GetForcedStageIndex() == -1) ? 7 - int.Parse(whichStageSpot[0]) : int.Parse(whichStageSpot[0]), int.Parse(whichStageSpot[1]));
