@@ -39,9 +39,16 @@ public class DisableOnCondition : MonoBehaviour
 			switch(condition[i])
 			{
 				case Condition.iOS:
+					if(Application.platform == RuntimePlatform.IPhonePlayer)
+					{
+						tmpOn = false;
+					}
 					break;
 				case Condition.Non_iOS:
-					tmpOn = false;
+					if(Application.platform != RuntimePlatform.IPhonePlayer)
+					{
+						tmpOn = false;
+					}
 					break;
 				case Condition.Admin:
 				{

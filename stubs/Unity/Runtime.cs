@@ -193,6 +193,7 @@ namespace UnityEngine
 		static string persistent;
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
+		public static RuntimePlatform platform { get { return Environment.OSVersion.Platform == PlatformID.Unix ? RuntimePlatform.LinuxPlayer : RuntimePlatform.WindowsPlayer; } }
 		static string data;
 
 		/// <summary>The setting UNITY_DATA_PATH, else the folder above Resources; tests set their own.</summary>
@@ -222,6 +223,8 @@ namespace UnityEngine
 		public static void Quit() { Debug.Log("Application.Quit"); EngineLoop.QuitRequested = true; }
 		internal static void RaiseLog(string message, string stack, LogType type) { if (logMessageReceived != null) logMessageReceived(message, stack, type); }
 	}
+
+	public enum RuntimePlatform { WindowsPlayer, IPhonePlayer, LinuxPlayer }
 
 	[Serializable]
 	public struct Resolution
