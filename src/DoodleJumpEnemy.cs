@@ -156,6 +156,8 @@ public class DoodleJumpEnemy : MonoBehaviour
         triggeredDeath = false;
         enemyMovementType = EnemyMovementType.STATIC;
         transform.GetComponent<Rigidbody2D>().isKinematic = true;
+        transform.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        transform.GetComponent<Rigidbody2D>().angularVelocity = 0f;
         transform.GetComponent<Rigidbody2D>().gravityScale = 1f;
         transform.localRotation = Quaternion.identity;
         transform.GetComponent<BoxCollider2D>().enabled = true;
