@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Builds the platforms of one screen segment at a time and keeps a name-to-type map so later
@@ -643,7 +644,7 @@ public class DoodleJumpPlatformSegmentSystem : MonoBehaviour
 
         while(!pickStatus && !noMorePick)
         {
-            if (alreadyPicked.Count == platformsSpawnedInThatSegment.Count)
+            if (alreadyPicked.Count == platformsSpawnedInThatSegment.Distinct().Count())
             {
                 noMorePick = true;
             }
