@@ -142,7 +142,7 @@ public class FileBrowser : MonoBehaviour
 	{
 		// OpenOrCreate makes an empty file if the path does not exist, so a missing file loads as
 		// zero bytes.
-		var fileStream = new FileStream(path,FileMode.OpenOrCreate);
+		var fileStream = new FileStream(path,FileMode.OpenOrCreate, FileAccess.Read);
 		BinaryReader reader = new BinaryReader(fileStream);
 		byte[] loadFile = reader.ReadBytes((int)reader.BaseStream.Length);
 		reader.Close();
@@ -154,7 +154,7 @@ public class FileBrowser : MonoBehaviour
 	{
 		// OpenOrCreate applies here as well: a missing path is created and returns an empty
 		// string.
-		var fileStream = new FileStream (path, FileMode.OpenOrCreate);
+		var fileStream = new FileStream (path, FileMode.OpenOrCreate, FileAccess.Read);
 		var reader = new System.IO.StreamReader(fileStream);
 		string aText = reader.ReadToEnd();
 		reader.Close ();
