@@ -20,6 +20,7 @@ namespace Games.BrainBlocks
 		private int speed_rotation = 180;
 		private float rotation_target = -1;
 		private float rotation_value = 0;
+		private float rotation_progress = 0;
 		private int c_rotation = -1;
 		public GameObject gridHolder;
 		public GameObject gridBG;
@@ -39,11 +40,12 @@ namespace Games.BrainBlocks
 			if (isRotating && myGM.started && !myGM.paused && !paused)
 			{
 				fps_counter++;
+				rotation_progress += speed_rotation * Time.deltaTime;
 				Vector3 rotation_current = gridHolder.transform.localEulerAngles;
 				if (rotationType == ROTATE_LEFT)
 				{
 					gridHolder.transform.Rotate (Vector3.forward * (speed_rotation * Time.deltaTime));
-					if ( rotation_current.z >= rotation_target )
+					if ( rotation_progress >= rotation_value )
 					{
 						rotation_current.z = rotation_target;
 						gridHolder.transform.localEulerAngles = rotation_current;
@@ -73,7 +75,7 @@ namespace Games.BrainBlocks
 				else if (rotationType == ROTATE_RIGHT)
 				{
 					gridHolder.transform.Rotate (Vector3.back * (speed_rotation * Time.deltaTime));
-					if ( rotation_current.z- 5f <= rotation_target)
+					if ( rotation_progress >= -rotation_value)
 					{
 						
 						rotation_current.z = rotation_target;
@@ -241,6 +243,7 @@ namespace Games.BrainBlocks
 		private void NextRotation()
 		{
 			rotation_value = cLevel.rotation_steps[c_rotation];
+			rotation_progress = 0;
 
 			if (rotation_value > 0)
 			{
@@ -253,9 +256,9 @@ namespace Games.BrainBlocks
 				rotationType = ROTATE_RIGHT;
 			}
 
-			// The target is relative to the current angle, which is truncated to a whole degree.
+			// The target is relative to the current angle, which is rounded to a whole degree.
 			// For example, at 90 with a step of -180 the target is -90.
-			rotation_target = (int)gridHolder.transform.localEulerAngles.z + rotation_value;
+			rotation_target = Mathf.Round(gridHolder.transform.localEulerAngles.z) + rotation_value;
 			isRotating = true;
 			c_rotation++;
 		}
