@@ -438,9 +438,9 @@ namespace Jezzball {
 
 		public void NextLevel() {
 			currentLevel++;
-			// currentLevel is zero-based, so the reset happens after it passes 80, one step beyond
+			// currentLevel is zero-based, so the reset happens once it reaches 80, just past
 			// the last of GetNumberOfLevels levels.
-			if (currentLevel > GetNumberOfLevels()) {
+			if (currentLevel >= GetNumberOfLevels()) {
 				currentLevel = 0; //reset to first level
 				GoToMenu();
 

@@ -448,10 +448,9 @@ namespace Games.BrainBlocks
     {
       started = false;
       current_level = current_level + 1;
-      // The overflow check uses '>' against the count, so current_level can equal the count and go
-      // past the last valid index.
+      // Once current_level reaches the count, it has passed the last valid index and wraps.
       int levels_to_pass = levels.levels.gridContainers.Count;
-      if (current_level > levels_to_pass)
+      if (current_level >= levels_to_pass)
       {
         difficulty++;
 
