@@ -155,6 +155,8 @@ public class HoneycombHexTests : PlayerSession
 		Do(MouseOn(Manager.inventory[2].items[0]), "down", "up");
 		Assert.Equal(Manager.slowMotionTimeScale, Time.timeScale);
 		Assert.Single(Manager.timers);
+		Manager.GameOver();
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]

@@ -729,8 +729,8 @@ namespace Games.HoneycombHex
             freezeON = false;
             slowMotionON = false;
 
-            // After game over the top boundary was raised by four short radii, and it is lowered
-            // again here, but only when the game over happened in puzzle mode.
+            // After game over the top boundary was raised by four short radii (by TopBoundary, or
+            // by GameOver in puzzle mode), and it is lowered again here.
             if (gameOver)
             {
                 GameObject.Find("TopBoundary").transform.localPosition -= new Vector3(0, shortestHexagonRadius * 4f);
@@ -901,7 +901,7 @@ namespace Games.HoneycombHex
                 if (!crystal.snapped)
                 {
                     //compute W2D position of crystal
-                    float rc = Mathf.Round((transform.position.x) / (longestHexagonRadius / 2f * 3f));
+                    float rc = Mathf.Round((crystal.transform.position.x) / (longestHexagonRadius / 2f * 3f));
                     // Odd columns are offset by one short radius. Rounding to whole hex heights
                     // and then removing that offset gives the odd or even unit row for the column.
                     Vector2 after = new Vector2(rc, Mathf.Round((rc % 2f * shortestHexagonRadius + crystal.transform.position.y) / (shortestHexagonRadius * 2f)) * 2f - rc % 2f);
@@ -1932,6 +1932,8 @@ namespace Games.HoneycombHex
                     // the loop never run.
                     if (gameOver)
                     {
+                        if (waitToRest)
+                            actionsCausingFreeze--;
                         yield break;
                     }
                 }
@@ -2762,7 +2764,7 @@ namespace Games.HoneycombHex
         /// </summary>
         public void StartSlowMotion(bool on)
         {
-            if (gameOver) return;
+            if (gameOver && on) return;
             if (on)
             {
                 slowMotionON = true;
