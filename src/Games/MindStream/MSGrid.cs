@@ -74,9 +74,8 @@ namespace Games.MindStream{
 
 		public MapPosition GetPositionColor(int x, int y, PositionColor color){
 
-			// Returns null for row 0 and column 0 as well as outside the board, since the lower
-			// checks are strict.
-			if(x > 0 && x < Map_width && y > 0 && y < map_height)
+			// Returns null outside the board or when the colour differs.
+			if(x >= 0 && x < Map_width && y >= 0 && y < map_height)
 			{
 				MapPosition p = GetPosition(x,y);
 				if(p.Color == color)
