@@ -35,7 +35,7 @@ namespace Games.Synapse {
         public override bool IsCrossable(Vector2 position, Vector2 incomingDir) { return false; }
 
         public override void Destroy() {
-            Destroy(obj);
+            Destroy(this);
         }
 
 

@@ -113,7 +113,7 @@ namespace Games.Synapse {
 
 
         public override void Destroy() {
-            Destroy(obj);
+            Destroy(this);
         }
 
         public void Rotate() {

@@ -55,7 +55,7 @@ namespace Games.Synapse {
         }
 
         public override void Destroy() {
-            Destroy(obj);
+            Destroy(this);
             // Marks the grid as having no exit, matching the (-1,-1) check used when placing one.
             grid.endPosition = new Vector2(-1, -1);
         }

@@ -51,7 +51,7 @@ namespace Games.Synapse {
         }
         public override void Destroy()
         {
-            Destroy(obj);
+            Destroy(this);
             // A key removed before pickup still has to leave the outstanding count.
             if (!hasMyKeyBeenRemoved)
             {

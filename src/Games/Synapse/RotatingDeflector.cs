@@ -266,7 +266,7 @@ namespace Games.Synapse
         {
             // The position is removed by value, so if two entries share a position only the first
             // is dropped.
-            Destroy(obj);
+            Destroy(this);
             positions.Remove(position);
         }
     }

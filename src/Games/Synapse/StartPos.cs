@@ -42,7 +42,7 @@ namespace Games.Synapse
         {
             if (obj != null)
             {
-                Destroy(obj);
+                Destroy(this);
             }
         
               // (-1, -1) lies outside any grid and marks that no start has been placed.

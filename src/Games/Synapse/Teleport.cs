@@ -92,7 +92,7 @@ namespace Games.Synapse
         /// </summary>
         public override void Destroy()
         {
-            Destroy(obj);
+            Destroy(this);
             positions.Remove(position);
         }
 
