@@ -144,6 +144,8 @@ public class SynapseTests : PlayerSession
 			Assert.Equal("2", Controller.minimumMovesString);
 
 			PlaceAt(controllerScript.CellType.Blocker, 2, 2);
+			PlaceAt(controllerScript.CellType.Blocker, 1, 3);
+			PlaceAt(controllerScript.CellType.StartPos, 1, 1);
 			PlaceAt(controllerScript.CellType.Teleport, 1, 3);
 			PlaceAt(controllerScript.CellType.Teleport, 3, 3);
 			Assert.Equal(new Vector2(1, 3), ((Teleport)Grid.getGridCell(new Vector2(3, 3))).target);
@@ -158,7 +160,7 @@ public class SynapseTests : PlayerSession
 			Assert.Equal(new Vector2(3, 3), ((Teleport)Grid.getGridCell(new Vector2(1, 3))).target);
 			Assert.Equal(5, Grid.minimumMoves);
 			string saved = File.ReadAllText(Path.Combine(Application.dataPath, "Resources/Games/Synapse/Levels.txt"));
-			Assert.StartsWith("5 5 5 4\nStartPos 0 0\nTeleport 1 3 green 3 3\nBlocker 2 2\nTeleport 3 3 green 1 3\nKey 4 0\nEndPos 4 4\n\n", saved);
+			Assert.StartsWith("5 5 5 4\nStartPos 1 1\nTeleport 1 3 green 3 3\nBlocker 2 2\nTeleport 3 3 green 1 3\nKey 4 0\nEndPos 4 4\n\n", saved);
 
 			int levels = Controller.GetNumberOfLevels();
 			GUI.ClickNext("Save as new level " + (levels + 1));

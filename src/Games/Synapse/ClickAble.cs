@@ -99,12 +99,11 @@ namespace Games.Synapse {
                         break;
                     case controllerScript.CellType.StartPos:
                         // There is only one start; the previous one is removed before a new one is
-                        // placed. Zero and (-1,-1) mean no start is set.
-                        if (grid.startPosition != Vector2.zero && grid.startPosition != new Vector2(-1, -1)) {
+                        // placed. (-1,-1) means no start is set.
+                        if (grid.startPosition != new Vector2(-1, -1)) {
                             int x = (int)grid.startPosition.x;
                             int y = (int)grid.startPosition.y;
                             grid.grid[x, y].GetComponent<Cell>().Destroy();
-                            grid.grid[x, y] = null;
                         }
                         if (grid.getGridCell(position) != null) {
                             grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
@@ -116,11 +115,10 @@ namespace Games.Synapse {
                         break;
                     case controllerScript.CellType.EndPos:
                         // Same as the start: a single exit, with the old one removed first.
-                        if (grid.endPosition != Vector2.zero && grid.endPosition != new Vector2(-1, -1)) {
+                        if (grid.endPosition != new Vector2(-1, -1)) {
                             int x = (int)grid.endPosition.x;
                             int y = (int)grid.endPosition.y;
                             grid.grid[x, y].GetComponent<Cell>().Destroy();
-                            grid.grid[x, y] = null;
                         }
                         if (grid.getGridCell(position) != null) {
                             grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
@@ -140,7 +138,6 @@ namespace Games.Synapse {
             if (Input.GetMouseButton(1)) {
                 if (grid.getGridCell(position) != null) {
                     grid.grid[(int)position.x, (int)position.y].GetComponent<Cell>().Destroy();
-                    grid.grid[(int)position.x, (int)position.y] = null;
                     controller.GridCheck();
                 }
             }
