@@ -478,7 +478,7 @@ public class GamesScreen : MonoBehaviour
         }
         else
         {
-            this.gameObject.transform.localScale = new Vector3(0,1,1);
+            gameButton.localScale = new Vector3(0,1,1);
         }
         
         if (deactivate)

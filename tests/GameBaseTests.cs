@@ -69,6 +69,7 @@ public class GameBaseTests : PlayerSession
 		Do("wait 1");
 		Assert.False(Loaded("GameBase") || Loaded("HexConnect"));
 		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(Vector3.one, Object("GamesScreen").transform.localScale);
 	}
 
 	[Theory]
