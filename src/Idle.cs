@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -179,8 +180,13 @@ public class Idle : MonoBehaviour
         ZingUpUtility.isInit = false;
         MCP.recentZingSessionDate = DateTime.MinValue;
 
+        StartCoroutine(LoadSplashThenDestroy());
+    }
+
+    private IEnumerator LoadSplashThenDestroy()
+    {
+        yield return StartCoroutine(ZingUpUtility.LoadMenu("Splash_Screen", false, true, false, true, string.Empty));
         Destroy(this.gameObject);
-        StartCoroutine(ZingUpUtility.LoadMenu("Splash_Screen", false, true, false, true, string.Empty));
     }
 
     public void OnApplicationFocus(bool isFocus)
