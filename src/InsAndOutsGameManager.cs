@@ -108,7 +108,7 @@ public class InsAndOutsGameManager : MonoBehaviour, IGame
 		gridInfo[6] = new IAOGridInfo(9, 6, new Vector3(4f, 2.5f, 2f), new Vector3(13.25f, 10f, 1));
 		gridInfo[7] = new IAOGridInfo(12, 8, new Vector3(5.5f, 3.5f, 2f), new Vector3(16.5f, 12.25f, 1));
 		gridInfo[8] = new IAOGridInfo(13, 9, new Vector3(6, 4f, 2f), new Vector3(18f, 14f, 1f));
-		gridInfo[9] = new IAOGridInfo(14, 10, new Vector3(6.5f, 9.5f, 2), new Vector3(18.5f, 14.5f, 1));
+		gridInfo[9] = new IAOGridInfo(14, 10, new Vector3(6.5f, 4.5f, 2), new Vector3(18.5f, 14.5f, 1));
 		
 		grid = null;
 
@@ -535,9 +535,9 @@ public class InsAndOutsGameManager : MonoBehaviour, IGame
 		Debug.LogWarning("TC Next Level");
 		started = false;
 		currentLevel++;
-		// Returns to the menu only once the index passes the level count, e.g. with 5 levels,
-		// index 5 still starts.
-		if (currentLevel > GetNumberOfLevels())
+		// Returns to the menu once the index reaches the level count, e.g. with 5 levels,
+		// index 5 goes to the menu.
+		if (currentLevel >= GetNumberOfLevels())
 		{
 			GoToMenu();
 		}
