@@ -200,9 +200,11 @@ public class InsAndOutsGrid : MonoBehaviour {
                 int index = path.IndexOf(p);
                 Debug.LogWarning("Collided with path at position " + index);
 
-                // Only touching the first node closes the loop; touching any other earlier node is
-                // ignored and nothing is added.
-                if(index == 0){
+                // Only touching the first node from a head one step away closes the loop; any
+                // other touch of an earlier node is ignored and nothing is added.
+                int headDiffX = Mathf.Abs(path[path.Count-1].xpos - p.xpos);
+                int headDiffY = Mathf.Abs(path[path.Count-1].ypos - p.ypos);
+                if(index == 0 && headDiffX + headDiffY == 1){
                     int start = 0, end = index;
                     // With index always 0 here, the first branch runs and start = end = 0. The
                     // first node is removed and then added again at the end, so the loop is stored

@@ -100,6 +100,10 @@ public class InsAndOutsTests : PlayerSession
 		Drag("0,0", "1,0");
 		Do("mouse 10 10", "down", "up");
 		Assert.Empty(PathNodes());
+
+		// A jump back onto the first node from a head that is not beside it closes no loop.
+		Drag("0,0", "1,0", "2,0", "2,1", "0,0");
+		Assert.Equal(4, PathNodes().Length);
 	}
 
 	[Fact]
