@@ -434,8 +434,11 @@ public class InteractiveTimer : MonoBehaviour {
             targetColor.a = 1;
 
             if(playButton != null) {
-                // The exit test needs an exact color match. The fade does not move while the
-                // "ready" text is up, and playButtonFadeTimer is never reset in the code shown.
+                // The exit test needs an exact color match and the fade does not move while the
+                // "ready" text is up, so a "ready" left by a pause in the lead-in is cleared first.
+                if(readyText.text == MCP.Text("sessions_ready")) {
+                    readyText.text = string.Empty;
+                }
                 while(playButton.color != targetColor) {
                     if(readyText.text != MCP.Text("sessions_ready")) {
                         playButtonFadeTimer += Time.deltaTime;
