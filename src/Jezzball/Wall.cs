@@ -18,11 +18,13 @@ namespace Jezzball {
 		BoxCollider2D boxCol;
 		Image image;
 		RectTransform rectTransform;
+		float currentSize;
 
 		void Start () {
 			boxCol = GetComponent<BoxCollider2D>();
 			image = GetComponent<Image>();
 			rectTransform = GetComponent<RectTransform>();
+			currentSize = rectTransform.sizeDelta.y;
 			image.color = movingCol;
 		}
 
@@ -36,8 +38,8 @@ namespace Jezzball {
 
 		void ProcessWallGrowth() {
 		
-			float newSize = rectTransform.sizeDelta.y;
-			newSize += Time.deltaTime * speed;
+			currentSize += Time.deltaTime * speed;
+			float newSize = currentSize;
 			ResizeWall(newSize);
 			if( HasHitWall() ) {
 				animComplete = true;
