@@ -155,6 +155,14 @@ public class JezzballTests : PlayerSession
 		Assert.Equal(2, Walls.footballerObjs.Count(f => f.activeSelf));
 		Swipe(new Vector2(fill.position.x, pitch.center.y), new Vector2(0, 30));
 		Assert.Empty(WallHalves.Where(w => !w.animComplete));
+
+		// A sideways swipe's wall, once merged, lies across at the height of the press.
+		float wallY = FirstBall.transform.position.y > pitch.center.y ? pitch.yMin + 60 * K : pitch.yMax - 60 * K;
+		Swipe(new Vector2(FirstBall.transform.position.x, wallY), new Vector2(30, 0));
+		WaitForWalls();
+		RectTransform across = Walls.coverObjects.Last();
+		Assert.Equal(0f, across.localEulerAngles.z, 1);
+		Assert.InRange(across.position.y, wallY - 10 * K, wallY + 10 * K);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

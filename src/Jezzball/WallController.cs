@@ -143,9 +143,9 @@ namespace Jezzball
 				coverObjects.Add(newCoverObject);
 				CalcPercentCovered();
 
-				// The cast is truncated without rounding, so an angle stored as 89.99 counts as
-				// horizontal. CheckBoxColFromWalls rounds the same angle instead.
-				bool vertical = (int)(newCoverObject.localEulerAngles.z) == 90 || (int)(newCoverObject.localEulerAngles.z) == 270;
+				// The angle is rounded before the cast, so an angle stored as 89.99 counts as
+				// vertical. CheckBoxColFromWalls rounds the same angle.
+				bool vertical = (int)Mathf.Round(newCoverObject.localEulerAngles.z) == 90 || (int)Mathf.Round(newCoverObject.localEulerAngles.z) == 270;
 
 				// The merged length is the sum of both halves. For example, halves of 150 and 90
 				// give one cover object 240 long.
@@ -367,18 +367,18 @@ namespace Jezzball
 				float localScale = manager.localCanvas.transform.localScale.x;
 
 				bool topCoverage = false;
-				// The corners add rect extents to the world position without canvas scaling, while
-				// the cover rects below are scaled.
-				Vector3 localTopLeft = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMin, footballerObjs[i].GetComponent<RectTransform>().rect.yMax, 0);
+				// The corners add canvas-scaled rect extents to the world position, matching the
+				// scaled cover rects below.
+				Vector3 localTopLeft = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMin, footballerObjs[i].GetComponent<RectTransform>().rect.yMax, 0) * localScale;
 
 				bool topRightCoverage = false;
-				Vector3 localTopRight = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMax, footballerObjs[i].GetComponent<RectTransform>().rect.yMax, 0);
+				Vector3 localTopRight = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMax, footballerObjs[i].GetComponent<RectTransform>().rect.yMax, 0) * localScale;
 
 				bool bottomCoverage = false;
-				Vector3 localBottomLeft = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMin, footballerObjs[i].GetComponent<RectTransform>().rect.yMin, 0);
+				Vector3 localBottomLeft = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMin, footballerObjs[i].GetComponent<RectTransform>().rect.yMin, 0) * localScale;
 
 				bool bottomRightCoverage = false;
-				Vector3 localBottomRight = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMax, footballerObjs[i].GetComponent<RectTransform>().rect.yMin, 0);
+				Vector3 localBottomRight = checkObj.position + new Vector3(footballerObjs[i].GetComponent<RectTransform>().rect.xMax, footballerObjs[i].GetComponent<RectTransform>().rect.yMin, 0) * localScale;
 
 				for (int j = 0; j < coverObjects.Count; j++)
 				{
@@ -505,7 +505,7 @@ namespace Jezzball
 
 		/// <summary>
 		/// Destroys all cover and wall objects, hides every footballer and resets input. The wall
-		/// coroutine itself is not stopped here.
+		/// coroutine is stopped here as well.
 		/// </summary>
 		public void CleanUp()
 		{
@@ -536,6 +536,11 @@ namespace Jezzball
 			}
 
 			input.Reset();
+
+			if (wallRunningCoroutine != null)
+			{
+				StopCoroutine(wallRunningCoroutine);
+			}
 
 			wallRunningCoroutine = null;
 		}
