@@ -290,7 +290,7 @@ namespace JungleFrenzy
                 genLevel.ToggleSignParticleMovement(true);
 
                 //Unpause Player Audio
-                playerObj.GetComponent<PlayerController>().ToggleAudio(true);
+                playerObj.GetComponent<PlayerController>().ToggleAudio(false);
 
                 //Unpause Background Obj Elements
                 ToggleBackgroundAnim(true);
@@ -452,7 +452,7 @@ namespace JungleFrenzy
             genLevel.ToggleSignParticleMovement(false);
 
             //Pause Player Audio
-            playerObj.GetComponent<PlayerController>().ToggleAudio(false);
+            playerObj.GetComponent<PlayerController>().ToggleAudio(true);
 
             //Pause Background Obj Elements
             ToggleBackgroundAnim(false);
