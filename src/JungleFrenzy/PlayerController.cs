@@ -563,7 +563,8 @@ namespace JungleFrenzy
 			}
 
 			// Lives go to 0 before KillPlayer decrements them to -1. That still meets lives <= 0,
-			// so leaving these bounds ends the run unless the player is invincible.
+			// so leaving these bounds ends the run. The left bound is skipped while invincible;
+			// the bottom bound is not.
 			if (rectTransform.localPosition.x < Screen.width * -0.55f)
 			{
 				Debug.LogWarning("KILL LEFT");
@@ -574,6 +575,7 @@ namespace JungleFrenzy
 			if (rectTransform.localPosition.y < -Screen.height)
 			{
 				Debug.LogWarning("KILL BOTTOM");
+				isInvincible = false;
 				GameManager.Instance.lives = 0; // Hack to skip losing a life on kill bounds.
 				StartCoroutine(KillPlayer());
 			}
