@@ -118,7 +118,7 @@ public class FileBrowser : MonoBehaviour
 
 	public void GoUpFolder()
 	{
-		string rtn = string.Empty;
+		string rtn = currentFilePath.StartsWith("/") ? "/" : string.Empty;
 
 		string[] _paths = currentFilePath.Split(new char[] {'/', '\\'}, StringSplitOptions.RemoveEmptyEntries);
 

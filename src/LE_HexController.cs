@@ -35,7 +35,7 @@ public class LE_HexController : MonoBehaviour
 	public static bool isInEditor = false;
 
 	const int noTileSelectedVal = -10;
-	public int currentHexType = -1;
+	public int currentHexType = noTileSelectedVal;
 
 	public static Texture2D[] hexTextures = null;
 
@@ -388,7 +388,7 @@ public class LE_HexController : MonoBehaviour
 			saveFilepathInputField.text = pathSplit[pathSplit.Length - 1].Split(new char[] { '.' },
 					System.StringSplitOptions.RemoveEmptyEntries)[0];
 
-			string path = string.Empty;
+			string path = (currentFilePath.StartsWith("/") || currentFilePath.StartsWith("\\")) ? "/" : string.Empty;
 			for (int i = 0; i < pathSplit.Length - 1; i++)
 			{
 				path += pathSplit[i] + "/";
@@ -441,7 +441,7 @@ public class LE_HexController : MonoBehaviour
 			string[] pathSplit = filePath.Split(new char[] { '/' },
 				System.StringSplitOptions.RemoveEmptyEntries);
 
-			string path = pathSplit[0];
+			string path = filePath.StartsWith("/") ? "/" + pathSplit[0] : pathSplit[0];
 			for (int i = 1; i < pathSplit.Length - 1; i++)
 			{
 				path = path + "/" + pathSplit[i];

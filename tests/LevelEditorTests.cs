@@ -27,12 +27,6 @@ public class LevelEditorTests : PlayerSession
 		base.Dispose();
 	}
 
-	static string Relative(string path)
-	{
-		var here = new Uri(Directory.GetCurrentDirectory().TrimEnd('/') + "/");
-		return Uri.UnescapeDataString(here.MakeRelativeUri(new Uri(path)).ToString());
-	}
-
 	static int Rows() { return HexConnect.GameManager.levelObjects.Count; }
 	static ProcessHex Hex(string at) { return Object("HexConnect: " + at).GetComponent<ProcessHex>(); }
 
@@ -64,6 +58,8 @@ public class LevelEditorTests : PlayerSession
 	public void APaletteTileDraggedOntoTheGridGivesItsTypeAndTheFilterShowsTilesByEdges()
 	{
 		Grid(3, 2);
+		// A press and release on a hex with no tile held leaves it as it was.
+		Do(Mouse(Camera.main.WorldToScreenPoint(Object("HexConnect: 0, 0").transform.position)), "down", "up");
 		Drag("Palette/Viewport/Content/Hex02", "HexConnect: 1, 0");
 		Assert.Equal(3, Hex("1, 0").hexType);
 		Assert.Equal(1, Hex("0, 0").hexType);
@@ -111,15 +107,15 @@ public class LevelEditorTests : PlayerSession
 		float[] turns = HexConnect.GameManager.levelObjects.SelectMany(r => r).Select(h => h.GetComponent<RotateHex>().currentRot).ToArray();
 		Assert.Contains(turns, r => r != 0);
 
-		Do("click SaveButton", "type FolderInput " + Relative(folder), "type FileNameInput made", "click SaveLevelButton", "wait 0.1");
-		string saved = File.ReadAllText(Path.Combine(folder, "made.txt"));
+		Do("click SaveButton", "type FolderInput " + Path.Combine(folder, "New"), "type FileNameInput made", "click SaveLevelButton", "wait 0.1");
+		string saved = File.ReadAllText(Path.Combine(folder, "New", "made.txt"));
 		Assert.Equal(string.Join(",-\n", Enumerable.Range(0, 2).Select(y => string.Join(",", Enumerable.Range(0, 3).Select(x => "1_" + turns[y * 3 + x])))), saved);
 		Assert.False(Object("SavePanel") != null);
 
 		Grid(2, 2);
 		Do("click LoadButton", "wait 0.1");
 		var browser = Object("FileBrowser").GetComponent<FileBrowser>();
-		browser.currentFilePath = Relative(folder);
+		browser.currentFilePath = Path.Combine(folder, "New");
 		browser.RefreshFileList();
 		Do("wait 0.1", "click FileButton(Clone)", "wait 0.2");
 		Assert.Equal(2, Rows());
@@ -131,7 +127,7 @@ public class LevelEditorTests : PlayerSession
 	{
 		Do("click SaveButton", "click BrowseButton", "wait 0.1");
 		var browser = Object("FileBrowser").GetComponent<FileBrowser>();
-		browser.currentFilePath = Relative(Path.Combine(folder, "Pack"));
+		browser.currentFilePath = Path.Combine(folder, "Pack");
 		browser.RefreshFileList();
 		Do("wait 0.1");
 		Assert.Equal("one.txt", Object("FileButton(Clone)/Name").GetComponent<TMPro.TextMeshProUGUI>().text);
@@ -139,7 +135,7 @@ public class LevelEditorTests : PlayerSession
 		Assert.Equal("Pack", Object("FolderButton(Clone)/Name").GetComponent<TMPro.TextMeshProUGUI>().text);
 		Assert.Null(Object("FileButton(Clone)"));
 		Do("click FolderButton(Clone)", "wait 0.1", "click SelectButton", "wait 0.1");
-		Assert.Equal(Relative(Path.Combine(folder, "Pack")), Object("FolderInput").GetComponent<InputField>().text);
+		Assert.Equal(Path.Combine(folder, "Pack"), Object("FolderInput").GetComponent<InputField>().text);
 		Assert.False(Object("FileBrowser") != null);
 	}
 }
