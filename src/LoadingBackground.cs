@@ -37,13 +37,12 @@ public class LoadingBackground : MonoBehaviour
             if (backgroundImage == null)
             {
                 backgroundImage = transform.Find("Background").gameObject.GetComponent<Image>();
-                Debug.LogWarning("got bg image reference: " + backgroundImage.sprite.name);
+                Debug.LogWarning("got bg image reference: " + (backgroundImage != null && backgroundImage.sprite != null ? backgroundImage.sprite.name : "none"));
             }
 
-            if (screenshot == null)
+            if (screenshot == null || screenshot.width != Screen.width || screenshot.height != Screen.height)
             {
-                // Built once at the screen size of the first capture; a later resize still reads
-                // the current screen size into it.
+                // Rebuilt whenever the screen size differs from the size of the last capture.
                 screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
             }
 
@@ -60,7 +59,14 @@ public class LoadingBackground : MonoBehaviour
                     // previous file.
                     string filePath = Application.dataPath + "/../BackgroundScreenshot.png";
                     Debug.LogWarning("Writing screenshot to: " + filePath);
-                    System.IO.File.WriteAllBytes(filePath, bytes);
+                    try
+                    {
+                        System.IO.File.WriteAllBytes(filePath, bytes);
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogWarning("Could not write screenshot: " + e.Message);
+                    }
                 }
 
                 backgroundImage.sprite = Sprite.Create(screenshot, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0, 0));
