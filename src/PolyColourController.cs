@@ -46,7 +46,7 @@ public class PolyColourController : MonoBehaviour
                 if (colourSelection[i].cycle > colourCycle.Count)
                 {
                     //Add the difference as new slots to the colour cycle.
-                    for (int j = 0; j <= ((colourSelection[i].cycle) - colourCycle.Count); j++)
+                    while (colourCycle.Count < colourSelection[i].cycle)
                     {
                         colourCycle.Add(GetDefaultStructure());
                     }
