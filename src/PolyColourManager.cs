@@ -38,10 +38,9 @@ public class PolyColourManager
     public List<SolriVioUtility.ColorType[]> GetColourFromMixer(int cycleNumber, bool negative = false)
     {
         int listLength = colourCycle.Count;
-        // Needs at least two cycles. With one cycle the modulus is zero and this throws, and a
-        // negative cycleNumber gives a negative index. With 4 cycles, cycle numbers 0, 1, 2, 3, 4
-        // map to 0, 1, 2, 0, 1.
-        int currentCCIndex = cycleNumber % (listLength - 1);
+        // Needs at least one cycle. A negative cycleNumber gives a negative index. With 4 cycles,
+        // cycle numbers 0, 1, 2, 3, 4 map to 0, 1, 2, 3, 0.
+        int currentCCIndex = cycleNumber % listLength;
         // Shallow copy: reordering rows below leaves the stored cycle as it was, but the row
         // arrays themselves are still shared.
         List<SolriVioUtility.ColorType[]> returnATemp = new List<SolriVioUtility.ColorType[]>(colourCycle[currentCCIndex]);
@@ -52,7 +51,6 @@ public class PolyColourManager
             SolriVioUtility.ColorType[] tempTypeList2 = returnATemp[2];
 
             //Swapping the materials around
-            returnATemp[0] = tempTypeList2;
             returnATemp[1] = tempTypeList2;
             returnATemp[2] = tempTypeList;
         }
