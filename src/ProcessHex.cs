@@ -559,11 +559,11 @@ public class ProcessHex : MonoBehaviour
 
         UpdateAllConnected();
 
-        // This runs after the shift, so the neighbours looked up are those at the new output
+        // All six neighbours are refreshed, covering those at both the old and new output
         // edges. Their match depends on this tile's outputs.
-        for (int i = 0; i < outputEdge.Count; i++)
+        for (int i = 0; i < 6; i++)
         {
-            GameObject neighbor = ConnectedNeighbor(outputEdge[i]);
+            GameObject neighbor = ConnectedNeighbor(i);
             if (neighbor != null && neighbor.GetComponent<ProcessHex>() != null)
             {
                 neighbor.GetComponent<ProcessHex>().UpdateAllConnected();
