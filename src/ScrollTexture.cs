@@ -49,29 +49,29 @@ public class ScrollTexture : MonoBehaviour
                 //Go in positive x direction
                 if(scrollDir.x > 0.0f)
                 {
-                    // The new position uses the trailing image's rect, not its localPosition, and
-                    // subtracts wrapOffset (-8), adding an 8 unit gap.
-                    p.x = imagesToScroll[currentEndIndex].rect.x + (imagesToScroll[currentEndIndex].rect.width * 0.5f) - wrapOffset;
-                    p.x += imagesToScroll[i].rect.width;
+                    // The new position uses the trailing image's localPosition and adds wrapOffset
+                    // (-8), leaving an 8 unit gap behind it.
+                    p.x = imagesToScroll[currentEndIndex].localPosition.x - (imagesToScroll[currentEndIndex].rect.width * 0.5f) + wrapOffset;
+                    p.x -= imagesToScroll[i].rect.width * 0.5f;
                 }
                 //Go in negative x direction
                 else if(scrollDir.x < 0.0f)
                 {
-                    p.x = imagesToScroll[currentEndIndex].rect.x + (imagesToScroll[currentEndIndex].rect.width * 0.5f) - wrapOffset;
-                    p.x += imagesToScroll[i].rect.width;
+                    p.x = imagesToScroll[currentEndIndex].localPosition.x + (imagesToScroll[currentEndIndex].rect.width * 0.5f) - wrapOffset;
+                    p.x += imagesToScroll[i].rect.width * 0.5f;
                 }
 
                 //Go in positive y direction
                 if(scrollDir.y > 0.0f)
                 {
-                    p.y = imagesToScroll[currentEndIndex].rect.y + (imagesToScroll[currentEndIndex].rect.height * 0.5f) - wrapOffset;
-                    p.y += imagesToScroll[i].rect.height;
+                    p.y = imagesToScroll[currentEndIndex].localPosition.y - (imagesToScroll[currentEndIndex].rect.height * 0.5f) + wrapOffset;
+                    p.y -= imagesToScroll[i].rect.height * 0.5f;
                 }
                 //Go in negative y direction
                 else if(scrollDir.y < 0.0f)
                 {
-                    p.y = imagesToScroll[currentEndIndex].rect.y + (imagesToScroll[currentEndIndex].rect.height * 0.5f) - wrapOffset;
-                    p.y += imagesToScroll[i].rect.height;
+                    p.y = imagesToScroll[currentEndIndex].localPosition.y + (imagesToScroll[currentEndIndex].rect.height * 0.5f) - wrapOffset;
+                    p.y += imagesToScroll[i].rect.height * 0.5f;
                 }
 
                 // The wrapped image becomes the next end index in array order, cycling back to 0
