@@ -71,7 +71,7 @@ public class SideGizmo : MonoBehaviour
             localCanvas = GameObject.Find("Canvas");
 
         // The Animator speed of 1.5 makes the slide run faster than its clip length.
-        if (localCanvas != null || !gizmoPushesScreen)
+        if (localCanvas != null)
         {
             localCanvas.GetComponent<Animator>().speed = 1.5f;
             if (gizmoOpen)
