@@ -41,8 +41,7 @@ public class SimpleCountUp : MonoBehaviour
     public bool AnimDone { get { return animDone; } }
 
     /// <summary>
-    /// Being a coroutine, Start can be run again by Animate; each run looks up the text again and,
-    /// with autoStart set, starts another animation.
+    /// Looks up the text once and, with autoStart set, starts the animation.
     /// </summary>
     IEnumerator Start()
     {
@@ -58,13 +57,13 @@ public class SimpleCountUp : MonoBehaviour
     }
 
     /// <summary>
-    /// Waiting on Start makes sure text and myTransform are set before the first frame writes to
+    /// Waiting a frame lets Start set text and myTransform before the first frame writes to
     /// them.
     /// </summary>
     IEnumerator Animate()
     {
         //waits a frame to guaratnee all objects are active
-        yield return StartCoroutine(Start());
+        yield return null;
 
         animDone = false;
         while (true)
