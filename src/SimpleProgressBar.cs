@@ -98,8 +98,15 @@ public class SimpleProgressBar :  MonoBehaviour
 		}
 
 		background.transform.localScale = new Vector3(value/ (maxvalue), 1, 1);
-		// The final text is always the plain value, even when showAsPercent is set.
-		text.text = value.ToString ("F0") + symbol;
+		// The final text matches the format used during the animation.
+		if (showAsPercent) 
+		{
+			text.text = ((value / (maxvalue)) * 100).ToString ("F0") + symbol;
+		} 
+		else 
+		{
+			text.text = value.ToString ("F0") + symbol;
+		}
 		animDone = true;
 	}
 
@@ -117,9 +124,9 @@ public class SimpleProgressBar :  MonoBehaviour
 
 	public void SetValue(float _value)
 	{
-		// The value is clamped to 0–1, but the scale still divides by maxvalue. For example, an
-		// input of 0.5 with maxvalue 10 gives an X scale of 0.05.
-		_value = Mathf.Clamp01(_value);
+		// The value is clamped to 0–maxvalue, and the scale divides by maxvalue. For example, an
+		// input of 5 with maxvalue 10 gives an X scale of 0.5.
+		_value = Mathf.Clamp(_value, 0, maxvalue);
 		value = _value;
         background.transform.localScale = new Vector3(((_value) / maxvalue), 1, 1);
 	}
