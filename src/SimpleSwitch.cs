@@ -14,24 +14,28 @@ public class SimpleSwitch : MonoBehaviour
 
     bool movingSwitch;
     bool isOn;
+    bool pipOn = true;
     System.Action onToggleAction;
 
     public bool IsOn() { return isOn;  }
     /// <summary>
-    /// Only the off branch moves the pip, so the pip must start in its on position, and calling
-    /// this twice with false shifts it 52 units.
+    /// The pip must start in its on position; it is moved only when its position differs from
+    /// the requested state.
     /// </summary>
     public void SetSwitch(bool isOnValue)
     {
         isOn = isOnValue;
         if (isOn)
         {
+            if (!pipOn) toggleSwitch.localPosition = new Vector3(toggleSwitch.localPosition.x + 26, toggleSwitch.localPosition.y, toggleSwitch.localPosition.z);
+            pipOn = true;
             toggleSwitch.GetComponent<Image>().color = switchColours[1];
             transform.GetComponent<Image>().color = switchBackgroundColours[1];
         }
         else
         {
-            toggleSwitch.localPosition = new Vector3(toggleSwitch.localPosition.x - 26, toggleSwitch.localPosition.y, toggleSwitch.localPosition.z);
+            if (pipOn) toggleSwitch.localPosition = new Vector3(toggleSwitch.localPosition.x - 26, toggleSwitch.localPosition.y, toggleSwitch.localPosition.z);
+            pipOn = false;
             toggleSwitch.GetComponent<Image>().color = switchColours[0];
             transform.GetComponent<Image>().color = switchBackgroundColours[0];
         }
@@ -66,6 +70,7 @@ public class SimpleSwitch : MonoBehaviour
             toggleSwitch.GetComponent<Image>().color = switchColours[0];
             transform.GetComponent<Image>().color = switchBackgroundColours[0];
         }
+        pipOn = isOn;
         movingSwitch = false;
     }
 
