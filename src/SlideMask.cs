@@ -57,7 +57,7 @@ public class SlideMask : MonoBehaviour
             {
                 // Children move opposite to the mask so their images stay in place on screen while
                 // the mask reveals them.
-                childImageObjects[i].GetComponent<RectTransform>().localPosition = -p; //Move children, way they know what to show
+                childImageObjects[i].GetComponent<RectTransform>().localPosition = imageStartPos[i] - p; //Move children, way they know what to show
             }
         }
 
