@@ -109,6 +109,8 @@ public class SpriteSound : MonoBehaviour {
 		{
 			if(SoundManager.Instance != null)
 				SoundManager.Instance.StopSFXSource(source);
+			source = -1;
+			activated = false;
 			if(gameObject != null)
 				gameObject.SetActive(false);
 		}
