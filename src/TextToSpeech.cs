@@ -16,7 +16,7 @@ public class TextToSpeech : MonoBehaviour {
 	void Update()
 	{
 		// Playback starts once, on the first frame where a clip has loaded and nothing is playing.
-		// Nothing here resets hasPlayed, so later loads do not start playback.
+		// Each new load resets hasPlayed, so every loaded clip plays once.
 		if (!source.isPlaying && !hasPlayed && hasLoaded) 
 		{
 			source.Play ();
@@ -63,6 +63,7 @@ public class TextToSpeech : MonoBehaviour {
 		{
 			source.clip = hs_get.GetAudioClip(false);
 			hasLoaded = true;
+			hasPlayed = false;
 
 			Debug.Log ("Got speech.....");
 		}
