@@ -20,9 +20,10 @@ public class Timer : MonoBehaviour
 	private int					dpToShow = 0;
 
 	private void Start () {
-		// Start calls InitTimer, which pauses the timer; a StartTimer call made earlier in the
-		// same frame, before Start runs, is cancelled.
-		this.InitTimer( new Color(255f/255f, 105f/255f, 105f/255f, 255f/255f), Color.grey );
+		// Start calls InitTimer, which pauses the timer, unless the timer was already initialised
+		// (for example by a StartTimer call made earlier in the same frame).
+		if(this.foreground == null)
+			this.InitTimer( new Color(255f/255f, 105f/255f, 105f/255f, 255f/255f), Color.grey );
 	}
 
 	public void InitTimer(Color color, Color bgColor){
@@ -73,6 +74,8 @@ public class Timer : MonoBehaviour
 	}
 
 	public void StartTimer(float _time, int _decimalPoints) {
+		if(this.foreground == null)
+			this.Start();
 		this.timeMax		= _time;
 		this.currentTime	= this.timeMax;
 
