@@ -144,37 +144,37 @@ public class DesertGame : MonoBehaviour, IGame
         // the getters return null.
         for (int i = 0; i < 50; i++)
         {
-            Transform transform = UnityEngine.Object.Instantiate(levelCubePrefab);
-            transform.SetParent(cubePoolTrans);
-            transform.name = "StageCube-Unused";
-            transform.localPosition = new Vector3(1000f, 0f, 0f);
-            transform.localScale = new Vector3(0f, 0f, 0f);
-            transform.gameObject.SetActive(false);
-            stageCubePool.Add(transform);
+            Transform stageCube = UnityEngine.Object.Instantiate(levelCubePrefab);
+            stageCube.SetParent(cubePoolTrans);
+            stageCube.name = "StageCube-Unused";
+            stageCube.localPosition = new Vector3(1000f, 0f, 0f);
+            stageCube.localScale = new Vector3(0f, 0f, 0f);
+            stageCube.gameObject.SetActive(false);
+            stageCubePool.Add(stageCube);
         }
 
         badCubePool = new List<Transform>();
         for (int j = 0; j < 50; j++)
         {
-            Transform transform2 = UnityEngine.Object.Instantiate(badCubePrefab);
-            transform2.SetParent(cubePoolTrans);
-            transform2.name = "BadCube-Unused";
-            transform2.localPosition = new Vector3(1000f, 0f, 0f);
-            transform2.localScale = new Vector3(0f, 0f, 0f);
-            transform2.gameObject.SetActive(false);
-            badCubePool.Add(transform2);
+            Transform badCube = UnityEngine.Object.Instantiate(badCubePrefab);
+            badCube.SetParent(cubePoolTrans);
+            badCube.name = "BadCube-Unused";
+            badCube.localPosition = new Vector3(1000f, 0f, 0f);
+            badCube.localScale = new Vector3(0f, 0f, 0f);
+            badCube.gameObject.SetActive(false);
+            badCubePool.Add(badCube);
         }
 
         pickupPool = new List<Transform>();
         for (int k = 0; k < 3; k++)
         {
-            Transform transform3 = UnityEngine.Object.Instantiate(pickupPrefab);
-            transform3.SetParent(pickupPoolTrans);
-            transform3.name = "Pickup-Unused";
-            transform3.localPosition = new Vector3(1000f, 0f, 0f);
-            transform3.localScale = new Vector3(0f, 0f, 0f);
-            transform3.gameObject.SetActive(false);
-            pickupPool.Add(transform3);
+            Transform pickup = UnityEngine.Object.Instantiate(pickupPrefab);
+            pickup.SetParent(pickupPoolTrans);
+            pickup.name = "Pickup-Unused";
+            pickup.localPosition = new Vector3(1000f, 0f, 0f);
+            pickup.localScale = new Vector3(0f, 0f, 0f);
+            pickup.gameObject.SetActive(false);
+            pickupPool.Add(pickup);
         }
 
         aliveStageCubes = new List<Transform>();
@@ -495,23 +495,23 @@ public class DesertGame : MonoBehaviour, IGame
     //Methods for gettting objects from Pool to in use (alive) : wells deactiavte the obj and return to pool andk pos
     public Transform GetStageCubeFromPool()
     {
-        Transform transform = null;
+        Transform freeStageCube = null;
         foreach (Transform stageCube in stageCubePool)
         {
             if (!stageCube.gameObject.activeInHierarchy)
             {
-                transform = stageCube;
+                freeStageCube = stageCube;
                 break;
             }
         }
 
-        if (transform != null)
+        if (freeStageCube != null)
         {
             numberOfStageCubesUsed++;
-            aliveStageCubes.Add(transform);
+            aliveStageCubes.Add(freeStageCube);
         }
 
-        return transform;
+        return freeStageCube;
     }
 
     public void ResetStageCube(Transform stageCubeToBeReset)
@@ -541,23 +541,23 @@ public class DesertGame : MonoBehaviour, IGame
 
     public Transform GetBadCubeFromPool()
     {
-        Transform transform = null;
+        Transform freeBadCube = null;
         foreach (Transform badCube in badCubePool)
         {
             if (!badCube.gameObject.activeInHierarchy)
             {
-                transform = badCube;
+                freeBadCube = badCube;
                 break;
             }
         }
 
-        if (transform != null)
+        if (freeBadCube != null)
         {
             numberOfBadCubesUsed++;
-            aliveBadCubes.Add(transform);
+            aliveBadCubes.Add(freeBadCube);
         }
 
-        return transform;
+        return freeBadCube;
     }
 
     public void ResetBadCube(Transform badCubeToReset)
@@ -589,22 +589,22 @@ public class DesertGame : MonoBehaviour, IGame
     /// </summary>
     public Transform GetPickupFromPool()
     {
-        Transform transform = null;
+        Transform freePickup = null;
         foreach (Transform pickup in pickupPool)
         {
             if (!pickup.gameObject.activeInHierarchy)
             {
-                transform = pickup;
+                freePickup = pickup;
                 break;
             }
         }
 
-        if (transform != null)
+        if (freePickup != null)
         {
             numberOfPickupsUsed++;
         }
 
-        return transform;
+        return freePickup;
     }
 
     public void ResetPickup(Transform pickupToBeReset)
@@ -656,7 +656,7 @@ public class DesertGame : MonoBehaviour, IGame
 
     public void PlayPickupCollectSound()
     {
-        if ((bool)pickupCollectSound)
+        if (pickupCollectSound)
         {
             SoundManager.Instance.PlaySFX(pickupCollectSound);
         }
@@ -664,7 +664,7 @@ public class DesertGame : MonoBehaviour, IGame
 
     public void PlayPlayerSuccessSound()
     {
-        if ((bool)playerSuccessSound)
+        if (playerSuccessSound)
         {
             SoundManager.Instance.PlaySFX(playerSuccessSound, 0.5f, 1.096f);
         }
@@ -672,7 +672,7 @@ public class DesertGame : MonoBehaviour, IGame
 
     public void PlayPlayerFailureSound()
     {
-        if ((bool)playerFailureSound)
+        if (playerFailureSound)
         {
             SoundManager.Instance.PlaySFX(playerFailureSound);
         }
@@ -680,7 +680,7 @@ public class DesertGame : MonoBehaviour, IGame
 
     public void PlayWallPassSound()
     {
-        if ((bool)wallPassSound)
+        if (wallPassSound)
         {
             SoundManager.Instance.PlaySFX(wallPassSound);
         }
@@ -732,12 +732,12 @@ public class DesertGame : MonoBehaviour, IGame
         // This maps an X position to one of 8 lane indices. Lane 7 sits at 2.625, and each lower
         // index is 0.75 further left, so -2.625 is 0. A value matching no lane falls back to 7.
         int result = 7;
-        for (int num = 7; num >= 0; num--)
+        for (int lane = 7; lane >= 0; lane--)
         {
-            float num2 = 2.625f - (float)(7 - num) * 0.75f;
-            if (Mathf.Approximately(num2, x))
+            float laneX = 2.625f - (float)(7 - lane) * 0.75f;
+            if (Mathf.Approximately(laneX, x))
             {
-                result = num;
+                result = lane;
                 break;
             }
         }
@@ -918,15 +918,15 @@ public class DesertGame : MonoBehaviour, IGame
     /// </summary>
     public void ChangeRandomReverseInRow()
     {
-        int num = randomNumberOfReverseInRow;
-        bool flag = false;
-        while (!flag)
+        int previousCount = randomNumberOfReverseInRow;
+        bool changed = false;
+        while (!changed)
         {
-            int num2 = Random.Range(2, 5);
-            if (num2 != num)
+            int newCount = Random.Range(2, 5);
+            if (newCount != previousCount)
             {
-                randomNumberOfReverseInRow = num2;
-                flag = true;
+                randomNumberOfReverseInRow = newCount;
+                changed = true;
             }
         }
     }
