@@ -16,12 +16,12 @@ public class HighScoreSlot : MonoBehaviour
 	{
 		// Find returns null when a child is missing, so this would throw before the null checks in
 		// the setters help.
-		scoreLabel = base.transform.Find("Score").GetComponent<TextMeshProUGUI>();
-		usernameLabel = base.transform.Find("Player").GetComponent<TextMeshProUGUI>();
-		Transform transform = base.transform.Find("Rank");
-		if ((bool)transform)
+		scoreLabel = transform.Find("Score").GetComponent<TextMeshProUGUI>();
+		usernameLabel = transform.Find("Player").GetComponent<TextMeshProUGUI>();
+		Transform rank = transform.Find("Rank");
+		if (rank)
 		{
-			rankLabel = transform.GetComponent<TextMeshProUGUI>();
+			rankLabel = rank.GetComponent<TextMeshProUGUI>();
 		}
 	}
 
