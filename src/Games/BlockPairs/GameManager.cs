@@ -316,10 +316,10 @@ namespace Games.BlockPairs
 
             for (int i = 0; i < grids_currently; i++)
             {
-                GameGrid gameObject = (grids[i]) as GameGrid;
+                GameGrid grid = (grids[i]) as GameGrid;
                 board = boards[i];
 
-                gameObject.UpdateGrid (board, i, grids_currently);
+                grid.UpdateGrid (board, i, grids_currently);
 
                 // These values are overwritten for each board, so the last board sets the timing.
                 // Example: a 4x4 board gives floor(41.6) = 41 and max_time = 205.
@@ -347,7 +347,7 @@ namespace Games.BlockPairs
             GameObject oneGridObject;
             oneGridObject = new GameObject ();
             oneGridObject.name = "gridComponent";
-            GameGrid grid = oneGridObject.AddComponent<GameGrid> () as GameGrid;
+            GameGrid grid = oneGridObject.AddComponent<GameGrid> ();
             grid.myGM = this;
             grid.gridHolder = gameMasterParent;
             oneGridObject.transform.parent = gameMasterParent.transform;
