@@ -121,7 +121,7 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
     {
         Dictionary<T2, T3> a;
         TryGetValue(key1, out a);
-        if ((object)a == null)
+        if (a == null)
             return false;
 
         return a.ContainsKey(key2);

@@ -86,7 +86,7 @@ public class BuildFontSwapper : MonoBehaviour
                     else
                     {
                         // Report the GameObject - Search recursively up the tree
-                        string strObject = ((Object)transform).name;
+                        string strObject = transform.name;
                         // Builds a root-to-object path such as "Canvas-Panel-Label" for the error
                         // message.
                         Transform tmpT = transform;
@@ -126,7 +126,7 @@ public class BuildFontSwapper : MonoBehaviour
 					else
 					{
 						// Report the GameObject - Search recursively up the tree
-						string strObject = ((Object)transform).name;
+						string strObject = transform.name;
 						Transform tmpT = transform;
 						bool bDone = false;
 						while (!bDone)

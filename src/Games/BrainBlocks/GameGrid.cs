@@ -129,7 +129,7 @@ namespace Games.BrainBlocks
 				gridBG.transform.parent = gridHolder.transform;
 				gridBG.GetComponent<Renderer>().material = new Material(GameBase.Instance.unlitTransparentShader);
 				Material tmp = gridBG.GetComponent<Renderer>().material;
-				tmp.mainTexture = Resources.Load<Texture2D>("Games/Brain-Blocks/Textures/grid_bg_spaceblocks") as Texture;
+				tmp.mainTexture = Resources.Load<Texture2D>("Games/Brain-Blocks/Textures/grid_bg_spaceblocks");
 			}
 			cLevel = level;
 

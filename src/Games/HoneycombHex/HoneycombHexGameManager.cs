@@ -905,7 +905,7 @@ namespace Games.HoneycombHex
                     // Odd columns are offset by one short radius. Rounding to whole hex heights
                     // and then removing that offset gives the odd or even unit row for the column.
                     Vector2 after = new Vector2(rc, Mathf.Round((rc % 2f * shortestHexagonRadius + crystal.transform.position.y) / (shortestHexagonRadius * 2f)) * 2f - rc % 2f);
-                    Vector2 snapPosition = new Vector2((float)after.x * longestHexagonRadius / 2 * 3, (float)after.y * shortestHexagonRadius);
+                    Vector2 snapPosition = new Vector2(after.x * longestHexagonRadius / 2 * 3, after.y * shortestHexagonRadius);
 
                     if (((Vector3)snapPosition - crystal.transform.position).magnitude > cSnapTreshold || lineGenerationInProgress)
                         return;

@@ -273,7 +273,7 @@ namespace Games.MindStream {
 		public void UpdateVisuals(PositionColor color, PositionType type)
 		{
 			// if block is neither of the sort - clean up
-			if ((type == PositionType.Blank) && (bool)this.colorFill)
+			if ((type == PositionType.Blank) && this.colorFill)
 			{
 				Destroy(this.colorFill);
 			}

@@ -702,7 +702,7 @@ namespace Games.Synapse {
 		{
 			for (int a = 0; a < grid.width; a++) {
 				for (int b = 0; b < grid.height; b++) {
-					GameObject go = GameObject.CreatePrimitive (PrimitiveType.Quad) as GameObject;
+					GameObject go = GameObject.CreatePrimitive (PrimitiveType.Quad);
 					go.GetComponent<MeshRenderer> ().material = new Material (GameBase.Instance.customUnlitColoredAlphaShader);
 					Material m = go.GetComponent<MeshRenderer> ().material;
 					go.tag = "Finish";
