@@ -4,8 +4,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Components of the first commit running in the engine stand-in's loop.</summary>
-public class FirstCommitComponentsTests : EngineTest
+/// <summary>Small components of the app running in the engine stand-in's loop.</summary>
+public class LoopDrivenComponentsTests : EngineTest
 {
 	class Runner : MonoBehaviour { }
 
