@@ -21,8 +21,8 @@ public class DoodleJumpBullet : MonoBehaviour
         if (gameManager != null && !gameManager.paused)
         {
             // The direction is not normalised, so its length scales the speed.
-            transform.localPosition = new Vector3(transform.localPosition.x + Time.smoothDeltaTime * 1000f * bulletDirection.x,
-                                                  transform.localPosition.y + Time.smoothDeltaTime * 1000f * bulletDirection.y,
+            transform.localPosition = new Vector3(transform.localPosition.x + Time.smoothDeltaTime * DoodleJumpGame.BULLET_SPEED * bulletDirection.x,
+                                                  transform.localPosition.y + Time.smoothDeltaTime * DoodleJumpGame.BULLET_SPEED * bulletDirection.y,
                                                   transform.localPosition.z);
 
             // Beyond 1000 local units from the player the game resets the bullet.

@@ -24,10 +24,10 @@ public class DoodleJumpPlatformExploder : MonoBehaviour {
             {
                 // The distance is in local units, so the platform and the player must share a
                 // parent for the 150 radius to mean anything.
-                if (Vector2.Distance(transform.localPosition, gameManager.player.transform.localPosition) < 150f)
+                if (Vector2.Distance(transform.localPosition, gameManager.player.transform.localPosition) < DoodleJumpGame.EXPLODE_PLATFORM_DETONATE_DISTANCE)
                 {
                     state = 1;
-                    explodingTimer = 1.25f;
+                    explodingTimer = DoodleJumpGame.EXPLODE_PLATFORM_DELAY;
                 }
             }
 			// The near check in state 0 still runs while paused, but the timers only count down
@@ -38,7 +38,7 @@ public class DoodleJumpPlatformExploder : MonoBehaviour {
 				if (explodingTimer < 0.0f)
                 {
 					state = 2;
-					explodingTimer = 1.25f;
+					explodingTimer = DoodleJumpGame.EXPLODE_PLATFORM_DELAY;
 					transform.GetComponent<Image>().color = Color.red;
 				}
 			}

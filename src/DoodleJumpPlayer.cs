@@ -182,11 +182,11 @@ public class DoodleJumpPlayer : MonoBehaviour {
 
 				// Caps upward speed at 425 during flight, while FixedUpdate keeps pushing the
 				// player up at 500 per step.
-				if (this.transform.GetComponent<Rigidbody2D> ().velocity.y > 425.0f) {
-					this.transform.GetComponent<Rigidbody2D> ().velocity = new Vector2 (this.transform.GetComponent<Rigidbody2D> ().velocity.x, 425.0f);
+				if (this.transform.GetComponent<Rigidbody2D> ().velocity.y > DoodleJumpGame.MAX_SPEED_WITH_ROCKET) {
+					this.transform.GetComponent<Rigidbody2D> ().velocity = new Vector2 (this.transform.GetComponent<Rigidbody2D> ().velocity.x, DoodleJumpGame.MAX_SPEED_WITH_ROCKET);
 				}
 
-				Debug.Log ((7.0f - this.rocketTimer) / 7.0f);
+				Debug.Log ((DoodleJumpGame.ROCKET_USAGE_TIME - this.rocketTimer) / DoodleJumpGame.ROCKET_USAGE_TIME);
 			}
 
 			if (this.shield != null) {
@@ -208,11 +208,11 @@ public class DoodleJumpPlayer : MonoBehaviour {
 			// In the last 0.02 s of the rocket timer a strong downward force cancels the flight
 			// lift before the rocket detaches.
 			if (this.rocketTimerTriggered && this.rocketTimer < 0.02f) {
-				this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * -5000.0f, ForceMode2D.Force);
+				this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * -DoodleJumpGame.ROCKET_FINISH_FORCE, ForceMode2D.Force);
 			}
 
 			if (this.rocketApplied && this.rocket != null) {
-				this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * 500.0f, ForceMode2D.Force);
+				this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * DoodleJumpGame.ROCKET_FORCE, ForceMode2D.Force);
 			}
 		}
 	}
@@ -345,10 +345,10 @@ public class DoodleJumpPlayer : MonoBehaviour {
 				float tilt = Input.acceleration.x;
 
 				/* Constraining the max tilt. */
-				if (tilt > 0.4f) {
-					tilt = 0.4f;
-				} else if (tilt < -0.4f) {
-					tilt = -0.4f;
+				if (tilt > DoodleJumpGame.CLAMPED_TILT_X_VALUE) {
+					tilt = DoodleJumpGame.CLAMPED_TILT_X_VALUE;
+				} else if (tilt < -DoodleJumpGame.CLAMPED_TILT_X_VALUE) {
+					tilt = -DoodleJumpGame.CLAMPED_TILT_X_VALUE;
 				}
 
 				if (MCP.isDebug) {
@@ -508,7 +508,7 @@ public class DoodleJumpPlayer : MonoBehaviour {
 		// turns the collider off so no further collisions register.
 		if (collision.transform.name.Contains ("Enemy") && !this.dead && !this.rocketApplied && collision.transform.GetComponent<DoodleJumpEnemy> () != null && collision.transform.GetComponent<DoodleJumpEnemy> ().GetHP() > 0) {
 			if (collision.transform.GetComponent<DoodleJumpEnemy> ().ShouldApplyJumpOnCollision ()) {
-				this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * 150.0f, ForceMode2D.Impulse);
+				this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * DoodleJumpGame.JUMP_FORCE, ForceMode2D.Impulse);
 				this.gameManager.PlayEnemyJumpDeathSound ();
 				collision.transform.GetComponent<DoodleJumpEnemy> ().DieTrigger (true);
 			} else {
@@ -526,10 +526,10 @@ public class DoodleJumpPlayer : MonoBehaviour {
 
 				// A spring gives 2.2 times a normal jump, an impulse of 330 compared with 150.
 				if (body.name == "Spring") {
-					this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * 150.0f * 2.2f, ForceMode2D.Impulse);
+					this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * DoodleJumpGame.JUMP_FORCE * DoodleJumpGame.SPRING_MULTIPLIER, ForceMode2D.Impulse);
 					this.gameManager.PlaySpringSound ();
 				} else if (body.parent.name.Contains ("Platform") && !body.parent.name.Contains ("Broken") && !body.parent.name.Contains ("Disappear")) {
-					this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * 150.0f, ForceMode2D.Impulse);
+					this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * DoodleJumpGame.JUMP_FORCE, ForceMode2D.Impulse);
 					this.gameManager.PlayPlatformJumpSound ();
 				} else if (body.parent.name.Contains ("Broken") && !body.parent.name.Contains ("Disappear")) {
 					Transform brokenParticle = GameObject.Instantiate (this.gameManager.brokenParticlesPrefab) as Transform;
@@ -559,7 +559,7 @@ public class DoodleJumpPlayer : MonoBehaviour {
 					main.startColor = body.parent.GetComponent<Image> ().color;
 
 					this.gameManager.AddParticleEffect (brokenParticle);
-					this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * 150.0f, ForceMode2D.Impulse);
+					this.transform.GetComponent<Rigidbody2D> ().AddForce (Vector2.up * DoodleJumpGame.JUMP_FORCE, ForceMode2D.Impulse);
 					this.gameManager.ResetPlatform (body.parent);
 					this.gameManager.PlayBrokenPlatformSound ();
 					this.gameManager.PlayPlatformJumpSound ();
@@ -588,9 +588,7 @@ public class DoodleJumpPlayer : MonoBehaviour {
 				this.transform.GetComponent<BoxCollider2D> ().enabled = false;
 				this.rocket.localPosition = new Vector3 (this.transform.localPosition.x, this.transform.localPosition.y + 10.0f, this.transform.localPosition.z);
 				this.rocket.SetSiblingIndex (this.transform.GetSiblingIndex () - 1);
-				// This 7 s duration must match the 7.0 used in GetRocketTimerProgressValue, or the
-				// flame progress is scaled wrongly.
-				this.RocketUsageTrigger (7.0f);
+				this.RocketUsageTrigger (DoodleJumpGame.ROCKET_USAGE_TIME);
 			} else if(collision.transform.name == "Shield") {
 				this.shieldApplied = true;
 				this.shield = collision.transform;
@@ -599,7 +597,7 @@ public class DoodleJumpPlayer : MonoBehaviour {
 				this.shield.localPosition = new Vector3 (this.transform.localPosition.x, this.transform.localPosition.y + 10.0f, this.transform.localPosition.z);
 				this.shield.localScale = new Vector3(2.0f, 2.0f, 1.0f);
 				this.shield.SetSiblingIndex (this.transform.GetSiblingIndex () + 1);
-				this.ShieldUsageTrigger (10.0f);
+				this.ShieldUsageTrigger (DoodleJumpGame.SHIELD_USAGE_TIME);
 			}
 		}
 	}
@@ -651,7 +649,7 @@ public class DoodleJumpPlayer : MonoBehaviour {
 	public float GetRocketTimerProgressValue() {
 		// Goes from 0 at pickup to 1 at expiry, e.g. 3.5 s left gives 0.5. Values outside 0–1 are
 		// possible once the timer runs past 0.
-		return  (7.0f - this.rocketTimer) / 7.0f;
+		return  (DoodleJumpGame.ROCKET_USAGE_TIME - this.rocketTimer) / DoodleJumpGame.ROCKET_USAGE_TIME;
 	}
 
 	public Rect GetPlayerSpriteRect() {
