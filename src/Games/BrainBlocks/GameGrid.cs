@@ -310,7 +310,7 @@ namespace Games.BrainBlocks
 					int cur = cLevel.rotation_steps[x];
 					// This matches speed_rotation of 180 degrees per second. For example, steps
 					// {90, -180} give 0.5 + 1 = 1.5 seconds of waiting.
-					seconds += Mathf.Abs(cur)/180f;
+					seconds += Mathf.Abs(cur)/Constants.DEGREE_TO_SECONDS;
 				}
 			}
 			if (seconds > 0)
@@ -346,7 +346,7 @@ namespace Games.BrainBlocks
 			myGM.SoundRotate();
 			Debug.LogWarning("Opening Tile");
 			// A blockType of 0 marks a correct block, as set in BlockFactoryCorrect.
-			if (tileType == 0)
+			if (tileType == Constants.BLOCK_TYPE_CORRECT)
 			{
 				myGM.SoundSuccess(total_guessed);
 				total_guessed++;
@@ -499,7 +499,7 @@ namespace Games.BrainBlocks
 			{
 				GameObject newMesh = (GameObject) Object.Instantiate(CubeCorrect);
 				GameBlock newGameBlock = newMesh.AddComponent<GameBlock>();
-				newGameBlock.blockType = 0;
+				newGameBlock.blockType = Constants.BLOCK_TYPE_CORRECT;
 				newGameBlock.myGrid = this;
 				newGameBlock.transform.parent = transform;
 				correct.Add(newGameBlock);
@@ -512,7 +512,7 @@ namespace Games.BrainBlocks
 			{
 				GameObject newMesh = (GameObject) Object.Instantiate(CubeIncorrect);
 				GameBlock newGameBlock = newMesh.AddComponent<GameBlock>();
-				newGameBlock.blockType = 1;
+				newGameBlock.blockType = Constants.BLOCK_TYPE_INCORRECT;
 				newGameBlock.myGrid = this;
 				newGameBlock.transform.parent = transform;
 				incorrect.Add(newGameBlock);
@@ -527,12 +527,12 @@ namespace Games.BrainBlocks
 			float multiplier = 1.35f;
 			switch(cLevel.difficulty)
 			{
-			case 0:
-				return 1.75f * multiplier;
-			case 1:
-				return 1.6f * multiplier;
-			case 2:
-				return 1.5f * multiplier;
+			case Constants.BRAIN_BLOCKS_DIFFICULTY_EASY:
+				return Constants.DIFFICULTY_EASY_OPEN_TIME * multiplier;
+			case Constants.BRAIN_BLOCKS_DIFFICULTY_MEDIUM:
+				return Constants.DIFFICULTY_MEDIUM_OPEN_TIME * multiplier;
+			case Constants.BRAIN_BLOCKS_DIFFICULTY_HARD:
+				return Constants.DIFFICULTY_HARD_OPEN_TIME * multiplier;
 			}
 			return 0;
 		}

@@ -677,8 +677,8 @@ namespace Games.BrainBlocks
 
     public void AddScore()
     {
-      scores += 10;
-      level_score += 10;
+      scores += Constants.LEVEL_TILE_SCORE;
+      level_score += Constants.LEVEL_TILE_SCORE;
     }
 
     public void StartRotateBoardSound()
