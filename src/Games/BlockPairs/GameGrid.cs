@@ -479,15 +479,15 @@ namespace Games.BlockPairs
 	{
 		float timeBonus = 1.35f;
 		switch (cLevel.difficulty) {
-		case 0:
-			return 3.5f * timeBonus;
-		case 1:
-			return 3.2f * timeBonus;
-		case 2:
-			return 3.0f * timeBonus;
+		case Constants.BLOCK_PAIRS_DIFFICULTY_EASY:
+			return Constants.DIFFICULTY_EASY_OPEN_TIME * timeBonus;
+		case Constants.BLOCK_PAIRS_DIFFICULTY_MEDIUM:
+			return Constants.DIFFICULTY_MEDIUM_OPEN_TIME * timeBonus;
+		case Constants.BLOCK_PAIRS_DIFFICULTY_HARD:
+			return Constants.DIFFICULTY_HARD_OPEN_TIME * timeBonus;
 		}
 		
-		return 3 * timeBonus;
+		return Constants.DIFFICULTY_HARD_OPEN_TIME * timeBonus;
 	}
 
 	/// <summary>

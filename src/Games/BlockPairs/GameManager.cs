@@ -323,7 +323,7 @@ namespace Games.BlockPairs
 
                 // These values are overwritten for each board, so the last board sets the timing.
                 // Example: a 4x4 board gives floor(41.6) = 41 and max_time = 205.
-                min_time = Mathf.FloorToInt(board.width * board.height * 2.6f);
+                min_time = Mathf.FloorToInt(board.width * board.height * Constants.MIN_BLOCK_MATCH_TIME);
                 max_time = min_time * 5;
             }
 
