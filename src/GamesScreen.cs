@@ -130,7 +130,7 @@ public class GamesScreen : MonoBehaviour
             pipObj.GetComponent<Image>().color = (i == pageIndex) ? pipColours[0] : pipColours[1];
             // Pips are clickable only when there is more than one page. The first pip starts
             // disabled because page 0 is current.
-            if (availableGames.Count > 4)
+            if (availableGames.Count > NUMBER_OF_GAME_BUTTONS_ON_PAGE)
             {
                 // The index is copied so each listener keeps its own page number instead of the
                 // shared loop variable.
@@ -264,7 +264,7 @@ public class GamesScreen : MonoBehaviour
     public void Update()
     {
         // With four games or fewer there is one page, so both arrows are hidden.
-        if (availableGames.Count <= 4)
+        if (availableGames.Count <= NUMBER_OF_GAME_BUTTONS_ON_PAGE)
         {
             leftButton.gameObject.SetActive(false);
             rightButton.gameObject.SetActive(false);
