@@ -260,8 +260,7 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
 
                 // Position
                 slabs[slabs.Count - 1].transform.position = slabs[slabs.Count - 2].transform.position;
-                // The 0.2 lift matches Constants.SLAB_HEIGHT; change both together.
-                slabs[slabs.Count - 1].transform.position += new Vector3(0f, 0.2f, 0);
+                slabs[slabs.Count - 1].transform.position += new Vector3(0f, Constants.SLAB_HEIGHT, 0);
 
                 snap = true;
             }
@@ -695,7 +694,7 @@ public class PlatformPlanetGameManager : MonoBehaviour, IGame
     {
         // Each new slab is placed one slab height, 0.2, above the top one; when the stack is empty
         // it starts at -0.1 + 0.2 = 0.1.
-        Vector3 modifier = new Vector3(0, 0.2f, 0);
+        Vector3 modifier = new Vector3(0, Constants.SLAB_HEIGHT, 0);
 
         if (slabs.Count > 0)
         {
