@@ -503,8 +503,7 @@ namespace Jezzball {
 			GameBase.Instance.ChangeState (GameBase.InternalState.Gameplay);
 			GameBase.Instance.StartTimer (false);
 
-			// Lives reset to three here rather than to maxLives.
-			currentLives = 3;
+			currentLives = maxLives;
 			UpdatePercent(0);
 			pitchLinesImage.color = ingamePitchLinesCol;
 
