@@ -354,7 +354,7 @@ public class LE_HexController : MonoBehaviour
 					{
 						// Range(0, 6) gives 0..5, so rotation snaps to one of six 60-degree steps.
 						int shuffledRot = Random.Range(0, 6);
-						currRH.SnapRotation(shuffledRot * 60.0f);
+						currRH.SnapRotation(shuffledRot * RotateHex.rotAngle);
 					}
 				}
 			}
