@@ -356,7 +356,7 @@ namespace Games.HoneycombHex
 				spriteRenderer.sprite=manager.boundarySprite;
 			}
 
-            if(boundaryType!=2) {
+            if(boundaryType!=BoundaryType.searchBasic) {
 				Settle ();
 			}
 		}
@@ -480,7 +480,7 @@ namespace Games.HoneycombHex
 			// Settle first marks every non-boundary crystal unsnapped and counts it, then the snap
 			// branch below decrements again if it re-snaps. The increment and the decrement must
 			// stay paired.
-			if (snapped && boundaryType == 0) {
+			if (snapped && boundaryType == BoundaryType.main) {
 				manager.numberOfUnsnapped++;
 			}
 			snapped = false;
@@ -508,7 +508,7 @@ namespace Games.HoneycombHex
 					if(!snapped && hexPosition != newHexPosition)
 						transform.position = new Vector2 (modX.x*manager.longestHexagonRadius*1.5f, modX.y*manager.shortestHexagonRadius);
 					if (!snapped) {
-						if (boundaryType == 0) {
+						if (boundaryType == BoundaryType.main) {
 							manager.numberOfUnsnapped -= 1;
 						}
 					}
