@@ -196,15 +196,15 @@ public class InsAndOutsGrid : MonoBehaviour {
                 return;
             }
 
+            int diffX = Mathf.Abs(path[path.Count-1].xpos - p.xpos);
+            int diffY = Mathf.Abs(path[path.Count-1].ypos - p.ypos);
             if(path.Contains(p)){// existing path
                 int index = path.IndexOf(p);
                 Debug.LogWarning("Collided with path at position " + index);
 
                 // Only touching the first node from a head one step away closes the loop; any
                 // other touch of an earlier node is ignored and nothing is added.
-                int headDiffX = Mathf.Abs(path[path.Count-1].xpos - p.xpos);
-                int headDiffY = Mathf.Abs(path[path.Count-1].ypos - p.ypos);
-                if(index == 0 && headDiffX + headDiffY == 1){
+                if(index == 0 && diffX + diffY == 1){
                     int start = 0, end = index;
                     // With index always 0 here, the first branch runs and start = end = 0. The
                     // first node is removed and then added again at the end, so the loop is stored
@@ -225,8 +225,6 @@ public class InsAndOutsGrid : MonoBehaviour {
                 loopClosed = true;
                 PlayPathClosedSound();
             }else{
-                int diffX = Mathf.Abs(path[path.Count-1].xpos - p.xpos);
-                int diffY = Mathf.Abs(path[path.Count-1].ypos - p.ypos);
                 // Only a neighbour one step up, down, left or right may extend the path. A
                 // diagonal or longer jump drops the whole path, and p then starts a new one.
                 if(diffX > 1 || diffY > 1 || (diffX == 1 && diffY == 1)){
