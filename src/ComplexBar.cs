@@ -97,7 +97,8 @@ public class ComplexBar : MonoBehaviour {
 		GameObject frontBar = transform.Find ("FrontScoreBar").gameObject;
 		GameObject middleBar = transform.Find ("MiddleScoreBar").gameObject;
 		GameObject backBar = transform.Find ("BackScoreBar").gameObject;
-		GameObject calcScoreBar = transform.Find ("CalcScoreBar") != null ? transform.Find ("CalcScoreBar").gameObject : null;
+		Transform calcScoreChild = transform.Find ("CalcScoreBar");
+		GameObject calcScoreBar = calcScoreChild != null ? calcScoreChild.gameObject : null;
 
 		// Add all game objects to manager
 		gomdManager.AddGameObject (frontBar);

@@ -39,15 +39,14 @@ namespace Jezzball {
 		void ProcessWallGrowth() {
 		
 			currentSize += Time.deltaTime * speed;
-			float newSize = currentSize;
-			ResizeWall(newSize);
+			ResizeWall(currentSize);
 			if( HasHitWall() ) {
 				animComplete = true;
 				image.color = finishedCol;
 			}
 			
 			// A wall longer than the screen width is destroyed.
-			if( newSize > Screen.width ) {
+			if( currentSize > Screen.width ) {
 				Destroy(gameObject);
 			}
 		}
