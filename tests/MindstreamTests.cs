@@ -169,9 +169,13 @@ public class MindstreamTests : PlayerSession
 			Do("wait 0.1");
 			GUI.ClickNext("Save Level");
 			Do("wait 0.1");
+			GUI.ClickNext("Exit Editor");
+			Do("wait 0.5");
+			int[] saved = { 0, 1, 2, 3, 12, 18, 19, 24 };
+			Assert.Equal(saved.Select(i => Grid.quads[i]), Grid.quads.Where(q => q.IsColorSource()));
 			NewRun();
 			StartLevelOne();
-			Assert.Equal(new[] { Cell(0, 0), Cell(1, 0), Cell(2, 0), Cell(3, 0), Cell(2, 2), Cell(3, 3), Cell(4, 3), Cell(4, 4) }, Grid.quads.Where(q => q.IsColorSource()));
+			Assert.Equal(saved.Select(i => Grid.quads[i]), Grid.quads.Where(q => q.IsColorSource()));
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 		finally

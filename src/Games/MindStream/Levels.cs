@@ -132,10 +132,18 @@ namespace Games.MindStream{
 			
 			// level_num must already exist in the list; this replaces an entry and never appends.
 			array[level_num] = level;
+
+			// The combined list holds the sizes in order, so the same level sits after all smaller sizes.
+			List<string>[] sizes = {levels_grid5x5, levels_grid6x6, levels_grid7x7, levels_grid8x8, levels_grid9x9, levels_grid12x12};
+			int index = level_num;
+			for(int d = 0; d < difficulty; d++){
+				index += sizes[d].Count;
+			}
+			levels[index] = level;
 			
 			string new_string = LitJson.JsonMapper.ToJson(array);
 
-			// Writes to the folder that ReadToFileArray reads; the combined list is not updated.
+			// Writes to the folder that ReadToFileArray reads.
 			string other_file_name = Application.dataPath + "/Resources/MindStream/JSON/" + file_name + ".txt";
 			
 			Debug.Log(Application.persistentDataPath);
