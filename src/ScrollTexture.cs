@@ -43,8 +43,9 @@ public class ScrollTexture : MonoBehaviour
             Vector3 p = imagesToScroll[i].localPosition; //Store position - vector, so a copy
             p += scrollDir * (speed * Time.deltaTime); //Update position
 
-            // Either axis passing posToWrap triggers a wrap, whichever way the row moves.
-            if(p.x < posToWrap || p.y < posToWrap)
+            // Either axis passing posToWrap triggers a wrap; an axis moving the positive way wraps
+            // at the same distance on the other side, -posToWrap.
+            if(p.x < posToWrap || p.y < posToWrap || (scrollDir.x > 0.0f && p.x > -posToWrap) || (scrollDir.y > 0.0f && p.y > -posToWrap))
             {
                 //Go in positive x direction
                 if(scrollDir.x > 0.0f)

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -34,6 +35,24 @@ public class LoopDrivenComponentsTests : EngineTest
 		runner.StartCoroutine(AnimateHelper.SmoothStepGameObjectScale(panel, 1, 0, 2));
 		Seconds(0.6f);
 		Assert.Equal(Vector3.forward, panel.transform.localScale);
+	}
+
+	[Fact]
+	public void AScrollingRowPutsTheImageThatPassesTheWrapPointBehindTheLastWhicheverWayItMoves()
+	{
+		ScrollTexture.pauseScrolling = false;
+		foreach (float dir in new[] { -1f, 1f })
+		{
+			var scroll = UIObject(Vector3.zero).AddComponent<ScrollTexture>();
+			scroll.imagesToScroll = new[] { UIObject(Vector3.zero), UIObject(new Vector3(-dir * 108, 0, 0)) }.Select(go => (RectTransform)go.transform).ToArray();
+			foreach (RectTransform image in scroll.imagesToScroll) image.sizeDelta = new Vector2(100, 100);
+			scroll.scrollDir = new Vector3(dir, 0, 0);
+			scroll.speed = 100;
+			scroll.posToWrap = -150;
+			Seconds(2f);
+			Assert.InRange(dir * scroll.imagesToScroll[0].localPosition.x, -40f, 0f);
+			Assert.InRange(dir * scroll.imagesToScroll[1].localPosition.x, 80f, 100f);
+		}
 	}
 
 	[Fact]
