@@ -144,6 +144,12 @@ public class SynapseTests : PlayerSession
 			Assert.Equal("2", Controller.minimumMovesString);
 
 			PlaceAt(controllerScript.CellType.Blocker, 2, 2);
+			// Holding the right button over the square clears it, and a blocker goes back on it.
+			Input.SetMouseButton(1, true);
+			Do("wait 0.1");
+			Input.SetMouseButton(1, false);
+			Assert.Null(Grid.getGridCell(new Vector2(2, 2)));
+			PlaceAt(controllerScript.CellType.Blocker, 2, 2);
 			PlaceAt(controllerScript.CellType.Blocker, 1, 3);
 			PlaceAt(controllerScript.CellType.StartPos, 1, 1);
 			PlaceAt(controllerScript.CellType.Teleport, 1, 3);
