@@ -116,17 +116,9 @@ namespace Games.MindStream {
 			}
 		}
 
-		/// <summary>
-		/// The combined list holds the sizes in order, so a level's index there is the count of the
-		/// smaller sizes plus its number.
-		/// </summary>
 		private void LoadLevel(int number) {
 			current_level = number;
-			int index = number;
-			for (int d = 0; d < difficulty; d++) {
-				index += SizeLevels(d).Count;
-			}
-			grid.UpdateGrid(levels.GetLevel(index));
+			grid.UpdateGrid(levels.GetLevel(levels.CombinedIndex(difficulty, number)));
 		}
 
 		public void ChangeDifficulty(int _value) {

@@ -132,14 +132,7 @@ namespace Games.MindStream{
 			
 			// level_num must already exist in the list; this replaces an entry and never appends.
 			array[level_num] = level;
-
-			// The combined list holds the sizes in order, so the same level sits after all smaller sizes.
-			List<string>[] sizes = {levels_grid5x5, levels_grid6x6, levels_grid7x7, levels_grid8x8, levels_grid9x9, levels_grid12x12};
-			int index = level_num;
-			for(int d = 0; d < difficulty; d++){
-				index += sizes[d].Count;
-			}
-			levels[index] = level;
+			levels[CombinedIndex(difficulty, level_num)] = level;
 			
 			string new_string = LitJson.JsonMapper.ToJson(array);
 
@@ -152,6 +145,20 @@ namespace Games.MindStream{
 			tw.WriteLine(new_string);
 			tw.Close();
 			
+		}
+
+
+		/// <summary>
+		/// The combined list holds the sizes in order, so a level's index there is the count of the
+		/// smaller sizes plus its number.
+		/// </summary>
+		public int CombinedIndex(int difficulty, int level_num){
+			List<string>[] sizes = {levels_grid5x5, levels_grid6x6, levels_grid7x7, levels_grid8x8, levels_grid9x9, levels_grid12x12};
+			int index = level_num;
+			for(int d = 0; d < difficulty; d++){
+				index += sizes[d].Count;
+			}
+			return index;
 		}
 
 
